@@ -1,0 +1,216 @@
+using System.Collections;
+using System.Collections.Generic;
+using Mirror;
+using UnityEngine;
+
+/// <summary>
+/// Server-driven elevator that moves between floors by teleporting 75 units per floor, carrying
+/// players and rigidbodies inside with it.
+/// </summary>
+public class ElevatorScript : NetworkBehaviour
+{
+    [SerializeField]
+    ElevatorButtonScript[] buttons;
+    [HideInInspector]
+    public int currentFloor;
+    [SerializeField]
+    AudioSource source;
+    [SerializeField]
+    AudioClip[] elevatorSfxs;
+    [SerializeField]
+    MeshRenderer elevatorMesh;
+    Material elevatorMeshSharedMat;
+    bool isLocalPlayerInElevator;
+    float elevatorMat_vs;
+    float elevatorMat_vsActual;
+    [SerializeField]
+    Collider elevatorOuterDoorsTrigger;
+    [SerializeField]
+    Animator[] doors;
+    [SyncVar]
+    public bool Emergency;
+
+
+    bool isMoving;
+    float timer;
+    int designationFloor;
+    private void Start()
+    {
+        if (isServer)
+        {
+            RpcAfterSpawnPosSend(transform.position);
+        }
+        // Takes the shared material at index 3, so the scrolling offset changes every renderer
+        // that uses it.
+        elevatorMeshSharedMat = elevatorMesh.sharedMaterials[3];
+    }
+    private void Update()
+    {
+        if (isLocalPlayerInElevator)
+        {
+            // Eases the scroll speed toward -1, 0 or 1 so the texture starts moving gradually.
+            elevatorMat_vsActual = Mathf.Lerp(elevatorMat_vsActual, elevatorMat_vs, Time.deltaTime * 0.65f);
+            elevatorMeshSharedMat.mainTextureOffset += Vector2.up * elevatorMat_vsActual * Time.deltaTime * 2f;
+        }
+    }
+
+    [ClientRpc]
+    void RpcAfterSpawnPosSend(Vector3 pos)
+    {
+        transform.position = pos;
+    }
+    [ClientRpc]
+    public void RpcChangeDoorsState(bool state)
+    {
+        foreach (var i in doors)
+        {
+            // Returns as soon as any door already has the requested state, so no later door
+            // changes and no sound plays.
+            if (i.GetBool("opened") == state)
+            {
+                return;
+            }
+            i.SetBool("opened", state);
+        }
+        if (state)
+        {
+            source.PlayOneShot(elevatorSfxs[3]);
+        }
+        else
+        {
+            source.PlayOneShot(elevatorSfxs[0]);
+        }
+    }
+    public void CallElevator(int floor)
+    {
+        if (!isMoving)
+        {
+            GoToFloor(floor);
+        }
+    }
+    public void GoToFloor(int floor)
+    {
+        designationFloor = floor;
+        // Travel time is 6 seconds per floor, so floor 1 to 4 takes 18 seconds.
+        timer = Mathf.Abs(currentFloor - designationFloor) * 6;
+        if (currentFloor == designationFloor)
+        {
+            RpcChangeDoorsState(true);
+            RpcOuterElevatorDoorsSwitch(currentFloor);
+            return;
+        }
+        StartCoroutine(ElevatorCoroutine());
+    }
+    [ClientRpc]
+    void RpcOuterElevatorDoorsSwitch(int floor)
+    {
+        foreach (var i in buttons)
+        {
+            i.ElevatorChangedPos(floor);
+        }
+    }
+    IEnumerator ElevatorCoroutine()
+    {
+        // The flag keeps CallElevator from starting a second trip until the doors have reopened.
+        isMoving = true;
+        RpcChangeDoorsState(false);
+        RpcOuterElevatorDoorsSwitch(-25);
+        yield return new WaitForSeconds(2);
+        RpcElevatorStartMoving(currentFloor, designationFloor);
+        RpcElevatorStateChange(true);
+        // The car first jumps to the holding floor -25 and only reaches the target after the
+        // timer, hiding it while it is in motion.
+        TeleportElevator(-25);
+        yield return new WaitForSeconds(timer);
+        TeleportElevator(designationFloor);
+        RpcElevatorStateChange(false);
+        yield return new WaitForSeconds(2);
+        RpcChangeDoorsState(true);
+        RpcOuterElevatorDoorsSwitch(currentFloor);
+        yield return new WaitForSeconds(2);
+        isMoving = false;
+    }
+    void TeleportElevator(int floor)
+    {
+        // Offset is measured from the current floor before it is updated; from 2 to -25 this is
+        // -2025.
+        float ypos = (floor - currentFloor) * 75;
+        currentFloor = floor;
+        // The server moves its own objects and the RPC repeats the move on each client.
+        RpcElevatorChangePosAndCheckTeleport(ypos);
+        CheckPlayerTeleport(ypos);
+        CheckItemTeleport(ypos);
+
+
+    }
+    [ClientRpc]
+    void RpcElevatorStartMoving(int floor, int design)
+    {
+        elevatorMat_vs = Mathf.Clamp(design - floor, -1, 1);
+    }
+    [ClientRpc]
+    void RpcElevatorChangePosAndCheckTeleport(float ypos)
+    {
+        transform.position = new Vector3(transform.position.x, transform.position.y+ypos, transform.position.z);
+        Debug.Log("RpcElevatorPLAYERSTELEPORT");
+        CheckPlayerTeleport(ypos);
+        CheckItemTeleport(ypos);
+    }
+    void CheckPlayerTeleport(float ypos)
+    {
+        // The car has already moved by ypos, so subtracting it searches the box where the car used
+        // to be.
+        foreach(Collider i in Physics.OverlapBox(new Vector3(transform.position.x, transform.position.y + 0.4f-ypos, transform.position.z + 0.25f), new Vector3(2.05f, 1.9f, 2.1f)))
+        {
+
+            if (i.GetComponent<PlayerScript>())
+            {
+                Debug.Log("RpcElevatorPLAYERSTELEPORT PLAYER DETECTED AND TELEPORTED");
+                // The CharacterController is disabled around the move so the new position is not
+                // overridden.
+                i.GetComponent<CharacterController>().enabled = false;
+                i.GetComponent<PlayerScript>().movement.y = 0.2f;
+                i.transform.position = new Vector3(i.transform.position.x, i.transform.position.y+ypos+0.05f, i.transform.position.z);
+                i.GetComponent<CharacterController>().enabled = true;
+                if (i.GetComponentInChildren<Camera>())
+                {
+                    // Only the player carrying a camera starts the local texture scroll.
+                    isLocalPlayerInElevator = true;
+                    
+                }
+            }
+        }
+    }
+    void CheckItemTeleport(float ypos)
+    {
+        foreach (Collider i in Physics.OverlapBox(new Vector3(transform.position.x, transform.position.y + 0.4f - ypos, transform.position.z + 0.25f), new Vector3(2.05f, 1.9f, 2.1f)))
+        {
+            // Player bodies are excluded here because CheckPlayerTeleport already moved them.
+            if (i.GetComponent<Rigidbody>() && !i.GetComponent<PlayerHumanScript>())
+            {
+                Debug.Log("RpcElevatorITEMSTELEPORT ITEM DETECTED AND TELEPORTED");
+                i.transform.position = new Vector3(i.transform.position.x, i.transform.position.y + ypos, i.transform.position.z);
+            }
+
+        }
+    }
+    [ClientRpc]
+    void RpcElevatorStateChange(bool start)
+    {
+        if (start)
+        {
+            source.Play();
+            source.PlayOneShot(elevatorSfxs[1]);
+        }
+        else
+        {
+            source.Stop();
+            source.PlayOneShot(elevatorSfxs[2]);
+            // Reset on arrival so the next trip's scroll starts from rest.
+            elevatorMat_vs = 0;
+            elevatorMat_vsActual = 0;
+            isLocalPlayerInElevator = false;
+        }
+    }
+
+}
