@@ -358,7 +358,7 @@ public class GameCanvasScript : MonoBehaviour
         Debug.Log("AUDIOLISTENERVOLUME = 1");
         AudioListener.volume = SettingsManagerScript.maxVolume;
 
-        if (NetworkedGameManagerScript._instance.gamemod != NetworkedGameManagerScript.GameModificator.None)
+        if (NetworkedGameManagerScript._instance.gamemod != NetworkedGameManagerScript.GameModificator.Nothing)
         {
             ShowGameModificatorScreen(NetworkedGameManagerScript._instance.gamemod);
         }
@@ -912,7 +912,7 @@ public class GameCanvasScript : MonoBehaviour
         winScreenMatchText.text = "";
         // Task and document modes also show documents collected out of the total. Other modes pass
         // empty strings in those slots so the same format works for both.
-        if (NetworkedGameManagerScript._instance.currentGameMode == NetworkedGameManagerScript.GameMode.TaskMode
+        if (NetworkedGameManagerScript._instance.currentGameMode == NetworkedGameManagerScript.GameMode.DocumentFetch
             || NetworkedGameManagerScript._instance.currentGameMode == NetworkedGameManagerScript.GameMode.DocumentFetchPlus)
         {
             winScreenMatchText.text = string.Format("<b>{0}</b>{2}{3}{1}{1}"
@@ -1246,7 +1246,7 @@ public class GameCanvasScript : MonoBehaviour
             {
                 PlayerSquad.text += string.Format("{0}{1}{2}", "", se.OperativeName, System.Environment.NewLine);
             }
-            if (NetworkedGameManagerScript._instance.gamemod != NetworkedGameManagerScript.GameModificator.None)
+            if (NetworkedGameManagerScript._instance.gamemod != NetworkedGameManagerScript.GameModificator.Nothing)
             {
                 GameModObj.SetActive(true);
             }

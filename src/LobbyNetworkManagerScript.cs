@@ -113,7 +113,7 @@ public class LobbyNetworkManagerScript : NetworkManager {
             // A relay room id above zero is used as the listed port, otherwise the Telepathy port.
             _masterPort = dynamicPort > 0 ? dynamicPort : GetComponent<TelepathyTransport>().port;
             _masterServerName = PlayerPrefs.GetString("PlayerNickname") + "'s Server";
-            StartCoroutine(MasterServerClient.Register(_masterServerName, _masterPort, _masterMaxPlayers));
+            StartCoroutine(MasterServerClient.Register(_masterServerName, _masterPort, _masterMaxPlayers, _masterInGame));
 
             // Start 25s heartbeat loop
             if (_masterHeartbeatCo != null) StopCoroutine(_masterHeartbeatCo);

@@ -1,15 +1,10 @@
 using System;
 using Mirror;
-using Mirror.Examples.MultipleMatch;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
-using UnityEngine.SocialPlatforms.Impl;
 using UnityEngine.UI;
-using BackgroundMusicSound;
-using Rewired;
 using Debug = UnityEngine.Debug;
-using SimpleJSON;
 
 /// <summary>
 /// Saved scores gate which perk toggles can be used; ScoreTotal drives most tiers and HighestScore

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using BackgroundMusicSound;
 using UnityEngine.Rendering.PostProcessing;
 using Mirror;
 

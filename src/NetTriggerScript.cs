@@ -1,7 +1,5 @@
-using Mirror.RemoteCalls;
 using UnityEngine;
 using UnityEngine.Events;
-using Unity.Collections.LowLevel.Unsafe;
 using Mirror;
 
 

@@ -130,7 +130,7 @@ public class PlayerScript : NetworkBehaviour
         if (NetworkedGameManagerScript._instance.PlayerInfection)
         {
             GameCanvasScript._instance.UpdateWeaponAmmunitionText(255, 255);
-            GameCanvasScript._instance.UpdateWeaponsText();
+            GameCanvasScript._instance.UpdateWeaponsText(new int[0]);
         }
     }
 
@@ -218,7 +218,7 @@ public class PlayerScript : NetworkBehaviour
         FindObjectOfType<LocalMusicScript>()?.SetPlayer(null);
         GameCanvasScript._instance.UpdateWeaponAmmunitionText(255, 255);
         GameCanvasScript._instance.SwitchSpectatorText(true);
-        GameCanvasScript._instance.UpdateWeaponsText();
+        GameCanvasScript._instance.UpdateWeaponsText(new int[0]);
     }
     #endregion
 

@@ -46,7 +46,7 @@ public class PlayerSpectatorScript : NetworkBehaviour
 
     public void SendChatMessage(string text)
     {
-        GameObject localPlayer = NetworkedGameManagerScript._instance.localGamePlayer;
+        PlayerScript localPlayer = NetworkedGameManagerScript._instance.localGamePlayer;
         CmdSendMessage(text, string.Format("[{0}]:", NetworkedGameManagerScript._instance.localPlayerName), NetworkedGameManagerScript._instance.localLobbyPlayer.NicknameColorHTML);
     }
 

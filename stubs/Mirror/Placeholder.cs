@@ -1,0 +1,1 @@
+namespace Mirror { public class Placeholder {} }
