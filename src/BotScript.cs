@@ -2,6 +2,7 @@ using UnityEngine.AI;
 using UnityEngine;
 using System.Collections;
 using Mirror;
+using System.Runtime.InteropServices;
 
 /// <summary>
 /// Server-driven hostile bot that roams, chases the closest uncorrupted player, attacks, gets
@@ -167,7 +168,7 @@ public class BotScript : NetworkBehaviour
                 // directly on the server.
                 float damage = Random.Range(corruptedDamage * 0.7f, corruptedDamage * 1.3f) + NetworkedGameManagerScript._instance.CorruptionMultiplier * 2;
                 PlayerScript player = hit.collider.GetComponent<PlayerScript>();
-                player.PlayerHealth = player.PlayerHealth - damage;
+                player.NetworkPlayerHealth = player.PlayerHealth - damage;
             }
         }
 
@@ -180,7 +181,7 @@ public class BotScript : NetworkBehaviour
                 {
                     float damage = Random.Range(corruptedDamage * 0.7f, corruptedDamage * 1.3f) + NetworkedGameManagerScript._instance.CorruptionMultiplier * 2;
                     PlayerScript player = foundObjects.GetComponent<PlayerScript>();
-                    player.PlayerHealth = player.PlayerHealth - damage;
+                    player.NetworkPlayerHealth = player.PlayerHealth - damage;
                 }
             }
         }
@@ -212,14 +213,14 @@ public class BotScript : NetworkBehaviour
             if (NetworkedGameManagerScript._instance.gamemod == NetworkedGameManagerScript.GameModificator.GodModeMonsters)
             {
                 // Huge health so these bots are effectively unkillable.
-                BotHealth = 999999f;
+                NetworkBotHealth = 999999f;
             }
             else
             { 
                 // Adds 25 per player present at spawn time.
-                BotHealth = BotHealth + 25 * FindObjectsOfType<PlayerScript>().Length;
+                NetworkBotHealth = BotHealth + 25 * FindObjectsOfType<PlayerScript>().Length;
             }
-            OperativeName = LobbyPlayerScript.GetRandomName(false);
+            NetworkOperativeName = LobbyPlayerScript.GetRandomName(false);
         }
         else navAgent.enabled = false;
     }
@@ -364,7 +365,7 @@ public class BotScript : NetworkBehaviour
             if (ScreamTimer <= 0)
             {
                 ScreamTimer = Random.Range(20, 125);
-                RpcMonsterScream();
+                CallRpcMonsterScream();
             }
             else if (!KnockedDown)
             {
@@ -381,7 +382,7 @@ public class BotScript : NetworkBehaviour
                 else
                 {
                     // Positive health triggers the health hook, which clears the knockdown.
-                    BotHealth = 25 + 25 * FindObjectsOfType<PlayerScript>().Length;
+                    NetworkBotHealth = 25 + 25 * FindObjectsOfType<PlayerScript>().Length;
                 }
             }
         }
@@ -411,6 +412,110 @@ public class BotScript : NetworkBehaviour
                 // The pitch is split evenly across all sync bones and the hurt sway added to each.
                 bone.localRotation *= Quaternion.Euler(new Vector3(0, currentYRotation / SyncBones.Length, 0) + hurtSwayVector);
             }
+        }
+    }
+
+    static BotScript()
+    {
+        RegisterRpcDelegate(typeof(BotScript), "RpcMonsterScream", InvokeRpcRpcMonsterScream);
+    }
+
+    public string NetworkOperativeName
+    {
+        get
+        {
+            return OperativeName;
+        }
+        [param: In]
+        set
+        {
+            SetSyncVar(value, ref OperativeName, 1uL);
+        }
+    }
+
+    public float NetworkBotHealth
+    {
+        get
+        {
+            return BotHealth;
+        }
+        [param: In]
+        set
+        {
+            if (NetworkServer.localClientActive && !base.syncVarHookGuard)
+            {
+                base.syncVarHookGuard = true;
+                OnBotHealthChange(value);
+                base.syncVarHookGuard = false;
+            }
+            SetSyncVar(value, ref BotHealth, 2uL);
+        }
+    }
+
+    protected static void InvokeRpcRpcMonsterScream(NetworkBehaviour obj, NetworkReader reader)
+    {
+        if (!NetworkClient.active)
+        {
+            Debug.LogError("RPC RpcMonsterScream called on server.");
+        }
+        else
+        {
+            ((BotScript)obj).RpcMonsterScream();
+        }
+    }
+
+    public void CallRpcMonsterScream()
+    {
+        NetworkWriter writer = NetworkWriterPool.GetWriter();
+        SendRPCInternal(typeof(BotScript), "RpcMonsterScream", writer, 0);
+    }
+
+    public override bool OnSerialize(NetworkWriter writer, bool forceAll)
+    {
+        bool result = base.OnSerialize(writer, forceAll);
+        if (forceAll)
+        {
+            writer.Write(OperativeName);
+            writer.Write(BotHealth);
+            return true;
+        }
+        writer.WritePackedUInt64(base.syncVarDirtyBits);
+        if ((base.syncVarDirtyBits & 1L) != 0L)
+        {
+            writer.Write(OperativeName);
+            result = true;
+        }
+        if ((base.syncVarDirtyBits & 2L) != 0L)
+        {
+            writer.Write(BotHealth);
+            result = true;
+        }
+        return result;
+    }
+
+    public override void OnDeserialize(NetworkReader reader, bool initialState)
+    {
+        base.OnDeserialize(reader, initialState);
+        if (initialState)
+        {
+            string networkOperativeName = reader.ReadString();
+            NetworkOperativeName = networkOperativeName;
+            float networkBotHealth = reader.ReadSingle();
+            OnBotHealthChange(networkBotHealth);
+            NetworkBotHealth = networkBotHealth;
+            return;
+        }
+        long num = (long)reader.ReadPackedUInt64();
+        if ((num & 1L) != 0L)
+        {
+            string networkOperativeName2 = reader.ReadString();
+            NetworkOperativeName = networkOperativeName2;
+        }
+        if ((num & 2L) != 0L)
+        {
+            float networkBotHealth2 = reader.ReadSingle();
+            OnBotHealthChange(networkBotHealth2);
+            NetworkBotHealth = networkBotHealth2;
         }
     }
 }

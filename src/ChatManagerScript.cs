@@ -68,4 +68,28 @@ public class ChatManagerScript : NetworkBehaviour {
         chatStrings.Clear();
         ChatText.text = "";
     }
+
+    static ChatManagerScript()
+    {
+        RegisterRpcDelegate(typeof(ChatManagerScript), "RpcAddMessage", InvokeRpcRpcAddMessage);
+    }
+
+    protected static void InvokeRpcRpcAddMessage(NetworkBehaviour obj, NetworkReader reader)
+    {
+        if (!NetworkClient.active)
+        {
+            Debug.LogError("RPC RpcAddMessage called on server.");
+        }
+        else
+        {
+            ((ChatManagerScript)obj).RpcAddMessage(reader.ReadString());
+        }
+    }
+
+    public void CallRpcAddMessage(string text)
+    {
+        NetworkWriter writer = NetworkWriterPool.GetWriter();
+        writer.Write(text);
+        SendRPCInternal(typeof(ChatManagerScript), "RpcAddMessage", writer, 0);
+    }
 }

@@ -1,4 +1,5 @@
 using Mirror;
+using System.Runtime.InteropServices;
 using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.UI;
@@ -79,7 +80,7 @@ public class DoorScript : NetworkBehaviour
 
     public void NetSetTransform(Vector3 pos, float yrot)
     {
-        RpcSetTransform(pos, yrot);
+        CallRpcSetTransform(pos, yrot);
     }
     [ClientRpc]
     void RpcSetTransform(Vector3 pos, float yrot)
@@ -108,12 +109,12 @@ public class DoorScript : NetworkBehaviour
     public void HurtDoor(float dmg)
     {
         // Health is clamped at zero, so further damage leaves it at zero.
-        DoorHealth -= dmg;
+        NetworkDoorHealth -= dmg;
         if (DoorHealth <= 0)
         {
             if (DoorHealth < 0)
             {
-                DoorHealth = 0;
+                NetworkDoorHealth = 0;
             }
             // With health gone the obstacle is switched off so agents can path through the broken
             // door.
@@ -127,7 +128,7 @@ public class DoorScript : NetworkBehaviour
         if (CooldownTimer <= 0f)
         {
             CooldownTimer = 0.7f;
-            this.isOpened = !isOpened;
+            this.NetworkisOpened = !isOpened;
             // The obstacle is active only while the door is closed.
             navComp.enabled = !isOpened;
         }
@@ -139,7 +140,7 @@ public class DoorScript : NetworkBehaviour
         // up keeps the serialized value.
         if (ClearanceLevel < 6)
         {
-            DoorHealth = 200 + (125 * ClearanceLevel);
+            NetworkDoorHealth = 200 + (125 * ClearanceLevel);
         }
     }
     private void Update()
@@ -147,6 +148,214 @@ public class DoorScript : NetworkBehaviour
         if (CooldownTimer > 0f)
         {
             CooldownTimer -= Time.deltaTime;
+        }
+    }
+
+    static DoorScript()
+    {
+        RegisterRpcDelegate(typeof(DoorScript), "RpcSetTransform", InvokeRpcRpcSetTransform);
+    }
+
+    public float NetworkDoorHealth
+    {
+        get
+        {
+            return DoorHealth;
+        }
+        [param: In]
+        set
+        {
+            if (NetworkServer.localClientActive && !base.syncVarHookGuard)
+            {
+                base.syncVarHookGuard = true;
+                OnDoorHealthChange(value);
+                base.syncVarHookGuard = false;
+            }
+            SetSyncVar(value, ref DoorHealth, 1uL);
+        }
+    }
+
+    public bool NetworkisOpened
+    {
+        get
+        {
+            return isOpened;
+        }
+        [param: In]
+        set
+        {
+            if (NetworkServer.localClientActive && !base.syncVarHookGuard)
+            {
+                base.syncVarHookGuard = true;
+                OnIsOpenedChange(value);
+                base.syncVarHookGuard = false;
+            }
+            SetSyncVar(value, ref isOpened, 2uL);
+        }
+    }
+
+    public int NetworkPasscode
+    {
+        get
+        {
+            return Passcode;
+        }
+        [param: In]
+        set
+        {
+            SetSyncVar(value, ref Passcode, 4uL);
+        }
+    }
+
+    public int NetworkClearanceLevel
+    {
+        get
+        {
+            return ClearanceLevel;
+        }
+        [param: In]
+        set
+        {
+            if (NetworkServer.localClientActive && !base.syncVarHookGuard)
+            {
+                base.syncVarHookGuard = true;
+                OnClearanceLevelChange(value);
+                base.syncVarHookGuard = false;
+            }
+            SetSyncVar(value, ref ClearanceLevel, 8uL);
+        }
+    }
+
+    public string NetworkDoorName
+    {
+        get
+        {
+            return DoorName;
+        }
+        [param: In]
+        set
+        {
+            if (NetworkServer.localClientActive && !base.syncVarHookGuard)
+            {
+                base.syncVarHookGuard = true;
+                OnDoorNameChange(value);
+                base.syncVarHookGuard = false;
+            }
+            SetSyncVar(value, ref DoorName, 16uL);
+        }
+    }
+
+    protected static void InvokeRpcRpcSetTransform(NetworkBehaviour obj, NetworkReader reader)
+    {
+        if (!NetworkClient.active)
+        {
+            Debug.LogError("RPC RpcSetTransform called on server.");
+        }
+        else
+        {
+            ((DoorScript)obj).RpcSetTransform(reader.ReadVector3(), reader.ReadSingle());
+        }
+    }
+
+    public void CallRpcSetTransform(Vector3 pos, float yrot)
+    {
+        NetworkWriter writer = NetworkWriterPool.GetWriter();
+        writer.Write(pos);
+        writer.Write(yrot);
+        SendRPCInternal(typeof(DoorScript), "RpcSetTransform", writer, 0);
+    }
+
+    public override bool OnSerialize(NetworkWriter writer, bool forceAll)
+    {
+        bool result = base.OnSerialize(writer, forceAll);
+        if (forceAll)
+        {
+            writer.Write(DoorHealth);
+            writer.Write(isOpened);
+            writer.WritePackedInt32(Passcode);
+            writer.WritePackedInt32(ClearanceLevel);
+            writer.Write(DoorName);
+            return true;
+        }
+        writer.WritePackedUInt64(base.syncVarDirtyBits);
+        if ((base.syncVarDirtyBits & 1L) != 0L)
+        {
+            writer.Write(DoorHealth);
+            result = true;
+        }
+        if ((base.syncVarDirtyBits & 2L) != 0L)
+        {
+            writer.Write(isOpened);
+            result = true;
+        }
+        if ((base.syncVarDirtyBits & 4L) != 0L)
+        {
+            writer.WritePackedInt32(Passcode);
+            result = true;
+        }
+        if ((base.syncVarDirtyBits & 8L) != 0L)
+        {
+            writer.WritePackedInt32(ClearanceLevel);
+            result = true;
+        }
+        if ((base.syncVarDirtyBits & 0x10L) != 0L)
+        {
+            writer.Write(DoorName);
+            result = true;
+        }
+        return result;
+    }
+
+    public override void OnDeserialize(NetworkReader reader, bool initialState)
+    {
+        base.OnDeserialize(reader, initialState);
+        if (initialState)
+        {
+            float networkDoorHealth = reader.ReadSingle();
+            OnDoorHealthChange(networkDoorHealth);
+            NetworkDoorHealth = networkDoorHealth;
+            bool networkIsOpened = reader.ReadBoolean();
+            OnIsOpenedChange(networkIsOpened);
+            NetworkisOpened = networkIsOpened;
+            int networkPasscode = reader.ReadPackedInt32();
+            NetworkPasscode = networkPasscode;
+            int networkClearanceLevel = reader.ReadPackedInt32();
+            OnClearanceLevelChange(networkClearanceLevel);
+            NetworkClearanceLevel = networkClearanceLevel;
+            string networkDoorName = reader.ReadString();
+            OnDoorNameChange(networkDoorName);
+            NetworkDoorName = networkDoorName;
+            return;
+        }
+        long num = (long)reader.ReadPackedUInt64();
+        if ((num & 1L) != 0L)
+        {
+            float networkDoorHealth2 = reader.ReadSingle();
+            OnDoorHealthChange(networkDoorHealth2);
+            NetworkDoorHealth = networkDoorHealth2;
+        }
+        if ((num & 2L) != 0L)
+        {
+            bool networkIsOpened2 = reader.ReadBoolean();
+            OnIsOpenedChange(networkIsOpened2);
+            NetworkisOpened = networkIsOpened2;
+        }
+        if ((num & 4L) != 0L)
+        {
+            int networkPasscode2 = reader.ReadPackedInt32();
+            NetworkPasscode = networkPasscode2;
+        }
+        if ((num & 8L) != 0L)
+        {
+            int networkClearanceLevel2 = reader.ReadPackedInt32();
+            OnClearanceLevelChange(networkClearanceLevel2);
+            NetworkClearanceLevel = networkClearanceLevel2;
+        }
+        if ((num & 0x10L) != 0L)
+        {
+            string networkDoorName2 = reader.ReadString();
+            OnDoorNameChange(networkDoorName2);
+            NetworkDoorName = networkDoorName2;
         }
     }
 }

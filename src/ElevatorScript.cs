@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using Mirror;
+using System.Runtime.InteropServices;
 using UnityEngine;
 
 /// <summary>
@@ -38,7 +39,7 @@ public class ElevatorScript : NetworkBehaviour
     {
         if (isServer)
         {
-            RpcAfterSpawnPosSend(transform.position);
+            CallRpcAfterSpawnPosSend(transform.position);
         }
         // Takes the shared material at index 3, so the scrolling offset changes every renderer
         // that uses it.
@@ -95,8 +96,8 @@ public class ElevatorScript : NetworkBehaviour
         timer = Mathf.Abs(currentFloor - designationFloor) * 6;
         if (currentFloor == designationFloor)
         {
-            RpcChangeDoorsState(true);
-            RpcOuterElevatorDoorsSwitch(currentFloor);
+            CallRpcChangeDoorsState(true);
+            CallRpcOuterElevatorDoorsSwitch(currentFloor);
             return;
         }
         StartCoroutine(ElevatorCoroutine());
@@ -113,20 +114,20 @@ public class ElevatorScript : NetworkBehaviour
     {
         // The flag keeps CallElevator from starting a second trip until the doors have reopened.
         isMoving = true;
-        RpcChangeDoorsState(false);
-        RpcOuterElevatorDoorsSwitch(-25);
+        CallRpcChangeDoorsState(false);
+        CallRpcOuterElevatorDoorsSwitch(-25);
         yield return new WaitForSeconds(2);
-        RpcElevatorStartMoving(currentFloor, designationFloor);
-        RpcElevatorStateChange(true);
+        CallRpcElevatorStartMoving(currentFloor, designationFloor);
+        CallRpcElevatorStateChange(true);
         // The car first jumps to the holding floor -25 and only reaches the target after the
         // timer, hiding it while it is in motion.
         TeleportElevator(-25);
         yield return new WaitForSeconds(timer);
         TeleportElevator(designationFloor);
-        RpcElevatorStateChange(false);
+        CallRpcElevatorStateChange(false);
         yield return new WaitForSeconds(2);
-        RpcChangeDoorsState(true);
-        RpcOuterElevatorDoorsSwitch(currentFloor);
+        CallRpcChangeDoorsState(true);
+        CallRpcOuterElevatorDoorsSwitch(currentFloor);
         yield return new WaitForSeconds(2);
         isMoving = false;
     }
@@ -137,7 +138,7 @@ public class ElevatorScript : NetworkBehaviour
         float ypos = (floor - currentFloor) * 75;
         currentFloor = floor;
         // The server moves its own objects and the RPC repeats the move on each client.
-        RpcElevatorChangePosAndCheckTeleport(ypos);
+        CallRpcElevatorChangePosAndCheckTeleport(ypos);
         CheckPlayerTeleport(ypos);
         CheckItemTeleport(ypos);
 
@@ -213,4 +214,175 @@ public class ElevatorScript : NetworkBehaviour
         }
     }
 
+    static ElevatorScript()
+    {
+        RegisterRpcDelegate(typeof(ElevatorScript), "RpcAfterSpawnPosSend", InvokeRpcRpcAfterSpawnPosSend);
+        RegisterRpcDelegate(typeof(ElevatorScript), "RpcChangeDoorsState", InvokeRpcRpcChangeDoorsState);
+        RegisterRpcDelegate(typeof(ElevatorScript), "RpcOuterElevatorDoorsSwitch", InvokeRpcRpcOuterElevatorDoorsSwitch);
+        RegisterRpcDelegate(typeof(ElevatorScript), "RpcElevatorStartMoving", InvokeRpcRpcElevatorStartMoving);
+        RegisterRpcDelegate(typeof(ElevatorScript), "RpcElevatorChangePosAndCheckTeleport", InvokeRpcRpcElevatorChangePosAndCheckTeleport);
+        RegisterRpcDelegate(typeof(ElevatorScript), "RpcElevatorStateChange", InvokeRpcRpcElevatorStateChange);
+    }
+
+    public bool NetworkEmergency
+    {
+        get
+        {
+            return Emergency;
+        }
+        [param: In]
+        set
+        {
+            SetSyncVar(value, ref Emergency, 1uL);
+        }
+    }
+
+    protected static void InvokeRpcRpcAfterSpawnPosSend(NetworkBehaviour obj, NetworkReader reader)
+    {
+        if (!NetworkClient.active)
+        {
+            Debug.LogError("RPC RpcAfterSpawnPosSend called on server.");
+        }
+        else
+        {
+            ((ElevatorScript)obj).RpcAfterSpawnPosSend(reader.ReadVector3());
+        }
+    }
+
+    protected static void InvokeRpcRpcChangeDoorsState(NetworkBehaviour obj, NetworkReader reader)
+    {
+        if (!NetworkClient.active)
+        {
+            Debug.LogError("RPC RpcChangeDoorsState called on server.");
+        }
+        else
+        {
+            ((ElevatorScript)obj).RpcChangeDoorsState(reader.ReadBoolean());
+        }
+    }
+
+    protected static void InvokeRpcRpcOuterElevatorDoorsSwitch(NetworkBehaviour obj, NetworkReader reader)
+    {
+        if (!NetworkClient.active)
+        {
+            Debug.LogError("RPC RpcOuterElevatorDoorsSwitch called on server.");
+        }
+        else
+        {
+            ((ElevatorScript)obj).RpcOuterElevatorDoorsSwitch(reader.ReadPackedInt32());
+        }
+    }
+
+    protected static void InvokeRpcRpcElevatorStartMoving(NetworkBehaviour obj, NetworkReader reader)
+    {
+        if (!NetworkClient.active)
+        {
+            Debug.LogError("RPC RpcElevatorStartMoving called on server.");
+        }
+        else
+        {
+            ((ElevatorScript)obj).RpcElevatorStartMoving(reader.ReadPackedInt32(), reader.ReadPackedInt32());
+        }
+    }
+
+    protected static void InvokeRpcRpcElevatorChangePosAndCheckTeleport(NetworkBehaviour obj, NetworkReader reader)
+    {
+        if (!NetworkClient.active)
+        {
+            Debug.LogError("RPC RpcElevatorChangePosAndCheckTeleport called on server.");
+        }
+        else
+        {
+            ((ElevatorScript)obj).RpcElevatorChangePosAndCheckTeleport(reader.ReadSingle());
+        }
+    }
+
+    protected static void InvokeRpcRpcElevatorStateChange(NetworkBehaviour obj, NetworkReader reader)
+    {
+        if (!NetworkClient.active)
+        {
+            Debug.LogError("RPC RpcElevatorStateChange called on server.");
+        }
+        else
+        {
+            ((ElevatorScript)obj).RpcElevatorStateChange(reader.ReadBoolean());
+        }
+    }
+
+    public void CallRpcAfterSpawnPosSend(Vector3 pos)
+    {
+        NetworkWriter writer = NetworkWriterPool.GetWriter();
+        writer.Write(pos);
+        SendRPCInternal(typeof(ElevatorScript), "RpcAfterSpawnPosSend", writer, 0);
+    }
+
+    public void CallRpcChangeDoorsState(bool state)
+    {
+        NetworkWriter writer = NetworkWriterPool.GetWriter();
+        writer.Write(state);
+        SendRPCInternal(typeof(ElevatorScript), "RpcChangeDoorsState", writer, 0);
+    }
+
+    public void CallRpcOuterElevatorDoorsSwitch(int floor)
+    {
+        NetworkWriter writer = NetworkWriterPool.GetWriter();
+        writer.WritePackedInt32(floor);
+        SendRPCInternal(typeof(ElevatorScript), "RpcOuterElevatorDoorsSwitch", writer, 0);
+    }
+
+    public void CallRpcElevatorStartMoving(int floor, int design)
+    {
+        NetworkWriter writer = NetworkWriterPool.GetWriter();
+        writer.WritePackedInt32(floor);
+        writer.WritePackedInt32(design);
+        SendRPCInternal(typeof(ElevatorScript), "RpcElevatorStartMoving", writer, 0);
+    }
+
+    public void CallRpcElevatorChangePosAndCheckTeleport(float ypos)
+    {
+        NetworkWriter writer = NetworkWriterPool.GetWriter();
+        writer.Write(ypos);
+        SendRPCInternal(typeof(ElevatorScript), "RpcElevatorChangePosAndCheckTeleport", writer, 0);
+    }
+
+    public void CallRpcElevatorStateChange(bool start)
+    {
+        NetworkWriter writer = NetworkWriterPool.GetWriter();
+        writer.Write(start);
+        SendRPCInternal(typeof(ElevatorScript), "RpcElevatorStateChange", writer, 0);
+    }
+
+    public override bool OnSerialize(NetworkWriter writer, bool forceAll)
+    {
+        bool result = base.OnSerialize(writer, forceAll);
+        if (forceAll)
+        {
+            writer.Write(Emergency);
+            return true;
+        }
+        writer.WritePackedUInt64(base.syncVarDirtyBits);
+        if ((base.syncVarDirtyBits & 1L) != 0L)
+        {
+            writer.Write(Emergency);
+            result = true;
+        }
+        return result;
+    }
+
+    public override void OnDeserialize(NetworkReader reader, bool initialState)
+    {
+        base.OnDeserialize(reader, initialState);
+        if (initialState)
+        {
+            bool networkEmergency = reader.ReadBoolean();
+            NetworkEmergency = networkEmergency;
+            return;
+        }
+        long num = (long)reader.ReadPackedUInt64();
+        if ((num & 1L) != 0L)
+        {
+            bool networkEmergency2 = reader.ReadBoolean();
+            NetworkEmergency = networkEmergency2;
+        }
+    }
 }

@@ -1,4 +1,5 @@
 using Mirror;
+using System.Runtime.InteropServices;
 using UnityEngine;
 
 public class InteractScriptNet : NetworkBehaviour {
@@ -56,7 +57,7 @@ public class InteractScriptNet : NetworkBehaviour {
 			NetworkedGameManagerScript._instance.DS_DefuseCharge ();
             // The manager counts the defuse on the server and the RPC hides the bomb visuals on
             // every client.
-            RpcDSDefused();
+            CallRpcDSDefused();
             break;
 
 		}
@@ -78,4 +79,73 @@ public class InteractScriptNet : NetworkBehaviour {
     }
 
 
+	static InteractScriptNet()
+	{
+		RegisterRpcDelegate(typeof(InteractScriptNet), "RpcDSDefused", InvokeRpcRpcDSDefused);
+	}
+
+	public int NetworkclearaceLevel
+	{
+		get
+		{
+			return clearaceLevel;
+		}
+		[param: In]
+		set
+		{
+			SetSyncVar(value, ref clearaceLevel, 1uL);
+		}
+	}
+
+	protected static void InvokeRpcRpcDSDefused(NetworkBehaviour obj, NetworkReader reader)
+	{
+		if (!NetworkClient.active)
+		{
+			Debug.LogError("RPC RpcDSDefused called on server.");
+		}
+		else
+		{
+			((InteractScriptNet)obj).RpcDSDefused();
+		}
+	}
+
+	public void CallRpcDSDefused()
+	{
+		NetworkWriter writer = NetworkWriterPool.GetWriter();
+		SendRPCInternal(typeof(InteractScriptNet), "RpcDSDefused", writer, 0);
+	}
+
+	public override bool OnSerialize(NetworkWriter writer, bool forceAll)
+	{
+		bool result = base.OnSerialize(writer, forceAll);
+		if (forceAll)
+		{
+			writer.WritePackedInt32(clearaceLevel);
+			return true;
+		}
+		writer.WritePackedUInt64(base.syncVarDirtyBits);
+		if ((base.syncVarDirtyBits & 1L) != 0L)
+		{
+			writer.WritePackedInt32(clearaceLevel);
+			result = true;
+		}
+		return result;
+	}
+
+	public override void OnDeserialize(NetworkReader reader, bool initialState)
+	{
+		base.OnDeserialize(reader, initialState);
+		if (initialState)
+		{
+			int networkClearaceLevel = reader.ReadPackedInt32();
+			NetworkclearaceLevel = networkClearaceLevel;
+			return;
+		}
+		long num = (long)reader.ReadPackedUInt64();
+		if ((num & 1L) != 0L)
+		{
+			int networkClearaceLevel2 = reader.ReadPackedInt32();
+			NetworkclearaceLevel = networkClearaceLevel2;
+		}
+	}
 }

@@ -281,9 +281,9 @@ public class LobbyNetworkManagerScript : NetworkManager {
 		//If game mod enabled , enable a random one , however if disabled disable the roll.
 		if (NetworkedGameManagerScript._instance.GameModificators)
 		{
-			// Random.Range with ints excludes the upper bound, so values 1 to 16; 0 is skipped and
-			// is presumably Nothing.
-			NetworkedGameManagerScript._instance.Networkgamemod = (NetworkedGameManagerScript.GameModificator)Random.Range(1, 17);
+			// Random.Range with ints excludes the upper bound, so values 1 to 14: every modifier
+			// after Nothing (0) up to LightenUp (14).
+			NetworkedGameManagerScript._instance.Networkgamemod = (NetworkedGameManagerScript.GameModificator)Random.Range(1, 15);
 		}
 		else
 		{

@@ -310,8 +310,8 @@ public class MenuCanvasScript : MonoBehaviour
             // Start client proxy first, then point Telepathy to the local proxy port
             RelayProxy.Ensure().StartClientProxy(RelayRuntime.RelayHost, RelayRuntime.RelayPort, RelayRuntime.RoomId);
             LobbyNetworkManagerScript._instance.GetComponent<Mirror.TelepathyTransport>().port = (ushort)RelayProxy.Ensure().ClientLocalPort;
-            // Auto-connect client to local proxy
-            MenuCanvasScript.networkAddress = "127.0.0.1";
+            // Keeps the relay address the player typed, for the auto-reconnect.
+            MenuCanvasScript.networkAddress = ipConnectionAdress.text;
             // The client always dials the local proxy, which forwards to the relay room.
             LobbyNetworkManagerScript._instance.networkAddress = "127.0.0.1";
             LobbyNetworkManagerScript._instance.StartClient();
@@ -321,6 +321,23 @@ public class MenuCanvasScript : MonoBehaviour
         {
             alertText.text = "Can't connect to the relay without address.";
         }
+    }
+
+    // Invoked by name one second after the client connected (LobbyNetworkManagerScript.OnClientConnect).
+    void LMCortineStart()
+    {
+        StartCoroutine(LMCortine());
+    }
+
+    System.Collections.IEnumerator LMCortine()
+    {
+        // Music fades out behind the black panel while the start sound plays, then the loading screen shows.
+        musicIsFading = true;
+        BlackFadePanel.gameObject.SetActive(true);
+        startSource.PlayOneShot(startSfx);
+        yield return new WaitForSeconds(1.5f);
+        musicIsFading = false;
+        ShowLoadingScreen();
     }
 
     public void SuccesfulConnectionToServer()
@@ -356,8 +373,8 @@ public class MenuCanvasScript : MonoBehaviour
             RelayRuntime.ConfigureFromInput(ip);
             RelayProxy.Ensure().StartClientProxy(RelayRuntime.RelayHost, RelayRuntime.RelayPort, RelayRuntime.RoomId);
             LobbyNetworkManagerScript._instance.GetComponent<Mirror.TelepathyTransport>().port = (ushort)RelayProxy.Ensure().ClientLocalPort;
-            // Point the client to the local relay client proxy
-            networkAddress = "127.0.0.1";
+            // Keep the relay address for the auto-reconnect; point the client to the local relay client proxy
+            networkAddress = ip;
             LobbyNetworkManagerScript._instance.networkAddress = "127.0.0.1";
             LobbyNetworkManagerScript._instance.StartClient();
             ChangeLayout(layouts[3]);

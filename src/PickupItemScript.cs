@@ -1,5 +1,6 @@
 using UnityEngine;
 using Mirror;
+using System.Runtime.InteropServices;
 
 public class PickupItemScript : NetworkBehaviour
 {
@@ -30,5 +31,52 @@ public class PickupItemScript : NetworkBehaviour
     {
         //Local
         CustomAudioSourceScript.PlayClipAtPoint(physCollideSfx[Random.Range(0, physCollideSfx.Length)], transform.position, 0.3f + (collision.impulse.magnitude / 100));
+    }
+
+    public int NetworkAmmoIn
+    {
+        get
+        {
+            return AmmoIn;
+        }
+        [param: In]
+        set
+        {
+            SetSyncVar(value, ref AmmoIn, 1uL);
+        }
+    }
+
+    public override bool OnSerialize(NetworkWriter writer, bool forceAll)
+    {
+        bool result = base.OnSerialize(writer, forceAll);
+        if (forceAll)
+        {
+            writer.WritePackedInt32(AmmoIn);
+            return true;
+        }
+        writer.WritePackedUInt64(base.syncVarDirtyBits);
+        if ((base.syncVarDirtyBits & 1L) != 0L)
+        {
+            writer.WritePackedInt32(AmmoIn);
+            result = true;
+        }
+        return result;
+    }
+
+    public override void OnDeserialize(NetworkReader reader, bool initialState)
+    {
+        base.OnDeserialize(reader, initialState);
+        if (initialState)
+        {
+            int networkAmmoIn = reader.ReadPackedInt32();
+            NetworkAmmoIn = networkAmmoIn;
+            return;
+        }
+        long num = (long)reader.ReadPackedUInt64();
+        if ((num & 1L) != 0L)
+        {
+            int networkAmmoIn2 = reader.ReadPackedInt32();
+            NetworkAmmoIn = networkAmmoIn2;
+        }
     }
 }

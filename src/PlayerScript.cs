@@ -1,4 +1,5 @@
 using Mirror;
+using System.Runtime.InteropServices;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Rendering;
@@ -56,19 +57,26 @@ public class PlayerScript : NetworkBehaviour
 
     bool skyboxUnderground = true;
 
+    public enum Sounds
+    {
+        Pipe = 0,
+        GenAc = 3,
+        Powerup1 = 4
+    }
+
     #region Game functions
     //Messages
     public void SendChatMessage(string text)
     {
         LobbyPlayerScript localLobbyPlayer = NetworkedGameManagerScript._instance.localLobbyPlayer;
-        CmdSendMessage(text, $"[{OperativeName}]:", localLobbyPlayer.NicknameColorHTML);
+        CallCmdSendMessage(text, $"[{OperativeName}]:", localLobbyPlayer.NicknameColorHTML);
     }
 
     [Command]
     void CmdSendMessage(string text, string nick, string color)
     {
         ChatManagerScript chat = FindObjectOfType<ChatManagerScript>();
-        chat.RpcAddMessage($"<color=#{color}>{nick}</color> {text}");
+        chat.CallRpcAddMessage($"<color=#{color}>{nick}</color> {text}");
     }
     //Messages
 
@@ -122,7 +130,7 @@ public class PlayerScript : NetworkBehaviour
         GameCanvasScript._instance.DisableDoorHackUi();
         GameCanvasScript._instance.SwitchDoorPasscodeUI(false);
         GameCanvasScript._instance.InfoDocumentsMenuUI(null);
-        CmdPlayerDeath(NetworkedGameManagerScript._instance.localLobbyPlayer.netId);
+        CallCmdPlayerDeath(NetworkedGameManagerScript._instance.localLobbyPlayer.netId);
         if (!NetworkedGameManagerScript._instance.PlayerInfection || (NetworkedGameManagerScript._instance.PlayerInfection && Corrupted))
         {
             SwitchToSpectator();
@@ -251,7 +259,7 @@ public class PlayerScript : NetworkBehaviour
 
     public void DevVoidKillPlayer()
     {
-        CmdCallHurtPlayer(600f, netId);
+        CallCmdCallHurtPlayer(600f, netId);
     }
 
     void Awake()
@@ -270,10 +278,10 @@ public class PlayerScript : NetworkBehaviour
         Invoke("CheckGameMod", 1f);
         if (isLocalPlayer)
         {
-            CmdPlayerReady(SettingsManagerScript.discoLightBoolean, NetworkedGameManagerScript._instance.localLobbyPlayer.netId);
+            CallCmdPlayerReady(SettingsManagerScript.discoLightBoolean, NetworkedGameManagerScript._instance.localLobbyPlayer.netId);
             GetComponentInChildren<FreelookScript>().currentMouseRot = NetworkedGameManagerScript._instance.savedCamRot;
             ApplySettings();
-            CmdStartSetName($"<color=#{NetworkedGameManagerScript._instance.localLobbyPlayer.NicknameColorHTML}>{NetworkedGameManagerScript._instance.localLobbyPlayer.Name}</color>");
+            CallCmdStartSetName($"<color=#{NetworkedGameManagerScript._instance.localLobbyPlayer.NicknameColorHTML}>{NetworkedGameManagerScript._instance.localLobbyPlayer.Name}</color>");
             NetworkedGameManagerScript._instance.SetLocalGamePlayer(this);
             charCC.gameObject.layer = 10;
             FindObjectOfType<LocalMusicScript>().SetPlayer(this);
@@ -374,7 +382,7 @@ public class PlayerScript : NetworkBehaviour
                     }
 
                     byte[] array = FloatToBytes(spData);
-                    CmdSendVoiceBytes(array, netId);
+                    CallCmdSendVoiceBytes(array, netId);
                     lastPosit = Microphone.GetPosition(deviceName);
                 }
 
@@ -417,7 +425,7 @@ public class PlayerScript : NetworkBehaviour
     [Command(channel = 3)]
     void CmdSendVoiceBytes(byte[] bytes, uint id)
     {
-        RpcReceiveVoiceBytes(bytes, netId);
+        CallRpcReceiveVoiceBytes(bytes, netId);
     }
 
     [ClientRpc(channel = 3)]
@@ -479,13 +487,13 @@ public class PlayerScript : NetworkBehaviour
     public void RequestSendSound(int clip)
     {
         wpnSource.PlayOneShot(wpnClips[clip]);
-        CmdSendSound(clip);
+        CallCmdSendSound(clip);
     }
 
     [Command]
     void CmdSendSound(int clip)
     {
-        RpcReceivePlaySound(clip, GetComponent<NetworkIdentity>().netId);
+        CallRpcReceivePlaySound(clip, GetComponent<NetworkIdentity>().netId);
     }
 
     [ClientRpc]
@@ -572,7 +580,7 @@ public class PlayerScript : NetworkBehaviour
                 if (QTESuccessAmount >= 1f)
                 {
                     RevivalOneTimeBoolean = true;
-                    CmdSpecialPlayerSetHealth(Random.Range(5, 10));
+                    CallCmdSpecialPlayerSetHealth(Random.Range(5, 10));
                     RevivePlayer();
                     if (GetComponent<PlayerHumanScript>().ModelSkin == 4)
                     {
@@ -597,7 +605,7 @@ public class PlayerScript : NetworkBehaviour
                 else
                 {
                     RevivalOneTimeBoolean = true;
-                    CmdSpecialPlayerSetHealth(Random.Range(130, 450));
+                    CallCmdSpecialPlayerSetHealth(Random.Range(130, 450));
                     RevivePlayer();
                 }
             }
@@ -616,11 +624,11 @@ public class PlayerScript : NetworkBehaviour
             return;
         if (Input.GetKeyDown(KeyCode.F7) && Input.GetKey(KeyCode.L))
         {
-            CmdCallHurtPlayer(11, netId);
+            CallCmdCallHurtPlayer(11, netId);
         }
         if (Input.GetKeyDown(KeyCode.F7) && Input.GetKey(KeyCode.K))
         {
-            CmdCallHurtPlayer(-11, netId);
+            CallCmdCallHurtPlayer(-11, netId);
         }
         if (Input.GetKeyDown(KeyCode.F10) && Input.GetKey(KeyCode.F7))
         {
@@ -802,7 +810,7 @@ public class PlayerScript : NetworkBehaviour
     [Command]
     public void CmdCallBoostPlayer(float adr, uint player)
     {
-        RpcReceiveBoostFromPlayer(adr, player);
+        CallRpcReceiveBoostFromPlayer(adr, player);
     }
 
     [ClientRpc]
@@ -844,4 +852,503 @@ public class PlayerScript : NetworkBehaviour
 
     [HideInInspector] public Vector3 hurtSwayVector;
     Vector3 hurtSwayVectorVelocity;
+
+    static PlayerScript()
+    {
+        RegisterCommandDelegate(typeof(PlayerScript), "CmdSendMessage", InvokeCmdCmdSendMessage);
+        RegisterCommandDelegate(typeof(PlayerScript), "CmdPlayerDeath", InvokeCmdCmdPlayerDeath);
+        RegisterCommandDelegate(typeof(PlayerScript), "CmdStartSetName", InvokeCmdCmdStartSetName);
+        RegisterCommandDelegate(typeof(PlayerScript), "CmdPlayerReady", InvokeCmdCmdPlayerReady);
+        RegisterCommandDelegate(typeof(PlayerScript), "CmdRequestElevator", InvokeCmdCmdRequestElevator);
+        RegisterCommandDelegate(typeof(PlayerScript), "CmdSendVoiceBytes", InvokeCmdCmdSendVoiceBytes);
+        RegisterCommandDelegate(typeof(PlayerScript), "CmdSpecialPlayerSetHealth", InvokeCmdCmdSpecialPlayerSetHealth);
+        RegisterCommandDelegate(typeof(PlayerScript), "CmdSendSound", InvokeCmdCmdSendSound);
+        RegisterCommandDelegate(typeof(PlayerScript), "CmdMonsterHurtDoor", InvokeCmdCmdMonsterHurtDoor);
+        RegisterCommandDelegate(typeof(PlayerScript), "CmdCallHurtPlayer", InvokeCmdCmdCallHurtPlayer);
+        RegisterCommandDelegate(typeof(PlayerScript), "CmdCallBoostPlayer", InvokeCmdCmdCallBoostPlayer);
+        RegisterRpcDelegate(typeof(PlayerScript), "RpcReceiveVoiceBytes", InvokeRpcRpcReceiveVoiceBytes);
+        RegisterRpcDelegate(typeof(PlayerScript), "RpcReceivePlaySound", InvokeRpcRpcReceivePlaySound);
+        RegisterRpcDelegate(typeof(PlayerScript), "RpcReceiveBoostFromPlayer", InvokeRpcRpcReceiveBoostFromPlayer);
+    }
+
+    public string NetworkOperativeName
+    {
+        get
+        {
+            return OperativeName;
+        }
+        [param: In]
+        set
+        {
+            SetSyncVar(value, ref OperativeName, 1uL);
+        }
+    }
+
+    public float NetworkPlayerHealth
+    {
+        get
+        {
+            return PlayerHealth;
+        }
+        [param: In]
+        set
+        {
+            if (NetworkServer.localClientActive && !base.syncVarHookGuard)
+            {
+                base.syncVarHookGuard = true;
+                OnPlayerHealthChange(value);
+                base.syncVarHookGuard = false;
+            }
+            SetSyncVar(value, ref PlayerHealth, 2uL);
+        }
+    }
+
+    public bool NetworkdiscoLight
+    {
+        get
+        {
+            return discoLight;
+        }
+        [param: In]
+        set
+        {
+            if (NetworkServer.localClientActive && !base.syncVarHookGuard)
+            {
+                base.syncVarHookGuard = true;
+                OnDiscoLightChange(value);
+                base.syncVarHookGuard = false;
+            }
+            SetSyncVar(value, ref discoLight, 4uL);
+        }
+    }
+
+    public string NetworkmusicPlayerUrl
+    {
+        get
+        {
+            return musicPlayerUrl;
+        }
+        [param: In]
+        set
+        {
+            if (NetworkServer.localClientActive && !base.syncVarHookGuard)
+            {
+                base.syncVarHookGuard = true;
+                OnMusicPlayerUrlChanged(value);
+                base.syncVarHookGuard = false;
+            }
+            SetSyncVar(value, ref musicPlayerUrl, 8uL);
+        }
+    }
+
+    protected static void InvokeCmdCmdSendMessage(NetworkBehaviour obj, NetworkReader reader)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("Command CmdSendMessage called on client.");
+        }
+        else
+        {
+            ((PlayerScript)obj).CmdSendMessage(reader.ReadString(), reader.ReadString(), reader.ReadString());
+        }
+    }
+
+    protected static void InvokeCmdCmdPlayerDeath(NetworkBehaviour obj, NetworkReader reader)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("Command CmdPlayerDeath called on client.");
+        }
+        else
+        {
+            ((PlayerScript)obj).CmdPlayerDeath(reader.ReadPackedUInt32());
+        }
+    }
+
+    protected static void InvokeCmdCmdStartSetName(NetworkBehaviour obj, NetworkReader reader)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("Command CmdStartSetName called on client.");
+        }
+        else
+        {
+            ((PlayerScript)obj).CmdStartSetName(reader.ReadString());
+        }
+    }
+
+    protected static void InvokeCmdCmdPlayerReady(NetworkBehaviour obj, NetworkReader reader)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("Command CmdPlayerReady called on client.");
+        }
+        else
+        {
+            ((PlayerScript)obj).CmdPlayerReady(reader.ReadBoolean(), reader.ReadPackedUInt32());
+        }
+    }
+
+    protected static void InvokeCmdCmdRequestElevator(NetworkBehaviour obj, NetworkReader reader)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("Command CmdRequestElevator called on client.");
+        }
+        else
+        {
+            ((PlayerScript)obj).CmdRequestElevator(reader.ReadPackedUInt32(), reader.ReadPackedInt32());
+        }
+    }
+
+    protected static void InvokeCmdCmdSendVoiceBytes(NetworkBehaviour obj, NetworkReader reader)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("Command CmdSendVoiceBytes called on client.");
+        }
+        else
+        {
+            ((PlayerScript)obj).CmdSendVoiceBytes(reader.ReadBytesAndSize(), reader.ReadPackedUInt32());
+        }
+    }
+
+    protected static void InvokeCmdCmdSpecialPlayerSetHealth(NetworkBehaviour obj, NetworkReader reader)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("Command CmdSpecialPlayerSetHealth called on client.");
+        }
+        else
+        {
+            ((PlayerScript)obj).CmdSpecialPlayerSetHealth(reader.ReadPackedInt32());
+        }
+    }
+
+    protected static void InvokeCmdCmdSendSound(NetworkBehaviour obj, NetworkReader reader)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("Command CmdSendSound called on client.");
+        }
+        else
+        {
+            ((PlayerScript)obj).CmdSendSound(reader.ReadPackedInt32());
+        }
+    }
+
+    protected static void InvokeCmdCmdMonsterHurtDoor(NetworkBehaviour obj, NetworkReader reader)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("Command CmdMonsterHurtDoor called on client.");
+        }
+        else
+        {
+            ((PlayerScript)obj).CmdMonsterHurtDoor(reader.ReadSingle(), reader.ReadPackedUInt32());
+        }
+    }
+
+    protected static void InvokeCmdCmdCallHurtPlayer(NetworkBehaviour obj, NetworkReader reader)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("Command CmdCallHurtPlayer called on client.");
+        }
+        else
+        {
+            ((PlayerScript)obj).CmdCallHurtPlayer(reader.ReadSingle(), reader.ReadPackedUInt32());
+        }
+    }
+
+    protected static void InvokeCmdCmdCallBoostPlayer(NetworkBehaviour obj, NetworkReader reader)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("Command CmdCallBoostPlayer called on client.");
+        }
+        else
+        {
+            ((PlayerScript)obj).CmdCallBoostPlayer(reader.ReadSingle(), reader.ReadPackedUInt32());
+        }
+    }
+
+    public void CallCmdSendMessage(string text, string nick, string color)
+    {
+        if (base.isServer)
+        {
+            CmdSendMessage(text, nick, color);
+            return;
+        }
+        NetworkWriter writer = NetworkWriterPool.GetWriter();
+        writer.Write(text);
+        writer.Write(nick);
+        writer.Write(color);
+        SendCommandInternal(typeof(PlayerScript), "CmdSendMessage", writer, 0);
+    }
+
+    public void CallCmdPlayerDeath(uint lobbyId)
+    {
+        if (base.isServer)
+        {
+            CmdPlayerDeath(lobbyId);
+            return;
+        }
+        NetworkWriter writer = NetworkWriterPool.GetWriter();
+        writer.WritePackedUInt32(lobbyId);
+        SendCommandInternal(typeof(PlayerScript), "CmdPlayerDeath", writer, 0);
+    }
+
+    public void CallCmdStartSetName(string name)
+    {
+        if (base.isServer)
+        {
+            CmdStartSetName(name);
+            return;
+        }
+        NetworkWriter writer = NetworkWriterPool.GetWriter();
+        writer.Write(name);
+        SendCommandInternal(typeof(PlayerScript), "CmdStartSetName", writer, 0);
+    }
+
+    public void CallCmdPlayerReady(bool disco, uint lobbyId)
+    {
+        if (base.isServer)
+        {
+            CmdPlayerReady(disco, lobbyId);
+            return;
+        }
+        NetworkWriter writer = NetworkWriterPool.GetWriter();
+        writer.Write(disco);
+        writer.WritePackedUInt32(lobbyId);
+        SendCommandInternal(typeof(PlayerScript), "CmdPlayerReady", writer, 0);
+    }
+
+    public void CallCmdRequestElevator(uint elevator, int floor)
+    {
+        if (base.isServer)
+        {
+            CmdRequestElevator(elevator, floor);
+            return;
+        }
+        NetworkWriter writer = NetworkWriterPool.GetWriter();
+        writer.WritePackedUInt32(elevator);
+        writer.WritePackedInt32(floor);
+        SendCommandInternal(typeof(PlayerScript), "CmdRequestElevator", writer, 0);
+    }
+
+    public void CallCmdSendVoiceBytes(byte[] bytes, uint id)
+    {
+        if (base.isServer)
+        {
+            CmdSendVoiceBytes(bytes, id);
+            return;
+        }
+        NetworkWriter writer = NetworkWriterPool.GetWriter();
+        writer.WriteBytesAndSize(bytes);
+        writer.WritePackedUInt32(id);
+        SendCommandInternal(typeof(PlayerScript), "CmdSendVoiceBytes", writer, 3);
+    }
+
+    public void CallCmdSpecialPlayerSetHealth(int amount)
+    {
+        if (base.isServer)
+        {
+            CmdSpecialPlayerSetHealth(amount);
+            return;
+        }
+        NetworkWriter writer = NetworkWriterPool.GetWriter();
+        writer.WritePackedInt32(amount);
+        SendCommandInternal(typeof(PlayerScript), "CmdSpecialPlayerSetHealth", writer, 0);
+    }
+
+    public void CallCmdSendSound(int clip)
+    {
+        if (base.isServer)
+        {
+            CmdSendSound(clip);
+            return;
+        }
+        NetworkWriter writer = NetworkWriterPool.GetWriter();
+        writer.WritePackedInt32(clip);
+        SendCommandInternal(typeof(PlayerScript), "CmdSendSound", writer, 0);
+    }
+
+    public void CallCmdMonsterHurtDoor(float dmg, uint door)
+    {
+        if (base.isServer)
+        {
+            CmdMonsterHurtDoor(dmg, door);
+            return;
+        }
+        NetworkWriter writer = NetworkWriterPool.GetWriter();
+        writer.Write(dmg);
+        writer.WritePackedUInt32(door);
+        SendCommandInternal(typeof(PlayerScript), "CmdMonsterHurtDoor", writer, 0);
+    }
+
+    public void CallCmdCallHurtPlayer(float dmg, uint player)
+    {
+        if (base.isServer)
+        {
+            CmdCallHurtPlayer(dmg, player);
+            return;
+        }
+        NetworkWriter writer = NetworkWriterPool.GetWriter();
+        writer.Write(dmg);
+        writer.WritePackedUInt32(player);
+        SendCommandInternal(typeof(PlayerScript), "CmdCallHurtPlayer", writer, 0);
+    }
+
+    public void CallCmdCallBoostPlayer(float adr, uint player)
+    {
+        if (base.isServer)
+        {
+            CmdCallBoostPlayer(adr, player);
+            return;
+        }
+        NetworkWriter writer = NetworkWriterPool.GetWriter();
+        writer.Write(adr);
+        writer.WritePackedUInt32(player);
+        SendCommandInternal(typeof(PlayerScript), "CmdCallBoostPlayer", writer, 0);
+    }
+
+    protected static void InvokeRpcRpcReceiveVoiceBytes(NetworkBehaviour obj, NetworkReader reader)
+    {
+        if (!NetworkClient.active)
+        {
+            Debug.LogError("RPC RpcReceiveVoiceBytes called on server.");
+        }
+        else
+        {
+            ((PlayerScript)obj).RpcReceiveVoiceBytes(reader.ReadBytesAndSize(), reader.ReadPackedUInt32());
+        }
+    }
+
+    protected static void InvokeRpcRpcReceivePlaySound(NetworkBehaviour obj, NetworkReader reader)
+    {
+        if (!NetworkClient.active)
+        {
+            Debug.LogError("RPC RpcReceivePlaySound called on server.");
+        }
+        else
+        {
+            ((PlayerScript)obj).RpcReceivePlaySound(reader.ReadPackedInt32(), reader.ReadPackedUInt32());
+        }
+    }
+
+    protected static void InvokeRpcRpcReceiveBoostFromPlayer(NetworkBehaviour obj, NetworkReader reader)
+    {
+        if (!NetworkClient.active)
+        {
+            Debug.LogError("RPC RpcReceiveBoostFromPlayer called on server.");
+        }
+        else
+        {
+            ((PlayerScript)obj).RpcReceiveBoostFromPlayer(reader.ReadSingle(), reader.ReadPackedUInt32());
+        }
+    }
+
+    public void CallRpcReceiveVoiceBytes(byte[] bytes, uint id)
+    {
+        NetworkWriter writer = NetworkWriterPool.GetWriter();
+        writer.WriteBytesAndSize(bytes);
+        writer.WritePackedUInt32(id);
+        SendRPCInternal(typeof(PlayerScript), "RpcReceiveVoiceBytes", writer, 3);
+    }
+
+    public void CallRpcReceivePlaySound(int clip, uint netId)
+    {
+        NetworkWriter writer = NetworkWriterPool.GetWriter();
+        writer.WritePackedInt32(clip);
+        writer.WritePackedUInt32(netId);
+        SendRPCInternal(typeof(PlayerScript), "RpcReceivePlaySound", writer, 0);
+    }
+
+    public void CallRpcReceiveBoostFromPlayer(float adr, uint player)
+    {
+        NetworkWriter writer = NetworkWriterPool.GetWriter();
+        writer.Write(adr);
+        writer.WritePackedUInt32(player);
+        SendRPCInternal(typeof(PlayerScript), "RpcReceiveBoostFromPlayer", writer, 0);
+    }
+
+    public override bool OnSerialize(NetworkWriter writer, bool forceAll)
+    {
+        bool result = base.OnSerialize(writer, forceAll);
+        if (forceAll)
+        {
+            writer.Write(OperativeName);
+            writer.Write(PlayerHealth);
+            writer.Write(discoLight);
+            writer.Write(musicPlayerUrl);
+            return true;
+        }
+        writer.WritePackedUInt64(base.syncVarDirtyBits);
+        if ((base.syncVarDirtyBits & 1L) != 0L)
+        {
+            writer.Write(OperativeName);
+            result = true;
+        }
+        if ((base.syncVarDirtyBits & 2L) != 0L)
+        {
+            writer.Write(PlayerHealth);
+            result = true;
+        }
+        if ((base.syncVarDirtyBits & 4L) != 0L)
+        {
+            writer.Write(discoLight);
+            result = true;
+        }
+        if ((base.syncVarDirtyBits & 8L) != 0L)
+        {
+            writer.Write(musicPlayerUrl);
+            result = true;
+        }
+        return result;
+    }
+
+    public override void OnDeserialize(NetworkReader reader, bool initialState)
+    {
+        base.OnDeserialize(reader, initialState);
+        if (initialState)
+        {
+            string networkOperativeName = reader.ReadString();
+            NetworkOperativeName = networkOperativeName;
+            float networkPlayerHealth = reader.ReadSingle();
+            OnPlayerHealthChange(networkPlayerHealth);
+            NetworkPlayerHealth = networkPlayerHealth;
+            bool networkDiscoLight = reader.ReadBoolean();
+            OnDiscoLightChange(networkDiscoLight);
+            NetworkdiscoLight = networkDiscoLight;
+            string networkMusicPlayerUrl = reader.ReadString();
+            OnMusicPlayerUrlChanged(networkMusicPlayerUrl);
+            NetworkmusicPlayerUrl = networkMusicPlayerUrl;
+            return;
+        }
+        long num = (long)reader.ReadPackedUInt64();
+        if ((num & 1L) != 0L)
+        {
+            string networkOperativeName2 = reader.ReadString();
+            NetworkOperativeName = networkOperativeName2;
+        }
+        if ((num & 2L) != 0L)
+        {
+            float networkPlayerHealth2 = reader.ReadSingle();
+            OnPlayerHealthChange(networkPlayerHealth2);
+            NetworkPlayerHealth = networkPlayerHealth2;
+        }
+        if ((num & 4L) != 0L)
+        {
+            bool networkDiscoLight2 = reader.ReadBoolean();
+            OnDiscoLightChange(networkDiscoLight2);
+            NetworkdiscoLight = networkDiscoLight2;
+        }
+        if ((num & 8L) != 0L)
+        {
+            string networkMusicPlayerUrl2 = reader.ReadString();
+            OnMusicPlayerUrlChanged(networkMusicPlayerUrl2);
+            NetworkmusicPlayerUrl = networkMusicPlayerUrl2;
+        }
+    }
 }

@@ -47,7 +47,7 @@ public class PlayerSpectatorScript : NetworkBehaviour
     public void SendChatMessage(string text)
     {
         PlayerScript localPlayer = NetworkedGameManagerScript._instance.localGamePlayer;
-        CmdSendMessage(text, string.Format("[{0}]:", NetworkedGameManagerScript._instance.localPlayerName), NetworkedGameManagerScript._instance.localLobbyPlayer.NicknameColorHTML);
+        CallCmdSendMessage(text, string.Format("[{0}]:", NetworkedGameManagerScript._instance.localPlayerName), NetworkedGameManagerScript._instance.localLobbyPlayer.NicknameColorHTML);
     }
 
     #endregion Chatting
@@ -224,7 +224,7 @@ public class PlayerSpectatorScript : NetworkBehaviour
 
         Vector3 savedPos = NetworkedGameManagerScript._instance.PlayerInfection ? lastDeathPos : currentlySpectating.transform.position;
 
-        CmdCreateMonsterPlayer(savedPos, DeltaHealthAdd, false);
+        CallCmdCreateMonsterPlayer(savedPos, DeltaHealthAdd, false);
 
         if (NetworkedGameManagerScript._instance.Deployments && !NetworkedGameManagerScript._instance.PlayerInfection)
         {
@@ -240,5 +240,63 @@ public class PlayerSpectatorScript : NetworkBehaviour
         {
             NetworkedGameManagerScript._instance.CreateGamePlayer(spectatorPos, HealthDelta, connectionToClient);
         }
+    }
+
+    static PlayerSpectatorScript()
+    {
+        RegisterCommandDelegate(typeof(PlayerSpectatorScript), "CmdSendMessage", InvokeCmdCmdSendMessage);
+        RegisterCommandDelegate(typeof(PlayerSpectatorScript), "CmdCreateMonsterPlayer", InvokeCmdCmdCreateMonsterPlayer);
+    }
+
+    protected static void InvokeCmdCmdSendMessage(NetworkBehaviour obj, NetworkReader reader)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("Command CmdSendMessage called on client.");
+        }
+        else
+        {
+            ((PlayerSpectatorScript)obj).CmdSendMessage(reader.ReadString(), reader.ReadString(), reader.ReadString());
+        }
+    }
+
+    protected static void InvokeCmdCmdCreateMonsterPlayer(NetworkBehaviour obj, NetworkReader reader)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("Command CmdCreateMonsterPlayer called on client.");
+        }
+        else
+        {
+            ((PlayerSpectatorScript)obj).CmdCreateMonsterPlayer(reader.ReadVector3(), reader.ReadSingle(), reader.ReadBoolean());
+        }
+    }
+
+    public void CallCmdSendMessage(string text, string nick, string color)
+    {
+        if (base.isServer)
+        {
+            CmdSendMessage(text, nick, color);
+            return;
+        }
+        NetworkWriter writer = NetworkWriterPool.GetWriter();
+        writer.Write(text);
+        writer.Write(nick);
+        writer.Write(color);
+        SendCommandInternal(typeof(PlayerSpectatorScript), "CmdSendMessage", writer, 0);
+    }
+
+    public void CallCmdCreateMonsterPlayer(Vector3 spectatorPos, float HealthDelta, bool Alpha)
+    {
+        if (base.isServer)
+        {
+            CmdCreateMonsterPlayer(spectatorPos, HealthDelta, Alpha);
+            return;
+        }
+        NetworkWriter writer = NetworkWriterPool.GetWriter();
+        writer.Write(spectatorPos);
+        writer.Write(HealthDelta);
+        writer.Write(Alpha);
+        SendCommandInternal(typeof(PlayerSpectatorScript), "CmdCreateMonsterPlayer", writer, 0);
     }
 }

@@ -137,7 +137,7 @@ public class RandomRoomGenerationScript : NetworkBehaviour
                 {
                     roomsGeneratedTotal.Add(genRoom);
                     genRoom.GetComponent<RandomRoomScript>().ChangeBundle(GenBundle);
-                    RpcSpawnRoom(genRoom.transform.position, genRoom.transform.rotation.eulerAngles.y, GenBundle, GenRoom, false, GenMirror, GenLights);
+                    CallRpcSpawnRoom(genRoom.transform.position, genRoom.transform.rotation.eulerAngles.y, GenBundle, GenRoom, false, GenMirror, GenLights);
                     TotalRooms++;
                     breakFor = false;
                     // GetGenInt is called only for accepted rooms, so accepting or rejecting a
@@ -200,7 +200,7 @@ public class RandomRoomGenerationScript : NetworkBehaviour
             {
                 roomsGeneratedTotal.Add(genRoom);
                 genRoom.GetComponent<RandomRoomScript>().ChangeBundle(GenRoom);
-                RpcSpawnRoom(genRoom.transform.position, genRoom.transform.rotation.eulerAngles.y, GenRoom, GenBundle, true, GenLights, GenMirror);
+                CallRpcSpawnRoom(genRoom.transform.position, genRoom.transform.rotation.eulerAngles.y, GenRoom, GenBundle, true, GenLights, GenMirror);
                 GenerateRandomItem(genRoom.transform);
                 breakFor = false;
                 GenerateDoor(officePoints[n]);
@@ -277,7 +277,7 @@ public class RandomRoomGenerationScript : NetworkBehaviour
                 for (int i = 0; i < Random.Range(8, 16); i++)
                 {
                     Transform spawnpoint = spawns[Random.Range(0, spawns.Length)].transform;
-                    RpcCreateCorpse(spawnpoint.position);
+                    CallRpcCreateCorpse(spawnpoint.position);
                 }
             }
 
@@ -355,7 +355,7 @@ public class RandomRoomGenerationScript : NetworkBehaviour
 
     void GenerateBrickEnd (Transform point)
     {
-        RpcCreateBrickEnd(point.position, point.rotation.eulerAngles.y);
+        CallRpcCreateBrickEnd(point.position, point.rotation.eulerAngles.y);
     }
 
     /// <summary>
@@ -475,4 +475,75 @@ public class RandomRoomGenerationScript : NetworkBehaviour
         }
     }
     #endregion
+
+    static RandomRoomGenerationScript()
+    {
+        RegisterRpcDelegate(typeof(RandomRoomGenerationScript), "RpcCreateCorpse", InvokeRpcRpcCreateCorpse);
+        RegisterRpcDelegate(typeof(RandomRoomGenerationScript), "RpcSpawnRoom", InvokeRpcRpcSpawnRoom);
+        RegisterRpcDelegate(typeof(RandomRoomGenerationScript), "RpcCreateBrickEnd", InvokeRpcRpcCreateBrickEnd);
+    }
+
+    protected static void InvokeRpcRpcCreateCorpse(NetworkBehaviour obj, NetworkReader reader)
+    {
+        if (!NetworkClient.active)
+        {
+            Debug.LogError("RPC RpcCreateCorpse called on server.");
+        }
+        else
+        {
+            ((RandomRoomGenerationScript)obj).RpcCreateCorpse(reader.ReadVector3());
+        }
+    }
+
+    protected static void InvokeRpcRpcSpawnRoom(NetworkBehaviour obj, NetworkReader reader)
+    {
+        if (!NetworkClient.active)
+        {
+            Debug.LogError("RPC RpcSpawnRoom called on server.");
+        }
+        else
+        {
+            ((RandomRoomGenerationScript)obj).RpcSpawnRoom(reader.ReadVector3(), reader.ReadSingle(), reader.ReadPackedInt32(), reader.ReadPackedInt32(), reader.ReadBoolean(), reader.ReadBoolean(), reader.ReadBoolean());
+        }
+    }
+
+    protected static void InvokeRpcRpcCreateBrickEnd(NetworkBehaviour obj, NetworkReader reader)
+    {
+        if (!NetworkClient.active)
+        {
+            Debug.LogError("RPC RpcCreateBrickEnd called on server.");
+        }
+        else
+        {
+            ((RandomRoomGenerationScript)obj).RpcCreateBrickEnd(reader.ReadVector3(), reader.ReadSingle());
+        }
+    }
+
+    public void CallRpcCreateCorpse(Vector3 pos)
+    {
+        NetworkWriter writer = NetworkWriterPool.GetWriter();
+        writer.Write(pos);
+        SendRPCInternal(typeof(RandomRoomGenerationScript), "RpcCreateCorpse", writer, 0);
+    }
+
+    public void CallRpcSpawnRoom(Vector3 pos, float yrot, int bundle, int room, bool office, bool mirrored, bool lights)
+    {
+        NetworkWriter writer = NetworkWriterPool.GetWriter();
+        writer.Write(pos);
+        writer.Write(yrot);
+        writer.WritePackedInt32(bundle);
+        writer.WritePackedInt32(room);
+        writer.Write(office);
+        writer.Write(mirrored);
+        writer.Write(lights);
+        SendRPCInternal(typeof(RandomRoomGenerationScript), "RpcSpawnRoom", writer, 0);
+    }
+
+    public void CallRpcCreateBrickEnd(Vector3 pos, float yrot)
+    {
+        NetworkWriter writer = NetworkWriterPool.GetWriter();
+        writer.Write(pos);
+        writer.Write(yrot);
+        SendRPCInternal(typeof(RandomRoomGenerationScript), "RpcCreateBrickEnd", writer, 0);
+    }
 }

@@ -133,6 +133,8 @@ public class SettingsManagerScript : MonoBehaviour
     private void StartServerInvoke()
     {
         MenuCanvasScript.reconnect = false;
+        // StopHost closed the relay proxies, so an online host opens its relay room again, as MenuCanvasScript.StartHost does.
+        if (!Singleplayer) RelayProxy.Ensure().StartHostProxy(RelayRuntime.RelayHost, RelayRuntime.RelayPort, RelayRuntime.RoomId, RelayRuntime.LocalServerPort);
         LobbyNetworkManagerScript._instance.StartHost();
     }
 }

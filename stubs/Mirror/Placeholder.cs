@@ -1,1 +1,0 @@
-namespace Mirror { public class Placeholder {} }

@@ -1,0 +1,315 @@
+// Stand-in for the Unity engine (plain; written from the game's calls, not from Unity).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Reflection;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+	public static class Time
+	{
+		public static float time, deltaTime, unscaledTime, unscaledDeltaTime, realtimeSinceStartup;
+		public static float timeScale = 1f;
+		public static float fixedDeltaTime = 0.02f;
+		public static int frameCount;
+	}
+
+	/// <summary>Drives the frames: lifecycle messages, coroutines, Invoke timers and destroys.</summary>
+	public static class EngineLoop
+	{
+		internal static readonly List<GameObject> objects = new List<GameObject>();
+		internal static readonly List<(Object obj, float at)> pendingDestroys = new List<(Object, float)>();
+		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
+		internal static readonly List<Invocation> invokes = new List<Invocation>();
+		internal static int holdAwake;
+		static int initStage;
+
+		internal class Invocation { public MonoBehaviour owner; public string method; public float at, repeat; }
+
+		public static GameObject CreatePrefab(string name)
+		{
+			return new GameObject(name) { template = true };
+		}
+
+		public static void Frame(float deltaTime = 1f / 60f)
+		{
+			RuntimeInit(false);
+			Input.NextFrame();
+			Time.frameCount++;
+			Time.unscaledDeltaTime = deltaTime;
+			Time.deltaTime = deltaTime * Time.timeScale;
+			Time.time += Time.deltaTime;
+			Time.unscaledTime += deltaTime;
+			Time.realtimeSinceStartup = Time.unscaledTime;
+
+			foreach (var b in Running())
+				if (!b.started && b.enabled) { b.started = true; Call(b, "Start"); }
+			foreach (var b in Running()) if (b.started && b.enabled) Call(b, "Update");
+			foreach (var co in coroutines.ToArray()) if (!co.done && !(co.waitFor is WaitForEndOfFrame) && Ready(co)) Step(co);
+			foreach (var inv in invokes.ToArray())
+			{
+				if (inv.at > Time.time || !invokes.Contains(inv)) continue;
+				if (inv.repeat > 0f) inv.at += inv.repeat; else invokes.Remove(inv);
+				if (inv.owner.destroyed) { invokes.Remove(inv); continue; }
+				if (FindMethod(inv.owner.GetType(), inv.method, 0) == null)
+					Debug.LogError("Trying to Invoke method: " + inv.owner.GetType().Name + "." + inv.method + " couldn't be called.");
+				else Call(inv.owner, inv.method);
+			}
+			foreach (var b in Running()) if (b.started && b.enabled) Call(b, "LateUpdate");
+			foreach (var co in coroutines.ToArray()) if (!co.done && co.waitFor is WaitForEndOfFrame) Step(co);
+			coroutines.RemoveAll(c => c.done);
+			foreach (var d in pendingDestroys.ToArray())
+				if (d.at <= Time.time) { pendingDestroys.Remove(d); DestroyNow(d.obj); }
+		}
+
+		public static void Run(float seconds)
+		{
+			const float dt = 1f / 60f;
+			for (float t = 0f; t < seconds - 1e-5f; t += dt) Frame(dt);
+		}
+
+		public static bool RunUntil(Func<bool> done, float realSeconds)
+		{
+			var sw = Stopwatch.StartNew();
+			var last = sw.Elapsed;
+			while (!done())
+			{
+				if (sw.Elapsed.TotalSeconds >= realSeconds) break;
+				var wait = 1000.0 / 60.0 - (sw.Elapsed - last).TotalMilliseconds;
+				if (wait > 0) System.Threading.Thread.Sleep(TimeSpan.FromMilliseconds(wait));
+				var now = sw.Elapsed;
+				Frame((float)Math.Min(0.1, (now - last).TotalSeconds));
+				last = now;
+			}
+			return done();
+		}
+
+		public static void Reset()
+		{
+			foreach (var go in objects.ToArray()) if (go.tr.parentTr == null) DestroyNow(go);
+			objects.Clear();
+			pendingDestroys.Clear();
+			coroutines.Clear();
+			invokes.Clear();
+			holdAwake = 0;
+			initStage = 0;
+			Time.time = Time.deltaTime = Time.unscaledTime = Time.unscaledDeltaTime = Time.realtimeSinceStartup = 0f;
+			Time.timeScale = 1f;
+			Time.frameCount = 0;
+			Input.Clear();
+			Resources.registered.Clear();
+			SceneManager.active = new Scene("", -1);
+		}
+
+		static List<Behaviour> Running()
+		{
+			var r = new List<Behaviour>();
+			foreach (var go in objects.ToArray())
+				if (go.IsLive && go.activeInHierarchy)
+					foreach (var c in go.components) if (c is Behaviour b && b.awoken && !b.destroyed) r.Add(b);
+			return r;
+		}
+
+		/// <summary>Runs the [RuntimeInitializeOnLoadMethod] methods once: BeforeSceneLoad ones, then (unless beforeOnly) the others.</summary>
+		internal static void RuntimeInit(bool beforeOnly)
+		{
+			if (initStage == 2 || (beforeOnly && initStage == 1)) return;
+			var methods = new List<(MethodInfo m, RuntimeInitializeLoadType t)>();
+			var asms = AppDomain.CurrentDomain.GetAssemblies().ToList();
+			var entry = Assembly.GetEntryAssembly();
+			if (entry != null)
+				foreach (var n in entry.GetReferencedAssemblies())
+					if (!asms.Any(a => a.FullName == n.FullName)) { try { asms.Add(Assembly.Load(n)); } catch { } }
+			foreach (var a in asms)
+			{
+				if (a.IsDynamic || (a != typeof(Object).Assembly && !a.GetReferencedAssemblies().Any(n => n.Name == "UnityEngine"))) continue;
+				Type[] types;
+				try { types = a.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
+				foreach (var t in types)
+					foreach (var m in t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					{
+						var at = m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>();
+						if (at != null) methods.Add((m, at.loadType));
+					}
+			}
+			var before = RuntimeInitializeLoadType.BeforeSceneLoad;
+			if (initStage == 0)
+			{
+				initStage = 1;
+				foreach (var x in methods) if (x.t == before) Invoke(x.m);
+			}
+			if (beforeOnly) return;
+			initStage = 2;
+			foreach (var x in methods) if (x.t != before) Invoke(x.m);
+		}
+
+		static void Invoke(MethodInfo m)
+		{
+			try { m.Invoke(null, null); }
+			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
+		}
+
+		// ---- messages ----
+
+		static readonly Dictionary<(Type, string, int), MethodInfo> methodCache = new Dictionary<(Type, string, int), MethodInfo>();
+
+		internal static MethodInfo FindMethod(Type type, string name, int argCount)
+		{
+			var key = (type, name, argCount);
+			lock (methodCache)
+			{
+				if (methodCache.TryGetValue(key, out var found)) return found;
+				for (var t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+				{
+					found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+						.FirstOrDefault(m => m.Name == name && m.GetParameters().Length == argCount && !m.IsGenericMethod);
+					if (found != null) break;
+				}
+				methodCache[key] = found;
+				return found;
+			}
+		}
+
+		internal static void Call(Behaviour b, string name, object[] args = null)
+		{
+			var m = FindMethod(b.GetType(), name, args?.Length ?? 0);
+			if (m == null && args != null) { m = FindMethod(b.GetType(), name, 0); args = null; }
+			if (m == null) return;
+			object r;
+			try { r = m.Invoke(b, args); }
+			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return; }
+			catch (Exception e) { Debug.LogException(e); return; }
+			if (r is IEnumerator routine && b is MonoBehaviour mb && !b.destroyed) mb.StartCoroutine(routine);
+		}
+
+		internal static void Awaken(Behaviour b)
+		{
+			if (holdAwake > 0 || b.destroyed) return;
+			if (!b.awoken) { b.awoken = true; Call(b, "Awake"); }
+			if (b.enabled && !b.onEnableCalled && !b.destroyed && b.go.activeInHierarchy) { b.onEnableCalled = true; Call(b, "OnEnable"); }
+		}
+
+		internal static void AwakenTree(GameObject g)
+		{
+			if (!g.activeSelf || g.destroyed) return;
+			foreach (var c in g.components.ToArray()) if (c is Behaviour b) Awaken(b);
+			foreach (var ch in g.tr.children.ToArray()) AwakenTree(ch.go);
+		}
+
+		/// <summary>Called when g's activeInHierarchy flipped.</summary>
+		internal static void ActivationChanged(GameObject g, bool nowActive)
+		{
+			if (!g.IsLive) return;
+			if (nowActive) { AwakenTree(g); return; }
+			Deactivate(g, true);
+		}
+
+		static void Deactivate(GameObject g, bool top)
+		{
+			if (!top && !g.activeSelf) return;
+			foreach (var c in g.components.ToArray())
+				if (c is Behaviour b)
+				{
+					if (b.onEnableCalled) { b.onEnableCalled = false; Call(b, "OnDisable"); }
+					if (b is MonoBehaviour mb) mb.StopAllCoroutines();
+				}
+			foreach (var ch in g.tr.children.ToArray()) Deactivate(ch.go, false);
+		}
+
+		// ---- coroutines ----
+
+		static bool Ready(Coroutine co)
+		{
+			if (co.lastStepFrame >= Time.frameCount) return false;
+			switch (co.waitFor)
+			{
+				case WaitForSeconds _: return Time.time >= co.resumeAt;
+				case Coroutine c: return c.done;
+				case AsyncOperation a: return a.isDone;
+				default: return true;
+			}
+		}
+
+		internal static void Step(Coroutine co)
+		{
+			co.lastStepFrame = Time.frameCount;
+			co.waitFor = null;
+			while (!co.done)
+			{
+				if (co.owner.destroyed) { co.done = true; return; }
+				var top = co.stack.Peek();
+				bool moved;
+				try { moved = top.MoveNext(); }
+				catch (Exception e) { Debug.LogException(e); co.done = true; return; }
+				if (!moved)
+				{
+					co.stack.Pop();
+					if (co.stack.Count == 0) co.done = true;
+					continue;
+				}
+				var y = top.Current;
+				if (y is IEnumerator nested) { co.stack.Push(nested); continue; }
+				co.waitFor = y;
+				if (y is WaitForSeconds w) co.resumeAt = Time.time + w.seconds;
+				return;
+			}
+		}
+
+		// ---- destroy ----
+
+		internal static void DestroyNow(Object obj)
+		{
+			if (ReferenceEquals(obj, null) || obj.destroyed) return;
+			if (obj is GameObject g)
+			{
+				var all = new List<GameObject>();
+				Gather(g, all);
+				if (g.IsLive && g.activeInHierarchy)
+					foreach (var o in all)
+						if (o.activeInHierarchy)
+							foreach (var c in o.components.ToArray())
+								if (c is Behaviour b && b.onEnableCalled) { b.onEnableCalled = false; Call(b, "OnDisable"); }
+				foreach (var o in all)
+					foreach (var c in o.components.ToArray())
+						if (c is Behaviour b && b.awoken && !b.destroyed) Call(b, "OnDestroy");
+				g.tr.parentTr?.children.Remove(g.tr);
+				foreach (var o in all)
+				{
+					foreach (var c in o.components) Forget(c);
+					o.destroyed = true;
+					objects.Remove(o);
+				}
+			}
+			else if (obj is Component c && !(obj is Transform))
+			{
+				if (c is Behaviour b)
+				{
+					if (b.onEnableCalled) { b.onEnableCalled = false; Call(b, "OnDisable"); }
+					if (b.awoken) Call(b, "OnDestroy");
+				}
+				Forget(c);
+				c.go.components.Remove(c);
+			}
+			else if (!(obj is Transform)) obj.destroyed = true;
+		}
+
+		static void Gather(GameObject g, List<GameObject> all)
+		{
+			all.Add(g);
+			foreach (var ch in g.tr.children) Gather(ch.go, all);
+		}
+
+		static void Forget(Component c)
+		{
+			c.destroyed = true;
+			if (c is MonoBehaviour mb)
+			{
+				foreach (var co in coroutines) if (co.owner == mb) co.done = true;
+				invokes.RemoveAll(i => i.owner == mb);
+			}
+		}
+	}
+}

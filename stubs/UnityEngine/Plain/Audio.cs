@@ -1,0 +1,65 @@
+// Stand-in for the Unity engine (plain; written from the game's calls, not from Unity).
+namespace UnityEngine
+{
+	public class AudioClip : Object
+	{
+		public int samples, channels = 1, frequency;
+		float[] data = new float[0];
+		public float length { get { return frequency > 0 ? (float)samples / frequency : 0f; } }
+
+		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+		{
+			var c = new AudioClip { samples = lengthSamples, channels = channels, frequency = frequency };
+			c.name = name;
+			c.data = new float[lengthSamples * channels];
+			return c;
+		}
+		public bool GetData(float[] buffer, int offsetSamples)
+		{
+			for (int i = 0; i < buffer.Length; i++)
+			{
+				int j = offsetSamples * channels + i;
+				buffer[i] = j < data.Length ? data[j] : 0f;
+			}
+			return true;
+		}
+		public bool SetData(float[] buffer, int offsetSamples)
+		{
+			for (int i = 0; i < buffer.Length && offsetSamples * channels + i < data.Length; i++) data[offsetSamples * channels + i] = buffer[i];
+			return true;
+		}
+	}
+
+	public class AudioSource : Behaviour
+	{
+		public AudioClip clip;
+		public float volume = 1f;
+		public void Play() { }
+		public void Stop() { }
+		public void PlayOneShot(AudioClip clip) { }
+		public void PlayOneShot(AudioClip clip, float volumeScale) { }
+	}
+
+	public static class Microphone
+	{
+		public static string[] devices { get { return new string[0]; } }
+		public static AudioClip Start(string deviceName, bool loop, int lengthSec, int frequency) { return null; }
+		public static int GetPosition(string deviceName) { return 0; }
+		public static void End(string deviceName) { }
+	}
+}
+
+namespace UnityEngine.Audio
+{
+	public class AudioMixer : Object
+	{
+		readonly System.Collections.Generic.Dictionary<string, float> values = new System.Collections.Generic.Dictionary<string, float>();
+		public bool SetFloat(string name, float value) { values[name] = value; return true; }
+		public bool GetFloat(string name, out float value) { return values.TryGetValue(name, out value); }
+	}
+
+	public class AudioMixerGroup : Object
+	{
+		public AudioMixer audioMixer = new AudioMixer();
+	}
+}

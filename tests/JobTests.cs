@@ -1,0 +1,378 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Example;
+using UnityEngine;
+using UnityEngine.Rendering.PostProcessing;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+/// <summary>One test per job of JOBS.md, run from the job's start as its user runs it.</summary>
+public class JobTests : EngineTest
+{
+	[Fact]
+	public void Job01_FirstLaunchAndNickname()
+	{
+		MenuCanvasScript menu = Menu();
+		Assert.True(Get<GameObject[]>(menu, "layouts")[9].activeSelf);
+		menu = Menu();
+		GameObject[] layouts = Get<GameObject[]>(menu, "layouts");
+		Assert.True(layouts[0].activeSelf);
+		var nick = Get<InputField>(menu, "playerNicknameInput");
+		nick.text = "";
+		menu.GoFromNicknameToMain();
+		Assert.Equal("You can't play without a nickname.", menu.alertText.text);
+		nick.text = "Ann";
+		menu.GoFromNicknameToMain();
+		Assert.True(layouts[1].activeSelf && !layouts[0].activeSelf);
+		Assert.Equal("Ann", PlayerPrefs.GetString("PlayerNickname"));
+	}
+
+	[Fact]
+	public void Job02_HostAGame()
+	{
+		Server relay = Relay(), master = Master();
+		MenuCanvasScript menu = Menu("Ann");
+		menu.ipConnectionAdress.text = "127.0.0.1:" + relay.Port;
+		Get<InputField>(menu, "portField").text = "4242";
+		menu.StartHost();
+		Assert.True(EngineLoop.RunUntil(() => Mgr != null && LocalLobby() != null && Servers(master).Contains("\"players\":1"), 20));
+		Assert.Contains("\"port\":4242", Servers(master));
+		Assert.Contains("Ann's Server", Servers(master));
+		Assert.True(relay.WaitFor("Room 4242 hosted", 5));
+		Net.StopHost();
+		Assert.True(EngineLoop.RunUntil(() => !Servers(master).Contains("4242"), 10));
+	}
+
+	[Fact]
+	public void Job03_JoinAGame()
+	{
+		Server relay = Relay();
+		string hostPrefs = Path.Combine(Path.GetTempPath(), "host-" + Guid.NewGuid() + ".json");
+		Server host = Launch("Example.dll", $"host 127.0.0.1:{relay.Port} 5151 --prefs {hostPrefs} --nick Host --master http://127.0.0.1:{DeadPort} --seconds 120");
+		Assert.True(relay.WaitFor("Room 5151 hosted", 30), "host up");
+		MenuCanvasScript menu = Menu("Guest");
+		menu.ipConnectionAdress.text = "";
+		menu.ConnectToServer();
+		Assert.Equal("Can't connect to the relay without address.", menu.alertText.text);
+		menu.ipConnectionAdress.text = "127.0.0.1:" + relay.Port;
+		Get<InputField>(menu, "portField").text = "5151";
+		menu.ConnectToServer();
+		Assert.True(EngineLoop.RunUntil(() => LocalLobby() != null, 30), "joined");
+		// Leaving after a round with the auto-reconnect on: the countdown joins the same room again.
+		MenuCanvasScript.reconnect = true;
+		Net.DisconnectFromGame();
+		Assert.True(EngineLoop.RunUntil(() => Scene == Scenes.Menu && LocalLobby() == null, 10), "back to menu");
+		Assert.True(EngineLoop.RunUntil(() => LocalLobby() != null, 30), "reconnected");
+		host.Stop();
+		Assert.True(EngineLoop.RunUntil(() => Scene == Scenes.Menu && !Net.isNetworkActive, 15), "disconnect returns to the menu");
+		File.Delete(hostPrefs);
+	}
+
+	[Fact]
+	public void Job04_ServerBrowser()
+	{
+		Server master = Master();
+		Post(master, "/register", "{\"name\":\"Room A\",\"port\":6001,\"maxPlayers\":18,\"inGame\":false}");
+		Menu("Ann");
+		var browser = Object.FindObjectOfType<MenuServerbrowserScript>();
+		browser.RefreshServerList();
+		Assert.True(EngineLoop.RunUntil(() => Get<Text>(browser, "serverList_text").text == "", 10));
+		GameObject row = Assert.Single(Get<List<GameObject>>(browser, "serverList_buttonObjs"));
+		Assert.Contains("Room A", row.GetComponentInChildren<Text>().text);
+		Input.SetKey(KeyCode.F5, true);
+		var f5 = Object.FindObjectOfType<InGameServerBrowserIMGUI>();
+		Assert.True(EngineLoop.RunUntil(() => Get<Dictionary<MasterServerClient.ServerInfo, int>>(f5, "pings").Count == 1, 10));
+		Assert.Equal("Room A", Assert.Single(Get<List<MasterServerClient.ServerInfo>>(f5, "servers")).name);
+		Input.SetKey(KeyCode.F5, false);
+		row.GetComponent<Button>().onClick.Invoke();
+		Assert.Equal("6001", RelayRuntime.RoomId);
+		Assert.True(Net.isNetworkActive);
+	}
+
+	[Fact]
+	public void Job05_SinglePlayer()
+	{
+		Menu("Ann");
+		var sp = Object.FindObjectOfType<MenuCanvasSingleplayerSettingsScript>();
+		sp.mapSize.value = 48;
+		sp.StartSinglePlayer();
+		Assert.True(SimUntil(() => Mgr != null && Mgr.GameHasStarted, 10));
+		Assert.True(LocalLobby().ReadyToBegin);
+		Assert.Equal(48, Mgr.MapSize);
+		Assert.True(Mgr.SessionGame);
+	}
+
+	[Fact]
+	public void Job06_PlayerSettings()
+	{
+		PlayerPrefs.SetFloat("player_gameVolume", 0.5f);
+		PlayerPrefs.SetInt("player_blur", 1);
+		Round();
+		MenuSettingsScript ms = MenuSettingsScript.instance;
+		Assert.Equal(50f, ms.gameVolume.value, 3);
+		Assert.True(ms.MotionBlur.isOn);
+		Object.FindObjectOfType<PostProcessVolume>().profile.TryGetSettings(out MotionBlur blur);
+		Assert.True(blur.enabled.value);
+		ms.gameVolume.value = 30;
+		ms.OnAudioSliderMoved();
+		Assert.Equal(0.3f, AudioListener.volume, 3);
+		ms.ApplySettings();
+		Assert.Equal(0.3f, PlayerPrefs.GetFloat("player_gameVolume"), 3);
+		ms.TranslateQuality(1);
+		Assert.Equal("Quality: " + QualitySettings.names[0], Get<Text>(ms, "quality").text);
+	}
+
+	[Fact]
+	public void Job07_UnlockablesAndScore()
+	{
+		PlayerPrefs.SetInt("TotalScorePlayer", 17001);
+		var un = Menu("Ann").GetComponent<MenuCanvasUnlockablesScript>();
+		Assert.Equal(17001, MenuCanvasUnlockablesScript.ScoreTotal);
+		Assert.True(Get<Toggle>(un, "RainbowNickname").interactable);
+		Assert.False(Get<Toggle>(un, "NoRespawnDelay").interactable);
+		MenuCanvasUnlockablesScript.AddScore(8000);
+		Assert.Equal(25001, PlayerPrefs.GetInt("TotalScorePlayer"));
+		Assert.StartsWith("Cpt. ", LobbyPlayerScript.GetRandomName());
+		Get<InputField>(un, "devInput").text = "Quentara give me all";
+		un.BracketMenuInput();
+		Assert.True(Get<Toggle>(un, "RiflemanLMG").interactable);
+		Get<Slider>(un, "nicknameRedColor").value = 1;
+		un.ChangeCustomColorSetting();
+		Assert.Equal(new Color(1, 0, 0), SettingsManagerScript.nicknameColor);
+	}
+
+	[Fact]
+	public void Job08_LanguageAndTexts()
+	{
+		Make<PreStartCanvasScript>().SelectLanguage("eng");
+		Assert.Equal(1, PlayerPrefs.GetInt("LanguageSelected"));
+		var label = new GameObject("Label");
+		label.SetActive(false);
+		var text = label.AddComponent<Text>();
+		var loc = label.AddComponent<UITextLocScript>();
+		Set(loc, "path", "menu");
+		Set(loc, "id", 1);
+		label.SetActive(true);
+		var copyright = Make<CopyrightTextScript>();
+		var copyrightText = copyright.gameObject.AddComponent<Text>();
+		EngineLoop.Frame();
+		Assert.NotEmpty(text.text);
+		Assert.Equal(UITextLocScript.GetLocalizationText("menu")[1], text.text);
+		Assert.Contains(DateTime.Now.Year.ToString(), copyrightText.text);
+		var help = Make<MenuHelpGuideScript>();
+		string page = Path.GetFileNameWithoutExtension(Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Resources", "TutorialHelp")).First());
+		help.TranslatePage(page);
+		Assert.NotEmpty(Get<Text>(help, "helpText").text);
+	}
+
+	[Fact]
+	public void Job09_Lobby()
+	{
+		LobbyPlayerScript me = HostLobby();
+		Assert.StartsWith("Sgt. ", me.Name);
+		Assert.Equal("Ann", me.Nickname);
+		Assert.Equal("FFFFFFFF", me.NicknameColorHTML);
+		Mgr.NetworkGameModificators = true;
+		Canvas.ToggleReady();
+		Assert.True(me.ReadyToBegin);
+		Assert.True(SimUntil(() => Mgr.GameHasStarted, 5));
+		Assert.NotEqual(NetworkedGameManagerScript.GameModificator.Nothing, Mgr.gamemod);
+	}
+
+	[Fact]
+	public void Job10_Chat()
+	{
+		LobbyPlayerScript me = HostLobby();
+		Get<InputField>(Canvas, "chatBoxInput").text = "hello all";
+		Canvas.SendMessage();
+		var chat = Object.FindObjectOfType<ChatManagerScript>();
+		Text chatText = Get<Text>(chat, "ChatText");
+		Assert.True(SimUntil(() => chatText.text.Contains("hello all"), 2));
+		Assert.Contains($"[{me.Name}]:</color> hello all", chatText.text);
+		for (int i = 0; i < 30; i++) chat.WriteMessage("line " + i);
+		Assert.Equal(25, chatText.text.Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries).Length);
+	}
+
+	[Fact]
+	public void Job11_ServerSettings()
+	{
+		HostLobby();
+		MenuCanvasServerSettingsScript s = MenuCanvasServerSettingsScript.inst;
+		s.Recon.isOn = s.Force.isOn = s.Medic.isOn = s.SpecOp.isOn = false;
+		s.ApplySettings();
+		Assert.Equal("At least one class should be available to start the game.", Canvas.alertText.text);
+		s.Medic.isOn = true;
+		s.messageOfTheDay.text = "Welcome";
+		s.ApplySettings();
+		Assert.Equal(new[] { false, false, true, false }, Mgr.ClassInfo.ToArray());
+		Assert.Equal(-5, Mgr.RestartInterval);
+		Assert.Equal("Welcome", s.motd.text);
+		s.messageOfTheDay.text = "typed";
+		Assert.True(SimUntil(() => s.messageOfTheDay.text == "Welcome", 3));
+		s.StartGameManually();
+		Assert.True(SimUntil(() => Mgr.GameHasStarted, 3));
+	}
+
+	[Fact]
+	public void Job12_ClassPerkModelAndSpawn()
+	{
+		Round();
+		var human = Assert.IsType<PlayerHumanScript>(Spawn(2, 6));
+		Assert.True(SimUntil(() => human.currentClass == PlayerHumanScript.PlayerClass.Medic && human.ModelSkin == 6, 2));
+		Assert.True(Get<GameObject>(Canvas, "GameUiObj").activeSelf);
+		Assert.Contains(human.wpnmgr.GetInventoryWeapons(), id => id != 0);
+	}
+
+	[Fact]
+	public void Job13_MapGeneration()
+	{
+		Round();
+		DoorScript[] doors = Object.FindObjectsOfType<DoorScript>();
+		Assert.NotEmpty(doors);
+		Assert.All(doors, d => { Assert.InRange(d.ClearanceLevel, 0, 5); Assert.Equal(4, d.DoorName.Length); });
+		Assert.NotEmpty(Object.FindObjectsOfType<RandomRoomScript>());
+		Assert.Equal(3, Object.FindObjectsOfType<InteractScriptNet>().Count(i => i.task == InteractScriptNet.InteractTask.DocumentPickup));
+		Assert.Equal(3, Mgr.DocumentsAmount);
+		Assert.InRange(Object.FindObjectsOfType<Transform>().Count(t => t.name.StartsWith("RandGen_roomCorpse")), 8, 15);
+	}
+
+	[Fact]
+	public void Job14_GameModesAndTimer()
+	{
+		Round();
+		for (int i = 0; i < 3; i++) Mgr.AddDocument();
+		Assert.Equal(3, Mgr.DocumentsCollected);
+		string hq = Get<Text>(Canvas, "hqMsgs").text;
+		Assert.Contains(UITextLocScript.GetLocalizationText("hqmessages/foldersenough").Skip(1), m => hq.Contains(m));
+		Assert.True(EngineLoop.RunUntil(() => Mgr.GameTimer >= 2, 5));
+	}
+
+	[Fact]
+	public void Job15_PlayerLife()
+	{
+		Round();
+		PlayerScript p = Spawn();
+		Mgr.HurtPlayer(30, p.netId);
+		Assert.Equal(70f, p.PlayerHealth);
+		Mgr.NetworkSelfRevivals = true;
+		Mgr.HurtPlayer(100, p.netId);
+		Assert.True(p.KnockedOut);
+		Assert.True(Get<GameObject>(Canvas, "qteObj").activeSelf);
+		p.RevivePlayer();
+		Assert.True(SimUntil(() => !p.KnockedOut, 2));
+	}
+
+	[Fact]
+	public void Job16_WeaponsAndInventory()
+	{
+		Round();
+		WeaponManager wm = Spawn().wpnmgr;
+		int[] inv = wm.GetInventoryWeapons();
+		int slot = Array.FindIndex(inv, id => id != 0);
+		Assert.True(slot >= 0, "loadout");
+		string ammo = wm.allWeapons[inv[slot]].GetComponent<WeaponScript>().TypeOfAmmunition;
+		int before = wm.ammunition[ammo];
+		wm.AddAmmunition(10, ammo);
+		Assert.Equal(before + 10, wm.ammunition[ammo]);
+		int other = (slot + 1) % inv.Length;
+		wm.SwapWeapons(slot, other);
+		Assert.Equal(inv[slot], wm.GetInventoryWeapons()[other]);
+	}
+
+	[Fact]
+	public void Job17_Interaction()
+	{
+		Round();
+		DoorScript door = Object.FindObjectsOfType<DoorScript>().First(d => d.ClearanceLevel < 6);
+		bool was = door.isOpened;
+		door.InteractWithDoor();
+		door.InteractWithDoor();
+		Assert.NotEqual(was, door.isOpened);
+		door.HurtDoor(10000);
+		Assert.Equal(0f, door.DoorHealth);
+		InteractScriptNet doc = Object.FindObjectsOfType<InteractScriptNet>().First(i => i.task == InteractScriptNet.InteractTask.DocumentPickup);
+		doc.StartInteraction();
+		Assert.True(SimUntil(() => doc == null, 1));
+		Assert.Equal(1, Mgr.DocumentsCollected);
+	}
+
+	[Fact]
+	public void Job18_MonsterBots()
+	{
+		Round();
+		Spawn();
+		int before = Object.FindObjectsOfType<BotScript>().Length;
+		Object.FindObjectOfType<BotManagerScript>().OnDocumentsAdd();
+		Assert.True(SimUntil(() => Object.FindObjectsOfType<BotScript>().Length == before + 1, 1));
+		BotScript bot = Object.FindObjectsOfType<BotScript>().First(b => b.BotHealth > 0);
+		Mgr.HurtPlayer(bot.BotHealth + 1, bot.netId);
+		Assert.True(Get<bool>(bot, "KnockedDown"));
+		bot.StunBot();
+		Assert.Equal(10f, bot.StunTimer);
+	}
+
+	[Fact]
+	public void Job19_Spectating()
+	{
+		Round();
+		PlayerScript p = Spawn();
+		p.pl_destroy();
+		Assert.True(SimUntil(() => Mgr.localSpectator != null, 3));
+		Assert.True(p == null && Mgr.localGamePlayer == null);
+		EngineLoop.Frame();
+		Assert.NotEmpty(Get<Text>(Canvas, "SpectatorText").text);
+	}
+
+	[Fact]
+	public void Job20_RoundEndAndRestart()
+	{
+		HostLobby();
+		NetworkedGameManagerScript first = Mgr;
+		Mgr.NetworkRestartInterval = 3;
+		Mgr.CallRpcShowWinScreen(0);
+		Assert.True(Get<GameObject>(Canvas, "WinScreenObj").activeSelf);
+		Assert.True(SimUntil(() => first == null && Mgr != null && LocalLobby() != null, 15), "server restarted");
+		Assert.Equal(Scenes.Game, Scene);
+		Assert.False(MenuCanvasScript.reconnect);
+	}
+
+	[Fact]
+	public void Job21_PauseMenu()
+	{
+		Round();
+		Spawn();
+		var pause = Object.FindObjectOfType<PauseScript>();
+		Assert.False(PauseScript._isPaused);
+		Input.SetButton("Cancel", true);
+		EngineLoop.Frame();
+		Input.SetButton("Cancel", false);
+		Assert.True(PauseScript._isPaused && Get<GameObject>(pause, "pauseMenu").activeSelf);
+		pause.Continue();
+		Assert.False(PauseScript._isPaused);
+		pause.SendInfoAboutAddresses();
+		Assert.StartsWith("Your host IPs for clients:", Get<GameObject>(pause, "publicIPtext").GetComponent<Text>().text);
+		pause.DisconnectFromServer();
+		Assert.True(SimUntil(() => Scene == Scenes.Menu && !Net.isNetworkActive, 3));
+	}
+
+	[Fact]
+	public void Job22_Hud()
+	{
+		Round();
+		Spawn();
+		EngineLoop.Frame();
+		Assert.Equal("100", Get<Text>(Canvas, "healthText").text);
+		Canvas.Hint("Run");
+		Text hint = Get<Text>(Canvas, "PlayerHintText");
+		Assert.Equal("Run", hint.text);
+		Assert.True(SimUntil(() => hint.text == "", 5));
+		Mgr.GameTimer = 3725;
+		Canvas.UpdateTimerText();
+		Assert.Equal("1:02:05", Get<Text>(Canvas, "GameTimerText").text);
+		for (int i = 0; i < 6; i++) Canvas.AddMessageFromHeadquaters("hqmessages/tasks", 1);
+		Assert.Equal(4, Get<Text>(Canvas, "hqMsgs").text.Split("~~~").Length - 1);
+	}
+}
