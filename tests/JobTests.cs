@@ -154,13 +154,13 @@ public class JobTests : EngineTest
 		var text = label.AddComponent<Text>();
 		var loc = label.AddComponent<UITextLocScript>();
 		Set(loc, "path", "menu");
-		Set(loc, "id", 1);
+		Set(loc, "id", 38);
 		label.SetActive(true);
 		var copyright = Make<CopyrightTextScript>();
 		var copyrightText = copyright.gameObject.AddComponent<Text>();
 		EngineLoop.Frame();
 		Assert.NotEmpty(text.text);
-		Assert.Equal(UITextLocScript.GetLocalizationText("menu")[1], text.text);
+		Assert.Equal(UITextLocScript.GetLocalizationText("menu")[38], text.text);
 		Assert.Contains(DateTime.Now.Year.ToString(), copyrightText.text);
 		var help = Make<MenuHelpGuideScript>();
 		string page = Path.GetFileNameWithoutExtension(Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Resources", "TutorialHelp")).First());

@@ -273,6 +273,7 @@ public class GameTimerTests : EngineTest
 	public void GameTimerTick_OneSecondPerMode(GameMode mode, int phase, int timer, int docs, int wantTimer, int wantPhase)
 	{
 		var effects = Make<LocalEffectsScript>();
+		Get<GameObject>(effects, "elevatorBarrier").SetActive(false);
 		var go = new GameObject("Manager");
 		go.SetActive(false);
 		var m = go.AddComponent<NetworkedGameManagerScript>();

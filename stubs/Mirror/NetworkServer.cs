@@ -106,6 +106,8 @@ namespace Mirror
 			if (localClientActive) StartOnHostClient(id);
 			foreach (NetworkConnection conn in connections.Values)
 				if (conn.isReady && conn.peer != null) conn.peer.Send(Messages.Spawn(id, conn));
+			// the spawn carried the whole state
+			foreach (NetworkBehaviour b in id.NetworkBehaviours) if (b != null) b.ClearDirty();
 		}
 
 		static string PrefabName(string name)
@@ -395,7 +397,9 @@ namespace Mirror
 				NetworkIdentity.spawned[netId] = id;
 			}
 			bool becameLocal = local && !id.isLocalPlayer;
-			if (local) id.isLocalPlayer = true;
+			if (becameLocal)
+				foreach (NetworkIdentity other in NetworkIdentity.spawned.Values)
+					if (other != null) other.isLocalPlayer = other == id;
 			id.Deserialize(state, true);
 			if (fresh) id.ForEach(b => b.OnStartClient());
 			if (becameLocal) id.ForEach(b => b.OnStartLocalPlayer());

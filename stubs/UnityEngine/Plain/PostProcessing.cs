@@ -37,7 +37,7 @@ namespace UnityEngine.Rendering.PostProcessing
 		public FloatParameter postExposure = new FloatParameter(), temperature = new FloatParameter(), contrast = new FloatParameter(), saturation = new FloatParameter();
 	}
 
-	public class PostProcessProfile : Object
+	public class PostProcessProfile : ScriptableObject
 	{
 		public List<PostProcessEffectSettings> settings = new List<PostProcessEffectSettings>();
 		public T AddSettings<T>() where T : PostProcessEffectSettings, new()
