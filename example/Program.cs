@@ -19,7 +19,7 @@ namespace Example
 		public static int Main(string[] args)
 		{
 			var positional = new System.Collections.Generic.List<string>();
-			string master = Environment.GetEnvironmentVariable("MASTER_SERVER_URL"), prefs = null, nick = "Player";
+			string master = Environment.GetEnvironmentVariable("MASTER_SERVER_URL") ?? "http://127.0.0.1:8080", prefs = null, nick = "Player";
 			double seconds = double.PositiveInfinity;
 			for (int i = 0; i < args.Length; i++)
 			{

@@ -107,10 +107,10 @@ public abstract class EngineTest : IDisposable
 	}
 
 	/// <summary>Hosts a multiplayer lobby from the menu (the relay is absent) and waits for the named local lobby player.</summary>
-	protected static LobbyPlayerScript HostLobby()
+	protected static LobbyPlayerScript HostLobby(int relayPort = 0)
 	{
 		MenuCanvasScript menu = Menu("Ann");
-		menu.ipConnectionAdress.text = "127.0.0.1:" + DeadPort;
+		menu.ipConnectionAdress.text = "127.0.0.1:" + (relayPort == 0 ? DeadPort : relayPort);
 		menu.StartHost();
 		Assert.True(SimUntil(() => LocalLobby() != null && !string.IsNullOrEmpty(LocalLobby().Name), 10), "host lobby");
 		return LocalLobby();
@@ -161,6 +161,8 @@ public abstract class EngineTest : IDisposable
 		}
 
 		public bool Has(string text) { lock (log) return log.ToString().Contains(text); }
+
+		public int Count(string text) { lock (log) return log.ToString().Split(text).Length - 1; }
 
 		public bool WaitFor(string text, double seconds)
 		{

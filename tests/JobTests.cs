@@ -306,8 +306,8 @@ public class JobTests : EngineTest
 		Spawn();
 		int before = Object.FindObjectsOfType<BotScript>().Length;
 		Object.FindObjectOfType<BotManagerScript>().OnDocumentsAdd();
-		Assert.True(SimUntil(() => Object.FindObjectsOfType<BotScript>().Length == before + 1, 1));
-		BotScript bot = Object.FindObjectsOfType<BotScript>().First(b => b.BotHealth > 0);
+		Assert.True(SimUntil(() => Object.FindObjectsOfType<BotScript>().Count(b => b.BotHealth > 0) == before + 1, 1));
+		BotScript bot = Object.FindObjectsOfType<BotScript>().Last(b => b.BotHealth > 0);
 		Mgr.HurtPlayer(bot.BotHealth + 1, bot.netId);
 		Assert.True(Get<bool>(bot, "KnockedDown"));
 		bot.StunBot();
@@ -329,12 +329,12 @@ public class JobTests : EngineTest
 	[Fact]
 	public void Job20_RoundEndAndRestart()
 	{
-		HostLobby();
-		NetworkedGameManagerScript first = Mgr;
-		Mgr.NetworkRestartInterval = 3;
+		Server relay = Relay();
+		LobbyPlayerScript before = HostLobby(relay.Port);
+		Mgr.NetworkRestartInterval = 2;
 		Mgr.CallRpcShowWinScreen(0);
 		Assert.True(Get<GameObject>(Canvas, "WinScreenObj").activeSelf);
-		Assert.True(SimUntil(() => first == null && Mgr != null && LocalLobby() != null, 15), "server restarted");
+		Assert.True(EngineLoop.RunUntil(() => before == null && LocalLobby() != null && relay.Count("Room 28642 hosted") == 2, 15), "restarted through the relay");
 		Assert.Equal(Scenes.Game, Scene);
 		Assert.False(MenuCanvasScript.reconnect);
 	}

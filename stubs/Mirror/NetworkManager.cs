@@ -20,6 +20,10 @@ namespace Mirror
 		public List<GameObject> spawnPrefabs = new List<GameObject>();
 		[Scene]
 		public string offlineScene = "";
+		[Scene]
+		public string onlineScene = "";
+		internal static string networkSceneName = "";
+		bool pendingOnline;
 
 		public bool isNetworkActive => NetworkServer.active || NetworkClient.active;
 
@@ -34,6 +38,7 @@ namespace Mirror
 		void LateUpdate()
 		{
 			if (singleton != this) return;
+			if (pendingOnline) { pendingOnline = false; if (NetworkServer.active) { networkSceneName = onlineScene; ServerChangeScene(onlineScene); } }
 			NetworkServer.Update();
 			NetworkClient.Update();
 		}
@@ -69,6 +74,8 @@ namespace Mirror
 			}
 			Safe(OnStartServer);
 			NetworkServer.SpawnObjects();
+			networkSceneName = "";
+			pendingOnline = !string.IsNullOrEmpty(onlineScene) && SceneManager.GetActiveScene().name != onlineScene;
 			return true;
 		}
 

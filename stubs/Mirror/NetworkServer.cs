@@ -204,6 +204,7 @@ namespace Mirror
 				{
 					if (connections.Count >= maxConnections) { e.peer.Close(); continue; }
 					connections[e.peer.id] = new NetworkConnection(e.peer.id, e.peer);
+					if (NetworkManager.networkSceneName != "") e.peer.Send(Messages.Make(MsgType.Scene, w => w.Write(NetworkManager.networkSceneName)));
 				}
 				else if (!connections.TryGetValue(e.peer.id, out NetworkConnection conn)) continue;
 				else if (e.data == null)
