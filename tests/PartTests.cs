@@ -191,6 +191,7 @@ public class ReadyAndStartTests : EngineTest
 		Net.OnPlayerChangedReady();
 		SimUntil(() => false, 1.5f);
 		Assert.Equal(starts, manager.gamemod != NetworkedGameManagerScript.GameModificator.Nothing);
+		Assert.InRange(manager.gamemod, NetworkedGameManagerScript.GameModificator.Nothing, NetworkedGameManagerScript.GameModificator.LightenUp);
 	}
 }
 

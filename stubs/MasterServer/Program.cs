@@ -24,6 +24,7 @@ static class Program
     }
 
     static readonly Dictionary<string, Entry> entries = new Dictionary<string, Entry>();
+    static readonly Dictionary<string, Entry> pending = new Dictionary<string, Entry>();
     static readonly TimeSpan timeout = TimeSpan.FromSeconds(60);
     // Names go out as written (no \u escapes), for simple JSON readers.
     static readonly JsonSerializerOptions output = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
@@ -86,13 +87,15 @@ static class Program
         switch (path)
         {
             case "/register":
+                if (entry == null && pending.Remove(key, out entry)) entries[key] = entry;
                 if (entry == null) entries[key] = entry = new Entry { ip = ip, port = port };
                 entry.name = Text(json, "name", entry.name);
                 entry.maxPlayers = Number(json, "maxPlayers", entry.maxPlayers);
                 entry.inGame = Flag(json, "inGame", entry.inGame);
                 break;
             case "/update":
-                if (entry == null) { status = 404; return "{}"; }
+                // An update may overtake its register: it is kept unlisted until the register arrives.
+                if (entry == null) pending[key] = entry = new Entry { ip = ip, port = port };
                 entry.players = Number(json, "players", entry.players);
                 entry.inGame = Flag(json, "inGame", entry.inGame);
                 break;
@@ -101,6 +104,7 @@ static class Program
                 break;
             case "/unregister":
                 entries.Remove(key);
+                pending.Remove(key);
                 return "{}";
             default:
                 status = 404;
