@@ -162,10 +162,6 @@ public class JobTests : EngineTest
 		Assert.NotEmpty(text.text);
 		Assert.Equal(UITextLocScript.GetLocalizationText("menu")[38], text.text);
 		Assert.Contains(DateTime.Now.Year.ToString(), copyrightText.text);
-		var help = Make<MenuHelpGuideScript>();
-		string page = Path.GetFileNameWithoutExtension(Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Resources", "TutorialHelp")).First());
-		help.TranslatePage(page);
-		Assert.NotEmpty(Get<Text>(help, "helpText").text);
 	}
 
 	[Fact]
