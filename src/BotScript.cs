@@ -100,7 +100,7 @@ public class BotScript : NetworkBehaviour
     {
         if (!isServer)
         {
-            BotHealth = change;
+            NetworkBotHealth = change;
         }
         //Hurt
         float healthlost = BotHealth - change;

@@ -41,7 +41,7 @@ public class DoorScript : NetworkBehaviour
         // into the field here; the server already holds it.
         if (!isServer)
         {
-            this.ClearanceLevel = change;
+            this.NetworkClearanceLevel = change;
         }
         if (levelInfo.Length != 0)
         {
@@ -55,7 +55,7 @@ public class DoorScript : NetworkBehaviour
     {
         if (!isServer)
         {
-            this.DoorName = change;
+            this.NetworkDoorName = change;
         }
         if (nameInfo.Length != 0)
         {
@@ -70,7 +70,7 @@ public class DoorScript : NetworkBehaviour
     {
         if (!isServer)
         {
-            this.isOpened = change;
+            this.NetworkisOpened = change;
         }
         // The sound plays on every change, whether the door is opening or closing.
         CustomAudioSourceScript.PlayClipAtPoint(doorOpenSound, this.transform.position, 0.3f);
@@ -95,7 +95,7 @@ public class DoorScript : NetworkBehaviour
     {
         if (!isServer)
         {
-            this.DoorHealth = change;
+            this.NetworkDoorHealth = change;
         }
         if (change <= 0)
         {

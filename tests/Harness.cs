@@ -6,7 +6,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Text;
 using System.Threading;
 using Example;
@@ -63,28 +62,12 @@ public abstract class EngineTest : IDisposable
 	protected static string Scene => SceneManager.GetActiveScene().name;
 	protected static LobbyPlayerScript LocalLobby() => Object.FindObjectsOfType<LobbyPlayerScript>().FirstOrDefault(p => p.isLocalPlayer);
 
-	protected static T Get<T>(object target, string field)
-	{
-		for (Type t = target.GetType(); t != null; t = t.BaseType)
-		{
-			FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (f != null) return (T)f.GetValue(target);
-		}
-		throw new MissingFieldException(target.GetType().Name, field);
-	}
+	protected static T Get<T>(object target, string field) => Scenes.Get<T>(target, field);
 
 	protected static void Set(object target, string field, object value) => Scenes.Set(target, field, value);
 
 	/// <summary>A scene object with the component, its fields filled as a loaded scene holds them.</summary>
-	protected static T Make<T>(bool active = true) where T : Component
-	{
-		var go = new GameObject(typeof(T).Name);
-		go.SetActive(false);
-		T c = go.AddComponent<T>();
-		Scenes.Fill(c);
-		go.SetActive(active);
-		return c;
-	}
+	protected static T Make<T>(bool active = true) where T : Component => Scenes.Make<T>(typeof(T).Name, active);
 
 	/// <summary>Frames of simulated time until done().</summary>
 	protected static bool SimUntil(Func<bool> done, float seconds)

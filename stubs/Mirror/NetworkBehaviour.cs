@@ -88,7 +88,7 @@ namespace Mirror
 		protected ulong syncVarDirtyBits;
 		protected bool syncVarHookGuard;
 
-		public NetworkIdentity netIdentity
+		internal NetworkIdentity netIdentity
 		{
 			get
 			{
@@ -98,13 +98,10 @@ namespace Mirror
 		}
 
 		public bool isServer { get { NetworkIdentity id = netIdentity; return id != null && id.isServer; } }
-		public bool isClient { get { NetworkIdentity id = netIdentity; return id != null && id.isClient; } }
 		public bool isLocalPlayer { get { NetworkIdentity id = netIdentity; return id != null && id.isLocalPlayer; } }
 		public uint netId { get { NetworkIdentity id = netIdentity; return id != null ? id.netId : 0; } }
 		public NetworkConnection connectionToClient { get { NetworkIdentity id = netIdentity; return id != null ? id.connectionToClient : null; } }
 
-		public virtual void OnStartServer() { }
-		public virtual void OnStartClient() { }
 		public virtual void OnStartLocalPlayer() { }
 
 		protected void SetSyncVar<T>(T value, ref T fieldValue, ulong dirtyBit)
@@ -200,8 +197,7 @@ namespace Mirror
 		public static readonly Dictionary<uint, NetworkIdentity> spawned = new Dictionary<uint, NetworkIdentity>();
 
 		public uint netId { get; internal set; }
-		public bool isServer { get; internal set; }
-		public bool isClient { get; internal set; }
+		internal bool isServer;
 		public bool isLocalPlayer { get; internal set; }
 		public NetworkConnection connectionToClient { get; internal set; }
 
@@ -253,6 +249,18 @@ namespace Mirror
 			}
 		}
 
+		// The networked objects in the scene not yet spawned; a NetworkBehaviour without an identity gets one.
+		internal static IEnumerable<NetworkIdentity> Unspawned()
+		{
+			foreach (NetworkBehaviour b in FindObjectsOfType<NetworkBehaviour>())
+			{
+				if (b == null) continue;
+				NetworkIdentity id = b.netIdentity;
+				if (id == null) id = b.gameObject.AddComponent<NetworkIdentity>();
+				if (id.netId == 0) yield return id;
+			}
+		}
+
 		// Forgets every spawned object; those for which destroy() says so are destroyed, the rest stay unspawned.
 		internal static void ClearSpawned(Func<NetworkIdentity, bool> destroy)
 		{
@@ -261,7 +269,7 @@ namespace Mirror
 				if (id == null) continue;
 				if (destroy(id)) Destroy(id.gameObject);
 				id.netId = 0;
-				id.isServer = id.isClient = id.isLocalPlayer = false;
+				id.isServer = id.isLocalPlayer = false;
 				id.connectionToClient = null;
 			}
 			spawned.Clear();

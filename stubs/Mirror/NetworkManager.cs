@@ -1,7 +1,6 @@
 // Networking replacement for Mirror, written from the game's calls (does the real work).
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -137,21 +136,11 @@ namespace Mirror
 			return positions.Length == 0 ? null : positions[UnityEngine.Random.Range(0, positions.Length)].transform;
 		}
 
-		// Client side: the prefab a spawned object was made from, by name.
+		// Client side: the prefab a spawned object was made from, by name (registered, or a Resources path).
 		internal GameObject FindPrefab(string prefabName)
 		{
-			foreach (GameObject prefab in KnownPrefabs())
-				if (prefab != null && prefab.name == prefabName) return prefab;
-			return Resources.Load<GameObject>(prefabName);
-		}
-
-		IEnumerable<GameObject> KnownPrefabs()
-		{
-			yield return playerPrefab;
-			if (spawnPrefabs != null) foreach (GameObject prefab in spawnPrefabs) yield return prefab;
-			for (Type type = GetType(); type != typeof(NetworkManager); type = type.BaseType)
-				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					if (field.FieldType == typeof(GameObject)) yield return (GameObject)field.GetValue(this);
+			if (playerPrefab != null && playerPrefab.name == prefabName) return playerPrefab;
+			return spawnPrefabs.Find(prefab => prefab != null && prefab.name == prefabName) ?? Resources.Load<GameObject>(prefabName);
 		}
 
 		public virtual void OnStartServer() { }
@@ -174,7 +163,7 @@ namespace Mirror
 			}
 			Transform start = GetStartPosition();
 			GameObject player = start != null ? Instantiate(playerPrefab, start.position, start.rotation) : Instantiate(playerPrefab);
-			NetworkServer.AddPlayerForConnection(conn, player);
+			NetworkServer.ReplacePlayerForConnection(conn, player);
 		}
 	}
 }

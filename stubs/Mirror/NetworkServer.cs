@@ -17,7 +17,7 @@ namespace Mirror
 	// A client as the server sees it, or the server as a client sees it. The host's local client uses id 0.
 	public class NetworkConnection
 	{
-		public readonly int connectionId;
+		internal readonly int connectionId;
 		internal Peer peer;
 		internal bool isReady;
 		internal NetworkIdentity identity;
@@ -102,7 +102,6 @@ namespace Mirror
 			id.isServer = true;
 			id.connectionToClient = owner;
 			NetworkIdentity.spawned[id.netId] = id;
-			id.ForEach(b => b.OnStartServer());
 			if (localClientActive) StartOnHostClient(id);
 			foreach (NetworkConnection conn in connections.Values)
 				if (conn.isReady && conn.peer != null) conn.peer.Send(Messages.Spawn(id, conn));
@@ -118,30 +117,14 @@ namespace Mirror
 
 		internal static void StartOnHostClient(NetworkIdentity id)
 		{
-			id.isClient = true;
 			id.isLocalPlayer = id.connectionToClient != null && id.connectionToClient.connectionId == 0 && id.connectionToClient.identity == id;
-			id.ForEach(b => b.OnStartClient());
 			if (id.isLocalPlayer) id.ForEach(b => b.OnStartLocalPlayer());
 		}
 
 		// Spawns the networked objects not yet spawned: those the scene built, and objects kept from an earlier run.
 		internal static void SpawnObjects()
 		{
-			foreach (NetworkBehaviour b in Object.FindObjectsOfType<NetworkBehaviour>())
-			{
-				if (b == null) continue;
-				NetworkIdentity id = b.netIdentity;
-				if (id == null) id = b.gameObject.AddComponent<NetworkIdentity>();
-				if (id.netId == 0) SpawnObject(id.gameObject, null, false);
-			}
-		}
-
-		public static bool AddPlayerForConnection(NetworkConnection conn, GameObject player)
-		{
-			NetworkIdentity id = NetworkIdentity.Of(player);
-			conn.identity = id;
-			SpawnObject(player, conn, true);
-			return true;
+			foreach (NetworkIdentity id in NetworkIdentity.Unspawned()) SpawnObject(id.gameObject, null, false);
 		}
 
 		public static bool ReplacePlayerForConnection(NetworkConnection conn, GameObject player)
@@ -169,12 +152,14 @@ namespace Mirror
 		{
 			if (obj == null) return;
 			NetworkIdentity id = obj.GetComponent<NetworkIdentity>();
-			if (active && id != null && id.netId != 0)
-			{
-				NetworkIdentity.spawned.Remove(id.netId);
-				SendToReady(Messages.Make(MsgType.Destroy, w => w.WritePackedUInt32(id.netId)));
-			}
+			if (active && id != null && id.netId != 0) Unspawn(id.netId);
 			Object.Destroy(obj);
+		}
+
+		static void Unspawn(uint netId)
+		{
+			NetworkIdentity.spawned.Remove(netId);
+			SendToReady(Messages.Make(MsgType.Destroy, w => w.WritePackedUInt32(netId)));
 		}
 
 		internal static void DestroyPlayerForConnection(NetworkConnection conn)
@@ -215,11 +200,7 @@ namespace Mirror
 				else Handle(conn, e.data);
 			}
 			if (!active) return;
-			foreach (var pair in NetworkIdentity.spawned.Where(p => p.Value == null).ToList())
-			{
-				NetworkIdentity.spawned.Remove(pair.Key);
-				SendToReady(Messages.Make(MsgType.Destroy, w => w.WritePackedUInt32(pair.Key)));
-			}
+			foreach (var pair in NetworkIdentity.spawned.Where(p => p.Value == null).ToList()) Unspawn(pair.Key);
 			foreach (NetworkIdentity id in NetworkIdentity.spawned.Values.ToList())
 			{
 				if (id == null) continue;
@@ -303,7 +284,7 @@ namespace Mirror
 				NetworkServer.localClientActive = false;
 				NetworkServer.connections.Remove(0);
 				foreach (NetworkIdentity id in NetworkIdentity.spawned.Values)
-					if (id != null) id.isClient = id.isLocalPlayer = false;
+					if (id != null) id.isLocalPlayer = false;
 			}
 			else NetworkIdentity.ClearSpawned(id => id.prefabName != null);
 		}
@@ -384,8 +365,7 @@ namespace Mirror
 			Vector3 position = reader.ReadVector3();
 			Quaternion rotation = reader.ReadQuaternion();
 			byte[] state = reader.ReadBytesAndSize();
-			bool fresh = id == null;
-			if (fresh)
+			if (id == null)
 			{
 				id = sceneObject ? FindSceneObject(name) : Instantiate(name, position, rotation);
 				if (id == null)
@@ -394,7 +374,6 @@ namespace Mirror
 					return;
 				}
 				id.netId = netId;
-				id.isClient = true;
 				NetworkIdentity.spawned[netId] = id;
 			}
 			bool becameLocal = local && !id.isLocalPlayer;
@@ -402,19 +381,13 @@ namespace Mirror
 				foreach (NetworkIdentity other in NetworkIdentity.spawned.Values)
 					if (other != null) other.isLocalPlayer = other == id;
 			id.Deserialize(state, true);
-			if (fresh) id.ForEach(b => b.OnStartClient());
 			if (becameLocal) id.ForEach(b => b.OnStartLocalPlayer());
 		}
 
 		static NetworkIdentity FindSceneObject(string name)
 		{
-			foreach (NetworkBehaviour b in Object.FindObjectsOfType<NetworkBehaviour>())
-			{
-				if (b == null) continue;
-				NetworkIdentity id = b.netIdentity;
-				if (id == null) id = b.gameObject.AddComponent<NetworkIdentity>();
-				if (id.netId == 0 && id.prefabName == null && id.gameObject.name == name) return id;
-			}
+			foreach (NetworkIdentity id in NetworkIdentity.Unspawned())
+				if (id.prefabName == null && id.gameObject.name == name) return id;
 			return null;
 		}
 

@@ -11,8 +11,7 @@ namespace Mirror
 	public class NetworkWriter
 	{
 		byte[] buffer = new byte[64];
-		public int Position;
-		public int Length => Position;
+		internal int Position;
 
 		public byte[] ToArray()
 		{
@@ -35,14 +34,11 @@ namespace Mirror
 			Position += count;
 		}
 
-		public void Write(byte value) { Grow(1); buffer[Position++] = value; }
+		internal void Write(byte value) { Grow(1); buffer[Position++] = value; }
 		public void Write(bool value) => Write((byte)(value ? 1 : 0));
-		public void Write(int value) => WriteRaw(BitConverter.GetBytes(value), 4);
-		public void Write(uint value) => WriteRaw(BitConverter.GetBytes(value), 4);
-		public void Write(ulong value) => WriteRaw(BitConverter.GetBytes(value), 8);
 		public void Write(float value) => WriteRaw(BitConverter.GetBytes(value), 4);
 		public void Write(Vector3 value) { Write(value.x); Write(value.y); Write(value.z); }
-		public void Write(Quaternion value) { Write(value.x); Write(value.y); Write(value.z); Write(value.w); }
+		internal void Write(Quaternion value) { Write(value.x); Write(value.y); Write(value.z); Write(value.w); }
 		public void Write(Color value) { Write(value.r); Write(value.g); Write(value.b); Write(value.a); }
 
 		// null is length 0, otherwise byte count + 1
@@ -88,18 +84,15 @@ namespace Mirror
 			return data;
 		}
 
-		public byte ReadByte()
+		internal byte ReadByte()
 		{
 			if (Position >= buffer.Length) throw new EndOfStreamException("ReadByte out of range");
 			return buffer[Position++];
 		}
 		public bool ReadBoolean() => ReadByte() != 0;
-		public int ReadInt32() => BitConverter.ToInt32(ReadRaw(4), 0);
-		public uint ReadUInt32() => BitConverter.ToUInt32(ReadRaw(4), 0);
-		public ulong ReadUInt64() => BitConverter.ToUInt64(ReadRaw(8), 0);
 		public float ReadSingle() => BitConverter.ToSingle(ReadRaw(4), 0);
 		public Vector3 ReadVector3() => new Vector3(ReadSingle(), ReadSingle(), ReadSingle());
-		public Quaternion ReadQuaternion() => new Quaternion(ReadSingle(), ReadSingle(), ReadSingle(), ReadSingle());
+		internal Quaternion ReadQuaternion() => new Quaternion(ReadSingle(), ReadSingle(), ReadSingle(), ReadSingle());
 		public Color ReadColor() => new Color(ReadSingle(), ReadSingle(), ReadSingle(), ReadSingle());
 
 		public string ReadString()
@@ -144,6 +137,6 @@ namespace Mirror
 			return writer;
 		}
 
-		public static void Recycle(NetworkWriter writer) => pool.Push(writer);
+		internal static void Recycle(NetworkWriter writer) => pool.Push(writer);
 	}
 }

@@ -9,7 +9,7 @@ namespace UnityEngine
 	/// <summary>Instantiate: clones a hierarchy and copies serialized fields, remapping references into the clone.</summary>
 	static class Cloner
 	{
-		internal static Object Clone(Object original, Transform parent, bool worldSpace, (Vector3 pos, Quaternion rot)? place)
+		internal static Object Clone(Object original, Transform parent, (Vector3 pos, Quaternion rot)? place)
 		{
 			if (ReferenceEquals(original, null) || original.destroyed)
 				throw new ArgumentException("The Object you want to instantiate is null.");
@@ -30,8 +30,8 @@ namespace UnityEngine
 					if (pair.Key is Component c) CopyFields(c, pair.Value, c.GetType(), map, 0);
 				root.name = srcGo.name + "(Clone)";
 				var t = root.tr;
-				if (parent == null || worldSpace) { t.localPosition = srcGo.tr.position; t.localRotation = srcGo.tr.rotation; }
-				if (parent != null) t.SetParent(parent, worldSpace);
+				if (parent == null) { t.localPosition = srcGo.tr.position; t.localRotation = srcGo.tr.rotation; }
+				else t.SetParent(parent, false);
 				if (place != null) { t.position = place.Value.pos; t.rotation = place.Value.rot; }
 			}
 			finally { EngineLoop.holdAwake--; }

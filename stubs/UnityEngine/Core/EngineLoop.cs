@@ -11,9 +11,7 @@ namespace UnityEngine
 {
 	public static class Time
 	{
-		public static float time, deltaTime, unscaledTime, unscaledDeltaTime, realtimeSinceStartup;
-		public static float timeScale = 1f;
-		public static float fixedDeltaTime = 0.02f;
+		public static float time, deltaTime;
 		public static int frameCount;
 	}
 
@@ -25,9 +23,9 @@ namespace UnityEngine
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		internal static readonly List<Invocation> invokes = new List<Invocation>();
 		internal static int holdAwake;
-		static int initStage;
+		static bool initDone;
 
-		internal class Invocation { public MonoBehaviour owner; public string method; public float at, repeat; }
+		internal class Invocation { public MonoBehaviour owner; public string method; public float at; }
 
 		public static GameObject CreatePrefab(string name)
 		{
@@ -36,14 +34,11 @@ namespace UnityEngine
 
 		public static void Frame(float deltaTime = 1f / 60f)
 		{
-			RuntimeInit(false);
+			RuntimeInit();
 			Input.NextFrame();
 			Time.frameCount++;
-			Time.unscaledDeltaTime = deltaTime;
-			Time.deltaTime = deltaTime * Time.timeScale;
-			Time.time += Time.deltaTime;
-			Time.unscaledTime += deltaTime;
-			Time.realtimeSinceStartup = Time.unscaledTime;
+			Time.deltaTime = deltaTime;
+			Time.time += deltaTime;
 
 			foreach (var b in Running())
 				if (!b.started && b.enabled) { b.started = true; Call(b, "Start"); }
@@ -51,10 +46,8 @@ namespace UnityEngine
 			foreach (var co in coroutines.ToArray()) if (!co.done && !(co.waitFor is WaitForEndOfFrame) && Ready(co)) Step(co);
 			foreach (var inv in invokes.ToArray())
 			{
-				if (inv.at > Time.time || !invokes.Contains(inv)) continue;
-				if (inv.repeat > 0f) inv.at += inv.repeat; else invokes.Remove(inv);
-				if (inv.owner.destroyed) { invokes.Remove(inv); continue; }
-				if (FindMethod(inv.owner.GetType(), inv.method, 0) == null)
+				if (inv.at > Time.time || !invokes.Remove(inv) || inv.owner.destroyed) continue;
+				if (FindMethod(inv.owner.GetType(), inv.method) == null)
 					Debug.LogError("Trying to Invoke method: " + inv.owner.GetType().Name + "." + inv.method + " couldn't be called.");
 				else Call(inv.owner, inv.method);
 			}
@@ -95,13 +88,12 @@ namespace UnityEngine
 			coroutines.Clear();
 			invokes.Clear();
 			holdAwake = 0;
-			initStage = 0;
-			Time.time = Time.deltaTime = Time.unscaledTime = Time.unscaledDeltaTime = Time.realtimeSinceStartup = 0f;
-			Time.timeScale = 1f;
+			initDone = false;
+			Time.time = Time.deltaTime = 0f;
 			Time.frameCount = 0;
 			Input.Clear();
 			Resources.registered.Clear();
-			SceneManager.active = new Scene("", -1);
+			SceneManager.active = new Scene("");
 		}
 
 		static List<Behaviour> Running()
@@ -113,11 +105,11 @@ namespace UnityEngine
 			return r;
 		}
 
-		/// <summary>Runs the [RuntimeInitializeOnLoadMethod] methods once: BeforeSceneLoad ones, then (unless beforeOnly) the others.</summary>
-		internal static void RuntimeInit(bool beforeOnly)
+		/// <summary>Runs the [RuntimeInitializeOnLoadMethod] methods once, before the first scene load or frame.</summary>
+		internal static void RuntimeInit()
 		{
-			if (initStage == 2 || (beforeOnly && initStage == 1)) return;
-			var methods = new List<(MethodInfo m, RuntimeInitializeLoadType t)>();
+			if (initDone) return;
+			initDone = true;
 			var asms = AppDomain.CurrentDomain.GetAssemblies().ToList();
 			var entry = Assembly.GetEntryAssembly();
 			if (entry != null)
@@ -125,47 +117,31 @@ namespace UnityEngine
 					if (!asms.Any(a => a.FullName == n.FullName)) { try { asms.Add(Assembly.Load(n)); } catch { } }
 			foreach (var a in asms)
 			{
-				if (a.IsDynamic || (a != typeof(Object).Assembly && !a.GetReferencedAssemblies().Any(n => n.Name == "UnityEngine"))) continue;
+				if (a.IsDynamic || !a.GetReferencedAssemblies().Any(n => n.Name == "UnityEngine")) continue;
 				Type[] types;
 				try { types = a.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
 				foreach (var t in types)
 					foreach (var m in t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					{
-						var at = m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>();
-						if (at != null) methods.Add((m, at.loadType));
-					}
+						if (m.IsDefined(typeof(RuntimeInitializeOnLoadMethodAttribute)))
+							try { m.Invoke(null, null); }
+							catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
 			}
-			var before = RuntimeInitializeLoadType.BeforeSceneLoad;
-			if (initStage == 0)
-			{
-				initStage = 1;
-				foreach (var x in methods) if (x.t == before) Invoke(x.m);
-			}
-			if (beforeOnly) return;
-			initStage = 2;
-			foreach (var x in methods) if (x.t != before) Invoke(x.m);
-		}
-
-		static void Invoke(MethodInfo m)
-		{
-			try { m.Invoke(null, null); }
-			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
 		}
 
 		// ---- messages ----
 
-		static readonly Dictionary<(Type, string, int), MethodInfo> methodCache = new Dictionary<(Type, string, int), MethodInfo>();
+		static readonly Dictionary<(Type, string), MethodInfo> methodCache = new Dictionary<(Type, string), MethodInfo>();
 
-		internal static MethodInfo FindMethod(Type type, string name, int argCount)
+		internal static MethodInfo FindMethod(Type type, string name)
 		{
-			var key = (type, name, argCount);
+			var key = (type, name);
 			lock (methodCache)
 			{
 				if (methodCache.TryGetValue(key, out var found)) return found;
 				for (var t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
 				{
 					found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-						.FirstOrDefault(m => m.Name == name && m.GetParameters().Length == argCount && !m.IsGenericMethod);
+						.FirstOrDefault(m => m.Name == name && m.GetParameters().Length == 0 && !m.IsGenericMethod);
 					if (found != null) break;
 				}
 				methodCache[key] = found;
@@ -173,13 +149,12 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void Call(Behaviour b, string name, object[] args = null)
+		internal static void Call(Behaviour b, string name)
 		{
-			var m = FindMethod(b.GetType(), name, args?.Length ?? 0);
-			if (m == null && args != null) { m = FindMethod(b.GetType(), name, 0); args = null; }
+			var m = FindMethod(b.GetType(), name);
 			if (m == null) return;
 			object r;
-			try { r = m.Invoke(b, args); }
+			try { r = m.Invoke(b, null); }
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return; }
 			catch (Exception e) { Debug.LogException(e); return; }
 			if (r is IEnumerator routine && b is MonoBehaviour mb && !b.destroyed) mb.StartCoroutine(routine);

@@ -6,29 +6,16 @@ using System.Threading.Tasks;
 
 namespace UnityEngine.Networking
 {
-	public class DownloadHandler : IDisposable
+	public class DownloadHandlerBuffer
 	{
 		internal byte[] bytes;
-		public byte[] data { get { return bytes; } }
 		public string text { get { return bytes == null ? null : System.Text.Encoding.UTF8.GetString(bytes); } }
-		public void Dispose() { }
 	}
-	public class DownloadHandlerBuffer : DownloadHandler { }
 
-	public class UploadHandler : IDisposable
+	public class UploadHandlerRaw
 	{
-		internal byte[] bytes;
-		public byte[] data { get { return bytes; } }
-		public void Dispose() { }
-	}
-	public class UploadHandlerRaw : UploadHandler
-	{
+		internal readonly byte[] bytes;
 		public UploadHandlerRaw(byte[] data) { bytes = data; }
-	}
-
-	public class UnityWebRequestAsyncOperation : AsyncOperation
-	{
-		public UnityWebRequest webRequest { get; internal set; }
 	}
 
 	/// <summary>HTTP request on HttpClient; SendWebRequest runs in the background and the operation reports isDone.</summary>
@@ -37,33 +24,27 @@ namespace UnityEngine.Networking
 		static readonly HttpClient client = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
 		readonly CancellationTokenSource cancel = new CancellationTokenSource();
 		readonly System.Collections.Generic.List<(string, string)> headers = new System.Collections.Generic.List<(string, string)>();
-		UnityWebRequestAsyncOperation operation;
+		readonly string url, method;
 
-		public string url { get; set; }
-		public string method { get; set; }
-		public DownloadHandler downloadHandler { get; set; }
-		public UploadHandler uploadHandler { get; set; }
-		public int timeout { get; set; }
-		public long responseCode { get; private set; }
+		public DownloadHandlerBuffer downloadHandler { get; set; }
+		public UploadHandlerRaw uploadHandler { get; set; }
 		public string error { get; private set; }
 		public bool isNetworkError { get; private set; }
 		public bool isHttpError { get; private set; }
-		public bool isDone { get { return operation != null && operation.isDone; } }
 
-		public UnityWebRequest() { method = "GET"; }
 		public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
 		public static UnityWebRequest Get(string uri) { return new UnityWebRequest(uri, "GET") { downloadHandler = new DownloadHandlerBuffer() }; }
 
 		public void SetRequestHeader(string name, string value) { headers.Add((name, value)); }
 
-		public UnityWebRequestAsyncOperation SendWebRequest()
+		public AsyncOperation SendWebRequest()
 		{
-			operation = new UnityWebRequestAsyncOperation { webRequest = this };
-			Task.Run(Send);
+			var operation = new AsyncOperation();
+			Task.Run(() => Send(operation));
 			return operation;
 		}
 
-		async Task Send()
+		async Task Send(AsyncOperation operation)
 		{
 			try
 			{
@@ -75,16 +56,13 @@ namespace UnityEngine.Networking
 						req.Content.Headers.Remove(n);
 						req.Content.Headers.TryAddWithoutValidation(n, v);
 					}
-				using var cts = CancellationTokenSource.CreateLinkedTokenSource(cancel.Token);
-				if (timeout > 0) cts.CancelAfter(TimeSpan.FromSeconds(timeout));
-				using var resp = await client.SendAsync(req, cts.Token);
-				var body = await resp.Content.ReadAsByteArrayAsync(cts.Token);
-				responseCode = (long)resp.StatusCode;
+				using var resp = await client.SendAsync(req, cancel.Token);
+				var body = await resp.Content.ReadAsByteArrayAsync(cancel.Token);
 				if (downloadHandler != null) downloadHandler.bytes = body;
-				if (responseCode >= 400)
+				if ((int)resp.StatusCode >= 400)
 				{
 					isHttpError = true;
-					error = "HTTP/1.1 " + responseCode + " " + resp.ReasonPhrase;
+					error = "HTTP/1.1 " + (int)resp.StatusCode + " " + resp.ReasonPhrase;
 				}
 			}
 			catch (Exception e)

@@ -7,13 +7,10 @@ namespace UnityEngine
 {
 	public class Object
 	{
-		static int nextId;
-		int id = System.Threading.Interlocked.Increment(ref nextId);
 		string objName = "";
 		internal bool destroyed;
 
 		public virtual string name { get { return objName; } set { objName = value; } }
-		public int GetInstanceID() { return id; }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
 		static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
@@ -25,12 +22,11 @@ namespace UnityEngine
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
 		public static implicit operator bool(Object o) { return !IsNull(o); }
 		public override bool Equals(object o) { return o is Object other ? this == other : o == null && IsNull(this); }
-		public override int GetHashCode() { return id; }
+		public override int GetHashCode() { return base.GetHashCode(); }
 
 		internal Object CloneAsset()
 		{
 			var c = (Object)MemberwiseClone();
-			c.id = System.Threading.Interlocked.Increment(ref nextId);
 			c.destroyed = false;
 			return c;
 		}
@@ -40,46 +36,31 @@ namespace UnityEngine
 		{
 			if (!IsNull(obj)) EngineLoop.pendingDestroys.Add((obj, Time.time + t));
 		}
-		public static void DestroyImmediate(Object obj) { EngineLoop.DestroyNow(obj); }
 		public static void DontDestroyOnLoad(Object target)
 		{
 			var go = target as GameObject ?? (target as Component)?.gameObject;
 			if (go != null) go.dontDestroy = true;
 		}
 
-		public static Object Instantiate(Object original) { return Cloner.Clone(original, null, false, null); }
-		public static Object Instantiate(Object original, Transform parent) { return Cloner.Clone(original, parent, false, null); }
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return Cloner.Clone(original, parent, instantiateInWorldSpace, null); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Clone(original, null, true, (position, rotation)); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Cloner.Clone(original, parent, true, (position, rotation)); }
-		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null, false, null); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Cloner.Clone(original, parent, false, null); }
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Cloner.Clone(original, parent, worldPositionStays, null); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Cloner.Clone(original, null, true, (position, rotation)); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Cloner.Clone(original, parent, true, (position, rotation)); }
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Clone(original, null, (position, rotation)); }
+		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null, null); }
+		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Cloner.Clone(original, parent, null); }
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Cloner.Clone(original, null, (position, rotation)); }
 
-		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-		public static T[] FindObjectsOfType<T>() where T : Object
+		public static T FindObjectOfType<T>() where T : Object
 		{
-			var found = FindObjectsOfType(typeof(T));
-			var r = new T[found.Length];
-			Array.Copy(found, r, found.Length);
-			return r;
-		}
-		public static Object FindObjectOfType(Type type)
-		{
-			var all = FindObjectsOfType(type);
+			var all = FindObjectsOfType<T>();
 			return all.Length > 0 ? all[0] : null;
 		}
-		public static Object[] FindObjectsOfType(Type type)
+		public static T[] FindObjectsOfType<T>() where T : Object
 		{
-			var r = new List<Object>();
+			var r = new List<T>();
 			foreach (var go in EngineLoop.objects.ToArray())
 			{
 				if (!go.IsLive || !go.activeInHierarchy) continue;
-				if (type.IsInstanceOfType(go)) r.Add(go);
+				if (go is T g) r.Add(g);
 				foreach (var c in go.components)
-					if (type.IsInstanceOfType(c) && !c.destroyed) r.Add(c);
+					if (c is T t && !c.destroyed) r.Add(t);
 			}
 			return r.ToArray();
 		}
@@ -93,7 +74,6 @@ namespace UnityEngine
 		public string tag = "Untagged";
 		public int layer;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name)
 		{
 			this.name = name;
@@ -102,17 +82,12 @@ namespace UnityEngine
 			components.Add(tr);
 			EngineLoop.objects.Add(this);
 		}
-		public GameObject(string name, params Type[] components) : this(name)
-		{
-			foreach (var t in components) AddComponent(t);
-		}
 
 		public GameObject gameObject { get { return this; } }
 		public Transform transform { get { return tr; } }
 		public bool activeSelf { get { return activeSelfFlag; } }
 		public bool activeInHierarchy { get { return activeSelfFlag && (tr.parentTr == null || tr.parentTr.go.activeInHierarchy); } }
 		internal bool IsLive { get { return !destroyed && !tr.root.go.template; } }
-		public bool CompareTag(string t) { return tag == t; }
 
 		public void SetActive(bool value)
 		{
@@ -157,10 +132,9 @@ namespace UnityEngine
 			foreach (var c in components) if (c is T t && !c.destroyed) r.Add(t);
 			return r.ToArray();
 		}
-		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
-		public T GetComponentInChildren<T>(bool includeInactive)
+		public T GetComponentInChildren<T>()
 		{
-			var all = GetComponentsInChildren<T>(includeInactive);
+			var all = GetComponentsInChildren<T>(false);
 			return all.Length > 0 ? all[0] : default;
 		}
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
@@ -176,22 +150,14 @@ namespace UnityEngine
 			foreach (var c in g.components) if (c is T t && !c.destroyed) r.Add(t);
 			foreach (var ch in g.tr.children.ToArray()) Collect(ch.go, includeInactive, r);
 		}
-		public T GetComponentInParent<T>() { return GetComponentInParent<T>(false); }
-		public T GetComponentInParent<T>(bool includeInactive)
+		public T GetComponentInParent<T>()
 		{
 			for (var t = tr; t != null; t = t.parentTr)
 			{
-				if (!includeInactive && !t.go.activeInHierarchy) continue;
+				if (!t.go.activeInHierarchy) continue;
 				foreach (var c in t.go.components) if (c is T r && !c.destroyed) return r;
 			}
 			return default;
-		}
-
-		public void SendMessage(string methodName) { SendMessage(methodName, null); }
-		public void SendMessage(string methodName, object value)
-		{
-			foreach (var c in components.ToArray())
-				if (c is Behaviour b) EngineLoop.Call(b, methodName, value == null ? null : new[] { value });
 		}
 
 		public static GameObject[] FindGameObjectsWithTag(string tag)
@@ -199,16 +165,6 @@ namespace UnityEngine
 			var r = new List<GameObject>();
 			foreach (var go in EngineLoop.objects) if (go.IsLive && go.activeInHierarchy && go.tag == tag) r.Add(go);
 			return r.ToArray();
-		}
-		public static GameObject FindWithTag(string tag)
-		{
-			var all = FindGameObjectsWithTag(tag);
-			return all.Length > 0 ? all[0] : null;
-		}
-		public static GameObject Find(string name)
-		{
-			foreach (var go in EngineLoop.objects) if (go.IsLive && go.activeInHierarchy && go.name == name) return go;
-			return null;
 		}
 	}
 
@@ -219,23 +175,17 @@ namespace UnityEngine
 		public Transform transform { get { return go.tr; } }
 		public override string name { get { return go.name; } set { go.name = value; } }
 		public string tag { get { return go.tag; } set { go.tag = value; } }
-		public bool CompareTag(string t) { return go.tag == t; }
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return go.GetComponent(type); }
 		public T[] GetComponents<T>() { return go.GetComponents<T>(); }
-		public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(false); }
-		public T GetComponentInChildren<T>(bool includeInactive) { return go.GetComponentInChildren<T>(includeInactive); }
+		public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return go.GetComponentsInChildren<T>(includeInactive); }
-		public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(false); }
-		public T GetComponentInParent<T>(bool includeInactive) { return go.GetComponentInParent<T>(includeInactive); }
-		public void SendMessage(string methodName) { go.SendMessage(methodName, null); }
-		public void SendMessage(string methodName, object value) { go.SendMessage(methodName, value); }
+		public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
 	}
 
-	public enum Space { World, Self }
+	public enum Space { Self }
 
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		internal Transform parentTr;
 		internal readonly List<Transform> children = new List<Transform>();
@@ -254,9 +204,6 @@ namespace UnityEngine
 
 		public Transform parent { get { return parentTr; } set { SetParent(value, true); } }
 		public Transform root { get { var t = this; while (t.parentTr != null) t = t.parentTr; return t; } }
-		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int index) { return children[index]; }
-		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 
 		public Vector3 position
 		{
@@ -269,7 +216,6 @@ namespace UnityEngine
 			set { localRotation = parentTr == null ? value : Quaternion.Inverse(parentTr.rotation) * value; }
 		}
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 		public Vector3 lossyScale { get { return parentTr == null ? localScale : Vector3.Scale(parentTr.lossyScale, localScale); } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
 		public Vector3 right { get { return rotation * Vector3.right; } }
@@ -287,7 +233,6 @@ namespace UnityEngine
 			return new Vector3(Div(v.x, localScale.x), Div(v.y, localScale.y), Div(v.z, localScale.z));
 		}
 		static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 
 		public void SetParent(Transform p) { SetParent(p, true); }
 		public void SetParent(Transform p, bool worldPositionStays)
@@ -315,33 +260,14 @@ namespace UnityEngine
 			for (var t = this; t != null; t = t.parentTr) if (t == p) return true;
 			return false;
 		}
-		public Transform Find(string n)
-		{
-			var t = this;
-			foreach (var part in n.Split('/'))
-			{
-				Transform next = null;
-				foreach (var c in t.children) if (c.go.name == part) { next = c; break; }
-				if (next == null) return null;
-				t = next;
-			}
-			return t;
-		}
 
-		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
-		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+		public void LookAt(Vector3 worldPosition)
 		{
 			var d = worldPosition - position;
-			if (d.sqrMagnitude > 1e-10f) rotation = Quaternion.LookRotation(d, worldUp);
+			if (d.sqrMagnitude > 1e-10f) rotation = Quaternion.LookRotation(d);
 		}
-		public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
-		public void Translate(Vector3 translation, Space relativeTo)
-		{
-			position += relativeTo == Space.Self ? rotation * translation : translation;
-		}
-		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
-		public void Translate(float x, float y, float z, Space relativeTo) { Translate(new Vector3(x, y, z), relativeTo); }
+		public void Translate(Vector3 translation) { position += rotation * translation; }
+		public void Translate(float x, float y, float z, Space relativeTo) { Translate(new Vector3(x, y, z)); }
 	}
 
 	public class Behaviour : Component
@@ -360,7 +286,6 @@ namespace UnityEngine
 				else if (!value && onEnableCalled) { onEnableCalled = false; EngineLoop.Call(this, "OnDisable"); }
 			}
 		}
-		public bool isActiveAndEnabled { get { return enabledFlag && go.activeInHierarchy; } }
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -372,33 +297,23 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the game object '" + go.name + "' is inactive!");
 				return null;
 			}
-			var co = new Coroutine { owner = this, root = routine };
+			var co = new Coroutine { owner = this };
 			co.stack.Push(routine);
 			EngineLoop.coroutines.Add(co);
 			EngineLoop.Step(co);
 			return co;
 		}
 		public void StopCoroutine(Coroutine routine) { if (routine != null && routine.owner == this) routine.done = true; }
-		public void StopCoroutine(IEnumerator routine)
-		{
-			foreach (var co in EngineLoop.coroutines) if (co.owner == this && co.root == routine) co.done = true;
-		}
 		public void StopAllCoroutines()
 		{
 			foreach (var co in EngineLoop.coroutines) if (co.owner == this) co.done = true;
 		}
 
 		public void Invoke(string methodName, float time) { EngineLoop.invokes.Add(new EngineLoop.Invocation { owner = this, method = methodName, at = Time.time + time }); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { EngineLoop.invokes.Add(new EngineLoop.Invocation { owner = this, method = methodName, at = Time.time + time, repeat = repeatRate }); }
-		public void CancelInvoke() { EngineLoop.invokes.RemoveAll(i => i.owner == this); }
-		public void CancelInvoke(string methodName) { EngineLoop.invokes.RemoveAll(i => i.owner == this && i.method == methodName); }
-		public bool IsInvoking(string methodName) { return EngineLoop.invokes.Exists(i => i.owner == this && i.method == methodName); }
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public class ScriptableObject : Object
 	{
-		public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
 		public static ScriptableObject CreateInstance(Type type) { return (ScriptableObject)Activator.CreateInstance(type, true); }
 	}
 
@@ -407,15 +322,11 @@ namespace UnityEngine
 		readonly string content;
 		public TextAsset(string text) { content = text; }
 		public string text { get { return content; } }
-		public override string ToString() { return content; }
 	}
 
-	public class YieldInstruction { }
-
-	public sealed class Coroutine : YieldInstruction
+	public sealed class Coroutine
 	{
 		internal MonoBehaviour owner;
-		internal IEnumerator root;
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal bool done;
 		internal object waitFor;
@@ -423,60 +334,38 @@ namespace UnityEngine
 		internal int lastStepFrame;
 	}
 
-	public sealed class WaitForSeconds : YieldInstruction
+	public class WaitForSeconds
 	{
 		internal float seconds;
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
-	public class WaitForSecondsRealtime : CustomYieldInstruction
+	// Time has no scale here, so real time and game time are the same.
+	public sealed class WaitForSecondsRealtime : WaitForSeconds
 	{
-		float until = -1f;
-		public float waitTime;
-		public WaitForSecondsRealtime(float time) { waitTime = time; }
-		public override bool keepWaiting
-		{
-			get
-			{
-				if (until < 0f) until = Time.unscaledTime + waitTime;
-				if (Time.unscaledTime < until) return true;
-				until = -1f;
-				return false;
-			}
-		}
+		public WaitForSecondsRealtime(float time) : base(time) { }
 	}
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
+	public sealed class WaitForEndOfFrame { }
+	public sealed class WaitForFixedUpdate { }
 
-	public abstract class CustomYieldInstruction : IEnumerator
-	{
-		public abstract bool keepWaiting { get; }
-		public object Current { get { return null; } }
-		public bool MoveNext() { return keepWaiting; }
-		public virtual void Reset() { }
-	}
-
-	public class AsyncOperation : YieldInstruction
+	public class AsyncOperation
 	{
 		internal volatile bool done;
 		public bool isDone { get { return done; } }
-		public float progress { get { return done ? 1f : 0f; } }
 	}
 
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class HeaderAttribute : Attribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
+	public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
 	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-	public sealed class SpaceAttribute : Attribute { public readonly float height; public SpaceAttribute() { height = 8f; } public SpaceAttribute(float height) { this.height = height; } }
+	public sealed class SpaceAttribute : Attribute { }
 	[AttributeUsage(AttributeTargets.Class)]
-	public sealed class CreateAssetMenuAttribute : Attribute { public string fileName { get; set; } public string menuName { get; set; } public int order { get; set; } }
+	public sealed class CreateAssetMenuAttribute : Attribute { public string fileName { get; set; } }
 
-	public enum RuntimeInitializeLoadType { AfterSceneLoad, BeforeSceneLoad }
+	public enum RuntimeInitializeLoadType { BeforeSceneLoad }
 	[AttributeUsage(AttributeTargets.Method)]
 	public sealed class RuntimeInitializeOnLoadMethodAttribute : Attribute
 	{
-		public RuntimeInitializeLoadType loadType { get; }
-		public RuntimeInitializeOnLoadMethodAttribute() { loadType = RuntimeInitializeLoadType.AfterSceneLoad; }
-		public RuntimeInitializeOnLoadMethodAttribute(RuntimeInitializeLoadType loadType) { this.loadType = loadType; }
+		public RuntimeInitializeOnLoadMethodAttribute(RuntimeInitializeLoadType loadType) { }
 	}
 }

@@ -9,19 +9,14 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Console.WriteLine(message); }
-		public static void Log(object message, Object context) { Console.WriteLine(message); }
 		public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
-		public static void LogError(object message, Object context) { LogError(message); }
 		public static void LogException(Exception exception) { Console.Error.WriteLine("Exception: " + exception); }
 	}
 
 	public static class Application
 	{
 		public static string productName = "Game";
-		public static string version = "1.0";
-		public static bool quitRequested;
 		public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
 		public static string persistentDataPath
 		{
@@ -34,13 +29,12 @@ namespace UnityEngine
 				return p;
 			}
 		}
-		public static void Quit() { quitRequested = true; }
+		public static void Quit() { }
 	}
 
 	public struct Resolution
 	{
 		public int width, height, refreshRate;
-		public override string ToString() { return width + " x " + height + " @ " + refreshRate + "Hz"; }
 	}
 
 	public static class Screen
@@ -59,7 +53,7 @@ namespace UnityEngine
 		}
 	}
 
-	public enum CursorLockMode { None, Locked, Confined }
+	public enum CursorLockMode { None, Locked }
 	public static class Cursor
 	{
 		public static CursorLockMode lockState;
@@ -70,9 +64,7 @@ namespace UnityEngine
 	{
 		public static string[] names = { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" };
 		public static int vSyncCount;
-		static int level = 3;
-		public static void SetQualityLevel(int index) { level = index; }
-		public static int GetQualityLevel() { return level; }
+		public static void SetQualityLevel(int index) { }
 	}
 
 	public static class RenderSettings
@@ -154,7 +146,6 @@ namespace UnityEngine
 
 		public static bool HasKey(string key) { var d = Data; return d.ints.ContainsKey(key) || d.floats.ContainsKey(key) || d.strings.ContainsKey(key); }
 		public static void DeleteKey(string key) { var d = Data; d.ints.Remove(key); d.floats.Remove(key); d.strings.Remove(key); Save(); }
-		public static void DeleteAll() { store = new Store(); Save(); }
 
 		static void Set<T>(Dictionary<string, T> into, string key, T value)
 		{
@@ -184,13 +175,12 @@ namespace UnityEngine.SceneManagement
 	public struct Scene
 	{
 		public string name { get; }
-		public int buildIndex { get; }
-		internal Scene(string name, int buildIndex) { this.name = name; this.buildIndex = buildIndex; }
+		internal Scene(string name) { this.name = name; }
 	}
 
 	public static class SceneManager
 	{
-		internal static Scene active = new Scene("", -1);
+		internal static Scene active = new Scene("");
 		/// <summary>Builds the named scene's objects (set by the example/tests).</summary>
 		public static Action<string> sceneBuilder;
 		/// <summary>Scene names by build index.</summary>
@@ -208,10 +198,10 @@ namespace UnityEngine.SceneManagement
 		}
 		public static void LoadScene(string sceneName)
 		{
-			EngineLoop.RuntimeInit(true);
+			EngineLoop.RuntimeInit();
 			foreach (var go in EngineLoop.objects.ToArray())
 				if (go.tr.parentTr == null && !go.dontDestroy && go.IsLive) EngineLoop.DestroyNow(go);
-			active = new Scene(sceneName, buildScenes.IndexOf(sceneName));
+			active = new Scene(sceneName);
 			EngineLoop.holdAwake++;
 			try { sceneBuilder?.Invoke(sceneName); }
 			catch (Exception e) { Debug.LogException(e); }
@@ -219,7 +209,6 @@ namespace UnityEngine.SceneManagement
 			if (EngineLoop.holdAwake == 0)
 				foreach (var go in EngineLoop.objects.ToArray())
 					if (go.tr.parentTr == null && go.IsLive && go.activeSelf) EngineLoop.AwakenTree(go);
-			EngineLoop.RuntimeInit(false);
 		}
 	}
 }

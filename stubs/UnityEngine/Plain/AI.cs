@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine (plain; written from the game's calls, not from Unity).
 namespace UnityEngine.AI
 {
-	public enum NavMeshCollectGeometry { RenderMeshes, PhysicsColliders }
+	public enum NavMeshCollectGeometry { PhysicsColliders }
 
 	// No navmesh: the agent walks straight at its destination at speed, facing where it goes.
 	public class NavMeshAgent : MonoBehaviour

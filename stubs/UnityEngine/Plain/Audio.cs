@@ -53,9 +53,7 @@ namespace UnityEngine.Audio
 {
 	public class AudioMixer : Object
 	{
-		readonly System.Collections.Generic.Dictionary<string, float> values = new System.Collections.Generic.Dictionary<string, float>();
-		public bool SetFloat(string name, float value) { values[name] = value; return true; }
-		public bool GetFloat(string name, out float value) { return values.TryGetValue(name, out value); }
+		public bool SetFloat(string name, float value) { return true; }
 	}
 
 	public class AudioMixerGroup : Object

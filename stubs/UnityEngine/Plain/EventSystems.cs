@@ -4,7 +4,6 @@ namespace UnityEngine.EventSystems
 	public class EventSystem : MonoBehaviour
 	{
 		public static EventSystem current { get { return FindObjectOfType<EventSystem>(); } }
-		public GameObject currentSelectedGameObject { get; private set; }
-		public void SetSelectedGameObject(GameObject selected) { currentSelectedGameObject = selected; }
+		public void SetSelectedGameObject(GameObject selected) { }
 	}
 }

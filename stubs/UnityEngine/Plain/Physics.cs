@@ -3,11 +3,7 @@ namespace UnityEngine
 {
 	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
 
-	public struct Ray
-	{
-		public Vector3 origin, direction;
-		public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
-	}
+	public struct Ray { }
 
 	public struct RaycastHit
 	{
@@ -23,8 +19,7 @@ namespace UnityEngine
 
 	public struct LayerMask
 	{
-		public int value;
-		public static implicit operator LayerMask(int value) { return new LayerMask { value = value }; }
+		public static implicit operator LayerMask(int value) { return new LayerMask(); }
 	}
 
 	// Nothing is simulated: casts hit nothing and overlaps find nothing.

@@ -30,7 +30,7 @@ namespace UnityEngine
 		public RenderingPath renderingPath = RenderingPath.UsePlayerSettings;
 		// Nothing is rendered: every world point maps to the bottom-left corner of the screen.
 		public Vector3 WorldToScreenPoint(Vector3 position) { return Vector3.zero; }
-		public Ray ViewportPointToRay(Vector3 pos) { return new Ray(transform.position, transform.forward); }
+		public Ray ViewportPointToRay(Vector3 pos) { return new Ray(); }
 	}
 
 	public class Light : Behaviour
@@ -98,8 +98,6 @@ namespace UnityEngine
 		public void SetInteger(string name, int value) { parameters[name] = value; }
 		public void SetTrigger(string name) { parameters[name] = true; }
 		public bool GetBool(string name) { return parameters.TryGetValue(name, out var v) && v is bool b && b; }
-		public float GetFloat(string name) { return parameters.TryGetValue(name, out var v) && v is float f ? f : 0f; }
-		public int GetInteger(string name) { return parameters.TryGetValue(name, out var v) && v is int i ? i : 0; }
 	}
 }
 

@@ -43,42 +43,21 @@ namespace UnityEngine.UI
 
 	public class Toggle : Selectable
 	{
-		public class ToggleEvent : UnityEvent<bool> { }
-		public ToggleEvent onValueChanged = new ToggleEvent();
-		[SerializeField] bool m_IsOn;
-		public bool isOn
-		{
-			get { return m_IsOn; }
-			set { if (m_IsOn == value) return; m_IsOn = value; onValueChanged.Invoke(value); }
-		}
+		public bool isOn;
 	}
 
 	public class ToggleGroup : MonoBehaviour { }
 
 	public class Slider : Selectable
 	{
-		public class SliderEvent : UnityEvent<float> { }
-		public SliderEvent onValueChanged = new SliderEvent();
 		public float minValue = 0f;
 		public float maxValue = 1f;
 		[SerializeField] float m_Value;
-		public float value
-		{
-			get { return m_Value; }
-			set
-			{
-				float v = Mathf.Clamp(value, minValue, maxValue);
-				if (m_Value == v) return;
-				m_Value = v;
-				onValueChanged.Invoke(v);
-			}
-		}
+		public float value { get { return m_Value; } set { m_Value = Mathf.Clamp(value, minValue, maxValue); } }
 	}
 
 	public class InputField : Selectable
 	{
-		public class SubmitEvent : UnityEvent<string> { }
-		public SubmitEvent onEndEdit = new SubmitEvent();
 		public string text = "";
 		public void ActivateInputField() { }
 	}
