@@ -283,6 +283,7 @@ public class JobTests : EngineTest
 	{
 		Round();
 		DoorScript door = Object.FindObjectsOfType<DoorScript>().First(d => d.ClearanceLevel < 6);
+		EngineLoop.Run(1f); // past the cooldown of a door the generation opened
 		bool was = door.isOpened;
 		door.InteractWithDoor();
 		door.InteractWithDoor();
