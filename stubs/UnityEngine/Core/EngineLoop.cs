@@ -22,6 +22,7 @@ namespace UnityEngine
 		internal static readonly List<(Object obj, float at)> pendingDestroys = new List<(Object, float)>();
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		internal static readonly List<Invocation> invokes = new List<Invocation>();
+		internal static readonly List<(Animator animator, string method, object argument, float at)> clipEvents = new List<(Animator, string, object, float)>();
 		internal static int holdAwake;
 		static bool initDone;
 
@@ -51,6 +52,9 @@ namespace UnityEngine
 					Debug.LogError("Trying to Invoke method: " + inv.owner.GetType().Name + "." + inv.method + " couldn't be called.");
 				else Call(inv.owner, inv.method);
 			}
+			foreach (var e in clipEvents.ToArray())
+				if (e.at <= Time.time && clipEvents.Remove(e) && e.animator.enabled && e.animator.gameObject.activeInHierarchy && e.animator.gameObject.IsLive)
+					SendMessage(e.animator.gameObject, e.method, e.argument);
 			foreach (var b in Running()) if (b.started && b.enabled) Call(b, "LateUpdate");
 			foreach (var co in coroutines.ToArray()) if (!co.done && co.waitFor is WaitForEndOfFrame) Step(co);
 			coroutines.RemoveAll(c => c.done);
@@ -87,6 +91,7 @@ namespace UnityEngine
 			pendingDestroys.Clear();
 			coroutines.Clear();
 			invokes.Clear();
+			clipEvents.Clear();
 			holdAwake = 0;
 			initDone = false;
 			Time.time = Time.deltaTime = 0f;
@@ -158,6 +163,26 @@ namespace UnityEngine
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return; }
 			catch (Exception e) { Debug.LogException(e); return; }
 			if (r is IEnumerator routine && b is MonoBehaviour mb && !b.destroyed) mb.StartCoroutine(routine);
+		}
+
+		/// <summary>Calls the method of that name, with no parameter or with the argument, on each enabled script of g.</summary>
+		internal static void SendMessage(GameObject g, string name, object argument)
+		{
+			foreach (var c in g.components.ToArray())
+			{
+				if (!(c is MonoBehaviour mb) || c.destroyed || !mb.enabled) continue;
+				for (var t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+				{
+					var m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+						.FirstOrDefault(x => x.Name == name && x.GetParameters().Length <= 1 && !x.IsGenericMethod);
+					if (m == null) continue;
+					var ps = m.GetParameters();
+					object[] args = ps.Length == 0 ? null : new[] { argument == null ? (ps[0].ParameterType.IsValueType ? Activator.CreateInstance(ps[0].ParameterType) : null) : Convert.ChangeType(argument, ps[0].ParameterType) };
+					try { m.Invoke(mb, args); }
+					catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
+					break;
+				}
+			}
 		}
 
 		internal static void Awaken(Behaviour b)

@@ -37,22 +37,42 @@ namespace UnityEngine
 		public static void SyncTransforms() { }
 	}
 
+	// The shapes' data is local to the transform, as a scene or prefab holds it.
 	public class Collider : Component
 	{
-		public bool enabled = true;
+		public bool enabled = true, isTrigger;
 		public Bounds bounds { get { return new Bounds { center = transform.position }; } }
 	}
 
-	public class BoxCollider : Collider { }
+	public class BoxCollider : Collider
+	{
+		public Vector3 center, size = Vector3.one;
+	}
 
+	public class SphereCollider : Collider
+	{
+		public Vector3 center;
+		public float radius = 0.5f;
+	}
+
+	public class CapsuleCollider : Collider
+	{
+		public Vector3 center;
+		public float radius = 0.5f, height = 2f;
+	}
+
+	// A mesh is not loaded: its local bounds stand for it.
 	public class MeshCollider : Collider
 	{
 		public bool convex;
+		public Bounds localBounds = new Bounds { size = Vector3.one };
 	}
 
 	// No physics: the ground is wherever the controller stands, so a downward motion is stopped there and it counts as grounded.
 	public class CharacterController : Collider
 	{
+		public Vector3 center;
+		public float radius = 0.5f, height = 2f;
 		public bool isGrounded { get; private set; }
 		public Vector3 velocity { get; private set; }
 		public void Move(Vector3 motion)

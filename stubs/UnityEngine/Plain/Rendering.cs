@@ -89,15 +89,44 @@ namespace UnityEngine
 		public void Play() { }
 	}
 
-	// Keeps the parameters it is given; plays nothing.
+	// A controller asset's clips, reduced to their events: setting parameter to value (a trigger: any
+	// SetTrigger) starts the clip, and method is sent to the Animator's object delay seconds later.
+	public class AnimatorClips : Object
+	{
+		internal readonly List<(string parameter, object value, float delay, string method, object argument)> events
+			= new List<(string, object, float, string, object)>();
+		public AnimatorClips On(string parameter, object value, float delay, string method, object argument = null)
+		{
+			events.Add((parameter, value, delay, method, argument));
+			return this;
+		}
+	}
+
+	// Keeps the parameters it is given; a change that starts one of its clips schedules that clip's events.
 	public class Animator : Behaviour
 	{
 		readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
-		public void SetBool(string name, bool value) { parameters[name] = value; }
+		public AnimatorClips clips;
+		public void SetBool(string name, bool value) { Change(name, value); }
 		public void SetFloat(string name, float value) { parameters[name] = value; }
-		public void SetInteger(string name, int value) { parameters[name] = value; }
-		public void SetTrigger(string name) { parameters[name] = true; }
+		public void SetInteger(string name, int value) { Change(name, value); }
+		public void SetTrigger(string name) { parameters[name] = true; StartClips(name, null); }
 		public bool GetBool(string name) { return parameters.TryGetValue(name, out var v) && v is bool b && b; }
+
+		void Change(string name, object value)
+		{
+			if (parameters.TryGetValue(name, out var old) && Equals(old, value)) return;
+			parameters[name] = value;
+			StartClips(name, value);
+		}
+
+		void StartClips(string name, object value)
+		{
+			if (clips == null || !enabled || !gameObject.activeInHierarchy) return;
+			foreach (var e in clips.events)
+				if (e.parameter == name && Equals(e.value, value))
+					EngineLoop.clipEvents.Add((this, e.method, e.argument, Time.time + e.delay));
+		}
 	}
 }
 
