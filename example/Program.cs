@@ -8,8 +8,8 @@ using UnityEngine.UI;
 namespace Example
 {
 	/// <summary>
-	/// Starts the game headless: builds the menu, presses the button the command names, then runs
-	/// frames in real time; a line on stdin is sent as a chat message.
+	/// Starts the game headless: passes the language screen and the first launch as a player does, presses
+	/// the button the command names, then runs frames in real time; a line on stdin is sent as a chat message.
 	/// </summary>
 	public static class Program
 	{
@@ -42,11 +42,15 @@ namespace Example
 			Scenes.Install();
 			SceneManager.LoadScene(0);
 			EngineLoop.Frame();
+			if (PlayerPrefs.GetInt("LanguageSelected") != 1) Scenes.Press("eng");
+			EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == Scenes.Menu, 10f);
+			EngineLoop.Frame();
 			var menu = UnityEngine.Object.FindObjectOfType<MenuCanvasScript>();
+			if (Scenes.Get<GameObject[]>(menu, "layouts")[9].activeSelf) Scenes.Press("Continue");
 			if (string.IsNullOrEmpty(PlayerPrefs.GetString("PlayerNickname")))
 			{
 				Scenes.Get<InputField>(menu, "playerNicknameInput").text = nick;
-				menu.GoFromNicknameToMain();
+				Scenes.Press("Confirm");
 			}
 			EngineLoop.Frame();
 

@@ -15,17 +15,22 @@ public class JobTests : EngineTest
 	[Fact]
 	public void Job01_FirstLaunchAndNickname()
 	{
-		MenuCanvasScript menu = Menu();
-		Assert.True(Get<GameObject[]>(menu, "layouts")[9].activeSelf);
-		menu = Menu();
+		UnityEngine.SceneManagement.SceneManager.LoadScene(0);
+		EngineLoop.Frame();
+		Scenes.Press("eng");
+		Assert.True(SimUntil(() => Scene == Scenes.Menu, 5));
+		EngineLoop.Frame();
+		MenuCanvasScript menu = Object.FindObjectOfType<MenuCanvasScript>();
 		GameObject[] layouts = Get<GameObject[]>(menu, "layouts");
+		Assert.True(layouts[9].activeSelf);
+		Scenes.Press("Continue");
 		Assert.True(layouts[0].activeSelf);
 		var nick = Get<InputField>(menu, "playerNicknameInput");
 		nick.text = "";
-		menu.GoFromNicknameToMain();
+		Scenes.Press("Confirm");
 		Assert.Equal("You can't play without a nickname.", menu.alertText.text);
 		nick.text = "Ann";
-		menu.GoFromNicknameToMain();
+		Scenes.Press("Confirm");
 		Assert.True(layouts[1].activeSelf && !layouts[0].activeSelf);
 		Assert.Equal("Ann", PlayerPrefs.GetString("PlayerNickname"));
 	}
@@ -147,21 +152,22 @@ public class JobTests : EngineTest
 	[Fact]
 	public void Job08_LanguageAndTexts()
 	{
-		Make<PreStartCanvasScript>().SelectLanguage("eng");
-		Assert.Equal(1, PlayerPrefs.GetInt("LanguageSelected"));
-		var label = new GameObject("Label");
-		label.SetActive(false);
-		var text = label.AddComponent<Text>();
-		var loc = label.AddComponent<UITextLocScript>();
-		Set(loc, "path", "menu");
-		Set(loc, "id", 38);
-		label.SetActive(true);
-		var copyright = Make<CopyrightTextScript>();
-		var copyrightText = copyright.gameObject.AddComponent<Text>();
+		UnityEngine.SceneManagement.SceneManager.LoadScene(0);
 		EngineLoop.Frame();
-		Assert.NotEmpty(text.text);
-		Assert.Equal(UITextLocScript.GetLocalizationText("menu")[38], text.text);
-		Assert.Contains(DateTime.Now.Year.ToString(), copyrightText.text);
+		Scenes.Press("eng");
+		Assert.True(SimUntil(() => Scene == Scenes.Menu, 5));
+		Assert.Equal(1, PlayerPrefs.GetInt("LanguageSelected"));
+		EngineLoop.Frame();
+		UITextLocScript[] labels = Object.FindObjectsOfType<UITextLocScript>();
+		Assert.NotEmpty(labels);
+		foreach (UITextLocScript label in labels)
+		{
+			Assert.NotEmpty(label.GetComponent<Text>().text);
+			Assert.Equal(UITextLocScript.GetLocalizationText(Get<string>(label, "path"))[Get<int>(label, "id")], label.GetComponent<Text>().text);
+		}
+		Assert.Contains(DateTime.Now.Year.ToString(), Object.FindObjectOfType<CopyrightTextScript>().GetComponent<Text>().text);
+		UnityEngine.SceneManagement.SceneManager.LoadScene(0);
+		Assert.True(SimUntil(() => Scene == Scenes.Menu, 5));
 	}
 
 	[Fact]
