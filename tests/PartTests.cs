@@ -279,3 +279,66 @@ public class GameTimerTests : EngineTest
 		if (mode == GameMode.Hardcore && phase != 3) Assert.Equal(phase == 0, Get<GameObject>(effects, "elevatorBarrier").activeSelf);
 	}
 }
+
+public class EnginePhysicsTests : EngineTest
+{
+	static BoxCollider Box(string name, float z, int layer = 0)
+	{
+		var go = new GameObject(name) { layer = layer };
+		go.transform.position = new Vector3(0, 0, z);
+		return go.AddComponent<BoxCollider>();
+	}
+
+	[Fact]
+	public void Raycast_NearestHitSkipsTheBodyItStartsInAndMaskedLayers()
+	{
+		new GameObject("Body").AddComponent<CharacterController>();
+		BoxCollider masked = Box("Masked", 2, 9), near = Box("Near", 4);
+		Box("Far", 6);
+		Assert.True(Physics.Raycast(Vector3.zero, Vector3.forward, out RaycastHit hit, 10, ~(1 << 9)));
+		Assert.Same(near, hit.collider);
+		Assert.Equal(3.5f, hit.distance, 4);
+		Assert.True(hit.normal == new Vector3(0, 0, -1) && hit.point == new Vector3(0, 0, 3.5f));
+		Assert.False(Physics.Raycast(Vector3.zero, Vector3.forward, out hit, 3, ~(1 << 9)));
+		Assert.True(Physics.Raycast(Vector3.zero, Vector3.forward, out hit, 10, ~0));
+		Assert.Same(masked, hit.collider);
+	}
+
+	[Fact]
+	public void WalkingThroughACarrierZone_EntersThenExits()
+	{
+		Round();
+		PlayerScript p = Spawn();
+		var zone = new GameObject("Carrier");
+		zone.transform.position = p.transform.position + p.transform.forward * 3;
+		zone.transform.rotation = p.transform.rotation;
+		BoxCollider trigger = zone.AddComponent<BoxCollider>();
+		trigger.isTrigger = true;
+		trigger.size = new Vector3(4, 4, 2);
+		zone.AddComponent<ParentScript>();
+		Input.SetAxis("Vertical", 1);
+		Assert.True(SimUntil(() => p.transform.parent == zone.transform, 5), "entered");
+		Assert.True(SimUntil(() => p.transform.parent == null, 5), "left");
+	}
+
+	[Fact]
+	public void ClipEvent_ReachesTheWeaponAfterItsDelay()
+	{
+		var weapon = new GameObject("Pistol");
+		weapon.SetActive(false);
+		var ws = weapon.AddComponent<WeaponScript>();
+		ws.enabled = false;
+		ws.canShoot = true;
+		var model = new GameObject("Model");
+		model.transform.SetParent(weapon.transform, false);
+		var anim = model.AddComponent<Animator>();
+		model.AddComponent<AnimationEventReceiver>();
+		anim.clips = new AnimatorClips().On("Interact", null, 0.5f, "SetCanShoot", 0);
+		weapon.SetActive(true);
+		anim.SetTrigger("Interact");
+		EngineLoop.Run(0.4f);
+		Assert.True(ws.canShoot);
+		EngineLoop.Run(0.2f);
+		Assert.False(ws.canShoot);
+	}
+}

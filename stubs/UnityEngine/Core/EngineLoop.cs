@@ -45,6 +45,7 @@ namespace UnityEngine
 				if (!b.started && b.enabled) { b.started = true; Call(b, "Start"); }
 			foreach (var b in Running()) if (b.started && b.enabled) Call(b, "Update");
 			foreach (var co in coroutines.ToArray()) if (!co.done && !(co.waitFor is WaitForEndOfFrame) && Ready(co)) Step(co);
+			Physics.SendTriggerMessages();
 			foreach (var inv in invokes.ToArray())
 			{
 				if (inv.at > Time.time || !invokes.Remove(inv) || inv.owner.destroyed) continue;
@@ -56,6 +57,7 @@ namespace UnityEngine
 				if (e.at <= Time.time && clipEvents.Remove(e) && e.animator.enabled && e.animator.gameObject.activeInHierarchy && e.animator.gameObject.IsLive)
 					SendMessage(e.animator.gameObject, e.method, e.argument);
 			foreach (var b in Running()) if (b.started && b.enabled) Call(b, "LateUpdate");
+			foreach (var b in Running()) if (b.started && b.enabled) Call(b, "OnGUI");
 			foreach (var co in coroutines.ToArray()) if (!co.done && co.waitFor is WaitForEndOfFrame) Step(co);
 			coroutines.RemoveAll(c => c.done);
 			foreach (var d in pendingDestroys.ToArray())
@@ -92,6 +94,7 @@ namespace UnityEngine
 			coroutines.Clear();
 			invokes.Clear();
 			clipEvents.Clear();
+			Physics.touching.Clear();
 			holdAwake = 0;
 			initDone = false;
 			Time.time = Time.deltaTime = 0f;
@@ -177,7 +180,8 @@ namespace UnityEngine
 						.FirstOrDefault(x => x.Name == name && x.GetParameters().Length <= 1 && !x.IsGenericMethod);
 					if (m == null) continue;
 					var ps = m.GetParameters();
-					object[] args = ps.Length == 0 ? null : new[] { argument == null ? (ps[0].ParameterType.IsValueType ? Activator.CreateInstance(ps[0].ParameterType) : null) : Convert.ChangeType(argument, ps[0].ParameterType) };
+					object[] args = ps.Length == 0 ? null : new[] { argument == null ? (ps[0].ParameterType.IsValueType ? Activator.CreateInstance(ps[0].ParameterType) : null)
+						: ps[0].ParameterType.IsInstanceOfType(argument) ? argument : Convert.ChangeType(argument, ps[0].ParameterType) };
 					try { m.Invoke(mb, args); }
 					catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
 					break;

@@ -8,20 +8,21 @@ namespace UnityEngine
 		public GUIStyle label = new GUIStyle();
 	}
 
-	// Nothing is drawn: calls keep what is set and return defaults (no button is ever pressed).
+	// Nothing is drawn: calls keep what is set; a window's contents are laid out at once, and a
+	// button is pressed when a click on its text was queued with Input.ClickGUI.
 	public static class GUI
 	{
 		public delegate void WindowFunction(int id);
 		public static GUISkin skin = new GUISkin();
 		public static Color color = Color.white;
 		public static void Label(Rect position, string text, GUIStyle style) { }
-		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text) { return clientRect; }
+		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text) { func(id); return clientRect; }
 	}
 
 	public static class GUILayout
 	{
 		public static void Label(string text) { }
-		public static bool Button(string text) { return false; }
+		public static bool Button(string text) { return Input.TakeClick(text); }
 	}
 
 	public static class ScreenCapture

@@ -1,4 +1,5 @@
 // Stand-in for the Unity engine (plain; written from the game's calls, not from Unity).
+using System;
 using System.Collections.Generic;
 using UnityEngine.Rendering;
 
@@ -30,7 +31,14 @@ namespace UnityEngine
 		public RenderingPath renderingPath = RenderingPath.UsePlayerSettings;
 		// Nothing is rendered: every world point maps to the bottom-left corner of the screen.
 		public Vector3 WorldToScreenPoint(Vector3 position) { return Vector3.zero; }
-		public Ray ViewportPointToRay(Vector3 pos) { return new Ray(); }
+		// From the camera through the point of the view (0..1 across and up): the view spans
+		// fieldOfView degrees from bottom to top and the screen's aspect across.
+		public Ray ViewportPointToRay(Vector3 pos)
+		{
+			float up = MathF.Tan(fieldOfView * Mathf.Deg2Rad / 2f), across = up * Screen.width / Screen.height;
+			var local = new Vector3((pos.x * 2f - 1f) * across, (pos.y * 2f - 1f) * up, 1f);
+			return new Ray(transform.position, transform.rotation * local);
+		}
 	}
 
 	public class Light : Behaviour
