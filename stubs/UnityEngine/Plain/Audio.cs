@@ -40,12 +40,33 @@ namespace UnityEngine
 		public void PlayOneShot(AudioClip clip, float volumeScale) { }
 	}
 
+	// A device: plain stand-in. One microphone that hears silence. A recording is a clip of the
+	// asked length whose write position moves on with game time since Start, wrapping round when
+	// it loops; its samples are all zero, so the clip holds no buffer.
 	public static class Microphone
 	{
-		public static string[] devices { get { return new string[0]; } }
-		public static AudioClip Start(string deviceName, bool loop, int lengthSec, int frequency) { return null; }
-		public static int GetPosition(string deviceName) { return 0; }
-		public static void End(string deviceName) { }
+		static AudioClip recording;
+		static bool looping;
+		static float startedAt;
+
+		public static string[] devices { get { return new[] { "Microphone" }; } }
+
+		public static AudioClip Start(string deviceName, bool loop, int lengthSec, int frequency)
+		{
+			recording = new AudioClip { samples = lengthSec * frequency, frequency = frequency, name = "Microphone" };
+			looping = loop;
+			startedAt = Time.time;
+			return recording;
+		}
+
+		public static int GetPosition(string deviceName)
+		{
+			if (recording == null || recording.samples == 0) return 0;
+			long heard = (long)((Time.time - startedAt) * recording.frequency);
+			return (int)(looping ? heard % recording.samples : System.Math.Min(heard, recording.samples));
+		}
+
+		public static void End(string deviceName) { recording = null; }
 	}
 }
 

@@ -25,9 +25,13 @@ namespace UnityEngine
 		public static bool Button(string text) { return Input.TakeClick(text); }
 	}
 
+	// The renderer is not rebuilt: a screenshot is a blank placeholder, one black pixel as a PNG.
 	public static class ScreenCapture
 	{
-		public static void CaptureScreenshot(string filename) { }
-		public static void CaptureScreenshot(string filename, int superSize) { }
+		static readonly byte[] blank = System.Convert.FromBase64String(
+			"iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAAAAAA6fptVAAAACklEQVR4nGNgAAAAAgABSK+kcQAAAABJRU5ErkJggg==");
+
+		public static void CaptureScreenshot(string filename) { System.IO.File.WriteAllBytes(filename, blank); }
+		public static void CaptureScreenshot(string filename, int superSize) { CaptureScreenshot(filename); }
 	}
 }
