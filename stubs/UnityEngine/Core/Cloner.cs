@@ -12,7 +12,7 @@ namespace UnityEngine
 		internal static Object Clone(Object original, Transform parent, (Vector3 pos, Quaternion rot)? place)
 		{
 			if (ReferenceEquals(original, null) || original.destroyed)
-				throw new ArgumentException("The Object you want to instantiate is null.");
+				throw new ArgumentException("Instantiate was given no object: it is null or destroyed.");
 			var srcGo = original as GameObject ?? (original as Component)?.gameObject;
 			if (srcGo == null)
 			{

@@ -12,7 +12,7 @@ namespace UnityEngine
 	public static class Time
 	{
 		public static float time, deltaTime;
-		public static int frameCount;
+		internal static int frameCount;
 	}
 
 	/// <summary>Drives the frames: lifecycle messages, coroutines, Invoke timers and destroys.</summary>
@@ -50,7 +50,7 @@ namespace UnityEngine
 			{
 				if (inv.at > Time.time || !invokes.Remove(inv) || inv.owner.destroyed) continue;
 				if (FindMethod(inv.owner.GetType(), inv.method) == null)
-					Debug.LogError("Trying to Invoke method: " + inv.owner.GetType().Name + "." + inv.method + " couldn't be called.");
+					Debug.LogError("Invoke: " + inv.owner.GetType().Name + " has no method " + inv.method + " to call.");
 				else Call(inv.owner, inv.method);
 			}
 			foreach (var e in clipEvents.ToArray())

@@ -24,6 +24,9 @@ namespace UnityEngine
 
 	public struct Vector3
 	{
+		// Lengths are metres: points closer than a micrometre are the same place, and a vector
+		// shorter than that has no direction worth keeping.
+		const float Micrometre = 1e-6f;
 		public float x, y, z;
 		public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
 		public Vector3(float x, float y) { this.x = x; this.y = y; z = 0; }
@@ -35,28 +38,29 @@ namespace UnityEngine
 		public static Vector3 right => new Vector3(1, 0, 0);
 		public float sqrMagnitude => x * x + y * y + z * z;
 		public float magnitude => MathF.Sqrt(sqrMagnitude);
-		public Vector3 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
+		public Vector3 normalized { get { float m = magnitude; return m > Micrometre ? this / m : zero; } }
 		public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
 		public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
 		public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
 		public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
 		public static Vector3 operator *(float d, Vector3 a) => new Vector3(a.x * d, a.y * d, a.z * d);
 		public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
-		public static bool operator ==(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 1e-10f;
+		public static bool operator ==(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < Micrometre * Micrometre;
 		public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
 		public override bool Equals(object o) => o is Vector3 v && x == v.x && y == v.y && z == v.z;
 		public override int GetHashCode() => HashCode.Combine(x, y, z);
 		public override string ToString() => $"({x:F1}, {y:F1}, {z:F1})";
-		public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
-		public static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
-		public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
+		internal static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
+		internal static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
+		internal static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
 		public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
 		public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
 		public static Vector3 ClampMagnitude(Vector3 v, float max) => v.sqrMagnitude > max * max ? v.normalized * max : v;
 		public static float Angle(Vector3 a, Vector3 b)
 		{
+			// A zero vector points nowhere: it makes no angle.
 			float d = MathF.Sqrt(a.sqrMagnitude * b.sqrMagnitude);
-			if (d < 1e-15f) return 0f;
+			if (d == 0f) return 0f;
 			return MathF.Acos(Mathf.Clamp(Dot(a, b) / d, -1f, 1f)) * Mathf.Rad2Deg;
 		}
 		public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 velocity, float smoothTime)
@@ -74,7 +78,7 @@ namespace UnityEngine
 		public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
 		public static Quaternion identity => new Quaternion(0, 0, 0, 1);
 
-		public static Quaternion AngleAxis(float angle, Vector3 axis)
+		internal static Quaternion AngleAxis(float angle, Vector3 axis)
 		{
 			axis = axis.normalized;
 			float h = angle * Mathf.Deg2Rad * 0.5f, s = MathF.Sin(h);
@@ -118,8 +122,8 @@ namespace UnityEngine
 			return v + q.w * t + Vector3.Cross(u, t);
 		}
 
-		public static Quaternion Inverse(Quaternion q) => new Quaternion(-q.x, -q.y, -q.z, q.w);
-		public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
+		internal static Quaternion Inverse(Quaternion q) => new Quaternion(-q.x, -q.y, -q.z, q.w);
+		static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
 		Quaternion Normalized()
 		{
 			float m = MathF.Sqrt(Dot(this, this));
@@ -173,27 +177,35 @@ namespace UnityEngine
 		public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
 		public static float Clamp01(float v) => Clamp(v, 0f, 1f);
 		public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-		public static float Repeat(float t, float length) => Clamp(t - MathF.Floor(t / length) * length, 0f, length);
+		// What is left of t after taking out whole lengths, counted up from 0: always in [0, length).
+		public static float Repeat(float t, float length)
+		{
+			float left = t % length;
+			if (left < 0f) left += length;
+			return left < length ? left : 0f;
+		}
+		// Eases from one value to the other along the cubic that sets off and arrives with no speed.
 		public static float SmoothStep(float from, float to, float t)
 		{
 			t = Clamp01(t);
-			t = -2f * t * t * t + 3f * t * t;
-			return to * t + from * (1f - t);
+			return from + (to - from) * t * t * (3f - 2f * t);
 		}
+		/// <summary>
+		/// Follows target like a critically damped spring that settles in about smoothTime. With
+		/// w = 2 / smoothTime, the gap x = current - target and its speed v obey x'' = -2w x' - w² x,
+		/// whose solution over a step dt is x(dt) = (x + (v + w x) dt) e^(-w dt) and
+		/// v(dt) = (v - w (v + w x) dt) e^(-w dt). A step that would carry past the target stops on it.
+		/// </summary>
 		public static float SmoothDamp(float current, float target, ref float velocity, float smoothTime)
 		{
 			float dt = Time.deltaTime;
 			if (dt <= 0f) return current;
-			smoothTime = Max(0.0001f, smoothTime);
-			float o = 2f / smoothTime, x = o * dt;
-			float e = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
-			float change = current - target, orig = target;
-			target = current - change;
-			float temp = (velocity + o * change) * dt;
-			velocity = (velocity - o * temp) * e;
-			float r = target + (change + temp) * e;
-			if (orig - current > 0f == r > orig) { r = orig; velocity = (r - orig) / dt; }
-			return r;
+			if (smoothTime <= 0f) { velocity = 0f; return target; }
+			float w = 2f / smoothTime, gap = current - target, push = velocity + w * gap;
+			float fade = MathF.Exp(-w * dt), next = (gap + push * dt) * fade;
+			if (next * gap < 0f) { velocity = 0f; return target; }
+			velocity = (velocity - w * push * dt) * fade;
+			return target + next;
 		}
 	}
 
@@ -203,7 +215,6 @@ namespace UnityEngine
 		public Color(float r, float g, float b, float a = 1f) { this.r = r; this.g = g; this.b = b; this.a = a; }
 		public static Color white => new Color(1, 1, 1);
 		public static Color green => new Color(0, 1, 0);
-		public override string ToString() => $"RGBA({r:F3}, {g:F3}, {b:F3}, {a:F3})";
 	}
 
 	public static class ColorUtility

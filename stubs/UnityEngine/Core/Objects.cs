@@ -216,17 +216,17 @@ namespace UnityEngine
 			set { localRotation = parentTr == null ? value : Quaternion.Inverse(parentTr.rotation) * value; }
 		}
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-		public Vector3 lossyScale { get { return parentTr == null ? localScale : Vector3.Scale(parentTr.lossyScale, localScale); } }
+		internal Vector3 lossyScale { get { return parentTr == null ? localScale : Vector3.Scale(parentTr.lossyScale, localScale); } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
 		public Vector3 right { get { return rotation * Vector3.right; } }
 		public Vector3 up { get { return rotation * Vector3.up; } }
 
-		public Vector3 TransformPoint(Vector3 p)
+		internal Vector3 TransformPoint(Vector3 p)
 		{
 			var v = localPosition + localRotation * Vector3.Scale(localScale, p);
 			return parentTr == null ? v : parentTr.TransformPoint(v);
 		}
-		public Vector3 InverseTransformPoint(Vector3 p)
+		internal Vector3 InverseTransformPoint(Vector3 p)
 		{
 			var v = parentTr == null ? p : parentTr.InverseTransformPoint(p);
 			v = Quaternion.Inverse(localRotation) * (v - localPosition);
@@ -294,7 +294,7 @@ namespace UnityEngine
 		{
 			if (!go.IsLive || !go.activeInHierarchy)
 			{
-				Debug.LogError("Coroutine couldn't be started because the game object '" + go.name + "' is inactive!");
+				Debug.LogError("StartCoroutine on " + go.name + ": the object is not active, so the routine is not run.");
 				return null;
 			}
 			var co = new Coroutine { owner = this };

@@ -11,14 +11,15 @@ namespace UnityEngine
 		public static void Log(object message) { Console.WriteLine(message); }
 		public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
 		public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
-		public static void LogException(Exception exception) { Console.Error.WriteLine("Exception: " + exception); }
+		internal static void LogException(Exception exception) { Console.Error.WriteLine("Exception: " + exception); }
 	}
 
 	public static class Application
 	{
 		public static string productName = "Game";
 		public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
-		public static string persistentDataPath
+		// The folder for saved data: UNITY_PERSISTENT_DATA, or one under the user's home.
+		internal static string persistentDataPath
 		{
 			get
 			{

@@ -4,12 +4,12 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+	public enum ForceMode { Impulse }
 
 	public struct Ray
 	{
-		public Vector3 origin, direction;
-		public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
+		internal Vector3 origin, direction;
+		internal Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
 	}
 
 	public struct RaycastHit
@@ -27,7 +27,7 @@ namespace UnityEngine
 
 	public struct LayerMask
 	{
-		public int value;
+		internal int value;
 		public static implicit operator LayerMask(int value) { return new LayerMask { value = value }; }
 	}
 

@@ -52,8 +52,8 @@ namespace UnityEngine.UI
 	{
 		public float minValue = 0f;
 		public float maxValue = 1f;
-		[SerializeField] float m_Value;
-		public float value { get { return m_Value; } set { m_Value = Mathf.Clamp(value, minValue, maxValue); } }
+		[SerializeField] float current;
+		public float value { get { return current; } set { current = Mathf.Clamp(value, minValue, maxValue); } }
 	}
 
 	public class InputField : Selectable
