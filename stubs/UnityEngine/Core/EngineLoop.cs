@@ -12,7 +12,7 @@ namespace UnityEngine
 	public static class Time
 	{
 		public static float time, deltaTime;
-		public static int frameCount;
+		internal static int frameCount;
 	}
 
 	/// <summary>Drives the frames: lifecycle messages, coroutines, Invoke timers and destroys.</summary>
@@ -45,17 +45,19 @@ namespace UnityEngine
 				if (!b.started && b.enabled) { b.started = true; Call(b, "Start"); }
 			foreach (var b in Running()) if (b.started && b.enabled) Call(b, "Update");
 			foreach (var co in coroutines.ToArray()) if (!co.done && !(co.waitFor is WaitForEndOfFrame) && Ready(co)) Step(co);
+			Physics.SendTriggerMessages();
 			foreach (var inv in invokes.ToArray())
 			{
 				if (inv.at > Time.time || !invokes.Remove(inv) || inv.owner.destroyed) continue;
 				if (FindMethod(inv.owner.GetType(), inv.method) == null)
-					Debug.LogError("Trying to Invoke method: " + inv.owner.GetType().Name + "." + inv.method + " couldn't be called.");
+					Debug.LogError("Invoke: " + inv.owner.GetType().Name + " has no method " + inv.method + " to call.");
 				else Call(inv.owner, inv.method);
 			}
 			foreach (var e in clipEvents.ToArray())
 				if (e.at <= Time.time && clipEvents.Remove(e) && e.animator.enabled && e.animator.gameObject.activeInHierarchy && e.animator.gameObject.IsLive)
 					SendMessage(e.animator.gameObject, e.method, e.argument);
 			foreach (var b in Running()) if (b.started && b.enabled) Call(b, "LateUpdate");
+			foreach (var b in Running()) if (b.started && b.enabled) Call(b, "OnGUI");
 			foreach (var co in coroutines.ToArray()) if (!co.done && co.waitFor is WaitForEndOfFrame) Step(co);
 			coroutines.RemoveAll(c => c.done);
 			foreach (var d in pendingDestroys.ToArray())
@@ -92,6 +94,7 @@ namespace UnityEngine
 			coroutines.Clear();
 			invokes.Clear();
 			clipEvents.Clear();
+			Physics.touching.Clear();
 			holdAwake = 0;
 			initDone = false;
 			Time.time = Time.deltaTime = 0f;
@@ -177,7 +180,8 @@ namespace UnityEngine
 						.FirstOrDefault(x => x.Name == name && x.GetParameters().Length <= 1 && !x.IsGenericMethod);
 					if (m == null) continue;
 					var ps = m.GetParameters();
-					object[] args = ps.Length == 0 ? null : new[] { argument == null ? (ps[0].ParameterType.IsValueType ? Activator.CreateInstance(ps[0].ParameterType) : null) : Convert.ChangeType(argument, ps[0].ParameterType) };
+					object[] args = ps.Length == 0 ? null : new[] { argument == null ? (ps[0].ParameterType.IsValueType ? Activator.CreateInstance(ps[0].ParameterType) : null)
+						: ps[0].ParameterType.IsInstanceOfType(argument) ? argument : Convert.ChangeType(argument, ps[0].ParameterType) };
 					try { m.Invoke(mb, args); }
 					catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
 					break;
