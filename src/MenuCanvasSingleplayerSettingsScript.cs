@@ -58,6 +58,7 @@ public class MenuCanvasSingleplayerSettingsScript : MonoBehaviour
 		SettingsManagerScript.SP_randSpawns = this.RandomSpawns.isOn;
 		SettingsManagerScript.SP_gamemods = this.Gamemods.isOn;
 		SettingsManagerScript.SP_mapSize = (int)this.mapSize.value;
+		SettingsManagerScript.SP_gamemode = this.winCondsToggles.FindLastIndex(toggle => toggle.isOn);
 		// The raw slider value is stored, not the value plus 2 that the label shows.
 		SettingsManagerScript.SP_docsAmount = (int)this.docsAmnt.value;
 		LobbyNetworkManagerScript._instance.StartHost();

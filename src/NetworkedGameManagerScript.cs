@@ -365,7 +365,7 @@ public class NetworkedGameManagerScript : NetworkBehaviour
 		}
 		else
 		{
-			_instance.CallCmdApplySettings(90, new bool[4] { true, true, true, true }, new bool[7] { true, true, true, true, true, true, true }, ffire: false, botmonsters: true, randomclass: false, randomperks: false, SettingsManagerScript.SP_gamemods, voicechat: false, playerinf: false, SettingsManagerScript.SP_revivals, deployments: false, UnityEngine.Random.Range(0, 999999999), "", session: true, SettingsManagerScript.SP_mapSize, 14, SettingsManagerScript.SP_randItems, SettingsManagerScript.SP_randSpawns, SettingsManagerScript.SP_docsAmount, 29, 1);
+			_instance.CallCmdApplySettings(90, new bool[4] { true, true, true, true }, new bool[7] { true, true, true, true, true, true, true }, ffire: false, botmonsters: true, randomclass: false, randomperks: false, SettingsManagerScript.SP_gamemods, voicechat: false, playerinf: false, SettingsManagerScript.SP_revivals, deployments: false, UnityEngine.Random.Range(0, 999999999), "", session: true, SettingsManagerScript.SP_mapSize, 14, SettingsManagerScript.SP_randItems, SettingsManagerScript.SP_randSpawns, SettingsManagerScript.SP_docsAmount, 29, SettingsManagerScript.SP_gamemode);
 		}
 	}
 
@@ -1019,6 +1019,7 @@ public class NetworkedGameManagerScript : NetworkBehaviour
 		{
 			randomRoomGenerationScript.ActivateLights();
 		}
+		GeneratorStartLetThereBeLight();
 	}
 
 	static NetworkedGameManagerScript()

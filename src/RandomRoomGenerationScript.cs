@@ -67,6 +67,7 @@ public class RandomRoomGenerationScript : NetworkBehaviour
     void Start()
     {
         EndDoorScript.endDoorDict.Clear();
+        lightstotal.Clear();
     }
     #endregion
 
@@ -339,6 +340,7 @@ public class RandomRoomGenerationScript : NetworkBehaviour
             genRoom.transform.localScale = new Vector3(-1.027f, 1.027f, 1.027f);
         }
         genRoom.GetComponent<RandomRoomScript>().ChangeBundle(bundle);
+        lightstotal.AddRange(genRoom.GetComponentsInChildren<Light>());
         genRoom.GetComponent<RandomRoomScript>().SwitchLights(lights);
         return genRoom;
     }
@@ -432,7 +434,8 @@ public class RandomRoomGenerationScript : NetworkBehaviour
     {
         foreach (Light light in lightstotal)
         {
-            light.gameObject.SetActive(true);
+            // Rooms removed for overlapping leave destroyed lights behind.
+            if (light != null) light.gameObject.SetActive(true);
         }
     }
     /// <summary>

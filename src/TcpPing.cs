@@ -44,9 +44,8 @@ public static class TcpPing
                 // pending connect.
                 if (result2.AsyncWaitHandle.WaitOne(timeoutMs))
                 {
-                    // A refused connection still completes within the timeout and is timed as a
-                    // reply.
-                    try { socket.EndConnect(result2); } catch { }
+                    // A refused connection throws here, so result stays -1.
+                    socket.EndConnect(result2);
                     sw.Stop();
                     result = (int)sw.ElapsedMilliseconds;
                 }

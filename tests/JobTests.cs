@@ -85,6 +85,7 @@ public class JobTests : EngineTest
 		Input.SetKey(KeyCode.F5, true);
 		var f5 = Object.FindObjectOfType<InGameServerBrowserIMGUI>();
 		Assert.True(EngineLoop.RunUntil(() => Get<Dictionary<MasterServerClient.ServerInfo, int>>(f5, "pings").Count == 1, 10));
+		Assert.Equal(-1, Get<Dictionary<MasterServerClient.ServerInfo, int>>(f5, "pings").Values.Single());
 		Assert.Equal("Room A", Assert.Single(Get<List<MasterServerClient.ServerInfo>>(f5, "servers")).name);
 		Input.SetKey(KeyCode.F5, false);
 		row.GetComponent<Button>().onClick.Invoke();
@@ -98,11 +99,14 @@ public class JobTests : EngineTest
 		Menu("Ann");
 		var sp = Object.FindObjectOfType<MenuCanvasSingleplayerSettingsScript>();
 		sp.mapSize.value = 48;
+		sp.winCondsToggles[1].isOn = false;
+		sp.winCondsToggles[2].isOn = true;
 		sp.StartSinglePlayer();
 		Assert.True(SimUntil(() => Mgr != null && Mgr.GameHasStarted, 10));
 		Assert.True(LocalLobby().ReadyToBegin);
 		Assert.Equal(48, Mgr.MapSize);
 		Assert.True(Mgr.SessionGame);
+		Assert.Equal(NetworkedGameManagerScript.GameMode.LastStand, Mgr.currentGameMode);
 	}
 
 	[Fact]
@@ -239,7 +243,10 @@ public class JobTests : EngineTest
 	public void Job14_GameModesAndTimer()
 	{
 		Round();
+		Light[] roomLights = Object.FindObjectsOfType<RandomRoomScript>().SelectMany(r => r.GetComponentsInChildren<Light>(true)).ToArray();
+		Assert.Contains(roomLights, l => !l.gameObject.activeSelf);
 		for (int i = 0; i < 3; i++) Mgr.AddDocument();
+		Assert.True(SimUntil(() => roomLights.All(l => l.gameObject.activeSelf), 2));
 		Assert.Equal(3, Mgr.DocumentsCollected);
 		string hq = Get<Text>(Canvas, "hqMsgs").text;
 		Assert.Contains(UITextLocScript.GetLocalizationText("hqmessages/foldersenough").Skip(1), m => hq.Contains(m));
