@@ -9,7 +9,7 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>One test per job of JOBS.md, run from the job's start as its user runs it.</summary>
+/// <summary>One test per job a player or host does with the game, run from the job's start as its user runs it.</summary>
 public class JobTests : EngineTest
 {
 	[Fact]

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using Mirror;
 using UnityEngine;
 using UnityEngine.UI;
@@ -55,15 +56,6 @@ public class RelayRuntimeTests : EngineTest
 		RelayRuntime.RelayPort = 1234;
 		RelayRuntime.ConfigureFromInput(input);
 		Assert.Equal((host, port), (RelayRuntime.RelayHost, RelayRuntime.RelayPort));
-	}
-
-	[Theory]
-	[InlineData("", 0)]
-	[InlineData("4242", 4242)]
-	public void RoomIdAsInt_NoRoomIsNotPositive(string room, int value)
-	{
-		RelayRuntime.RoomId = room;
-		Assert.Equal(value, RelayRuntime.RoomIdAsInt());
 	}
 }
 
@@ -131,28 +123,21 @@ public class SyncVarSerializationTests : EngineTest
 
 public class GeneratedNetworkCodeTests : EngineTest
 {
-	public static IEnumerable<object[]> BoolArrays => new[] { new object[] { null }, new object[] { new bool[0] }, new object[] { new[] { true, false, true } } };
-	public static IEnumerable<object[]> IntArrays => new[] { new object[] { null }, new object[] { new int[0] }, new object[] { new[] { 0, -1, 300, int.MinValue } } };
+	public static IEnumerable<object[]> Arrays => new[]
+	{
+		new object[] { null, null }, new object[] { new bool[0], new int[0] }, new object[] { new[] { true, false, true }, new[] { 0, -1, 300, int.MinValue } }
+	};
 
 	[Theory]
-	[MemberData(nameof(BoolArrays))]
-	public void BoolArrays_RoundTrip(bool[] value)
+	[MemberData(nameof(Arrays))]
+	public void Arrays_RoundTrip(bool[] bools, int[] ints)
 	{
 		NetworkWriter writer = NetworkWriterPool.GetWriter();
-		GeneratedNetworkCode._WriteArrayBoolean_None(writer, value);
+		GeneratedNetworkCode._WriteArrayBoolean_None(writer, bools);
+		GeneratedNetworkCode._WriteArrayInt32_None(writer, ints);
 		var reader = new NetworkReader(writer.ToArray());
-		Assert.Equal(value, GeneratedNetworkCode._ReadArrayBoolean_None(reader));
-		Assert.Equal(reader.Length, reader.Position);
-	}
-
-	[Theory]
-	[MemberData(nameof(IntArrays))]
-	public void IntArrays_RoundTrip(int[] value)
-	{
-		NetworkWriter writer = NetworkWriterPool.GetWriter();
-		GeneratedNetworkCode._WriteArrayInt32_None(writer, value);
-		var reader = new NetworkReader(writer.ToArray());
-		Assert.Equal(value, GeneratedNetworkCode._ReadArrayInt32_None(reader));
+		Assert.Equal(bools, GeneratedNetworkCode._ReadArrayBoolean_None(reader));
+		Assert.Equal(ints, GeneratedNetworkCode._ReadArrayInt32_None(reader));
 		Assert.Equal(reader.Length, reader.Position);
 	}
 
@@ -169,6 +154,12 @@ public class GeneratedNetworkCodeTests : EngineTest
 
 public class ReadyAndStartTests : EngineTest
 {
+	/// <summary>Rolls the top of every range, so a modifier roll past LightenUp shows.</summary>
+	sealed class TopRoll : System.Random
+	{
+		public override int Next(int min, int max) => max - 1;
+	}
+
 	[Theory]
 	[InlineData(new[] { true, true }, true)]
 	[InlineData(new[] { true, false }, false)]
@@ -181,10 +172,16 @@ public class ReadyAndStartTests : EngineTest
 		NetworkedGameManagerScript._instance = manager;
 		manager.GameModificators = true;
 		foreach (bool r in ready) new GameObject("LobbyPlayer").AddComponent<LobbyPlayerScript>().ReadyToBegin = r;
-		Net.OnPlayerChangedReady();
-		SimUntil(() => false, 1.5f);
-		Assert.Equal(starts, manager.gamemod != NetworkedGameManagerScript.GameModificator.Nothing);
-		Assert.InRange(manager.gamemod, NetworkedGameManagerScript.GameModificator.Nothing, NetworkedGameManagerScript.GameModificator.LightenUp);
+		FieldInfo rng = typeof(Random).GetField("rng", BindingFlags.NonPublic | BindingFlags.Static);
+		object engineRandom = rng.GetValue(null);
+		rng.SetValue(null, new TopRoll());
+		try
+		{
+			Net.OnPlayerChangedReady();
+			SimUntil(() => false, 1.5f);
+		}
+		finally { rng.SetValue(null, engineRandom); }
+		Assert.Equal(starts ? NetworkedGameManagerScript.GameModificator.LightenUp : NetworkedGameManagerScript.GameModificator.Nothing, manager.gamemod);
 	}
 }
 

@@ -64,8 +64,9 @@ static class Program
     {
         string path = req.Url.AbsolutePath.TrimEnd('/');
         DateTime now = DateTime.UtcNow;
-        foreach (var stale in entries.Where(e => now - e.Value.seen > timeout).Select(e => e.Key).ToList())
-            entries.Remove(stale);
+        foreach (var held in new[] { entries, pending })
+            foreach (var stale in held.Where(e => now - e.Value.seen > timeout).Select(e => e.Key).ToList())
+                held.Remove(stale);
 
         if (req.HttpMethod == "GET" && path == "/servers")
         {
@@ -94,7 +95,8 @@ static class Program
                 entry.inGame = Flag(json, "inGame", entry.inGame);
                 break;
             case "/update":
-                // An update may overtake its register: it is kept unlisted until the register arrives.
+                // An update may overtake its register: it is kept unlisted until the register arrives, or
+                // expires as a listed entry does.
                 if (entry == null) pending[key] = entry = new Entry { ip = ip, port = port };
                 entry.players = Number(json, "players", entry.players);
                 entry.inGame = Flag(json, "inGame", entry.inGame);

@@ -78,10 +78,10 @@ namespace Mirror
 
 	public class NetworkBehaviour : MonoBehaviour
 	{
-		public delegate void CmdDelegate(NetworkBehaviour obj, NetworkReader reader);
+		public delegate void RemoteCallHandler(NetworkBehaviour obj, NetworkReader reader);
 
-		static readonly Dictionary<string, CmdDelegate> commands = new Dictionary<string, CmdDelegate>();
-		static readonly Dictionary<string, CmdDelegate> rpcs = new Dictionary<string, CmdDelegate>();
+		static readonly Dictionary<string, RemoteCallHandler> commands = new Dictionary<string, RemoteCallHandler>();
+		static readonly Dictionary<string, RemoteCallHandler> rpcs = new Dictionary<string, RemoteCallHandler>();
 
 		readonly List<SyncObject> syncObjects = new List<SyncObject>();
 		NetworkIdentity identity;
@@ -145,12 +145,12 @@ namespace Mirror
 				if (initialState || reader.ReadBoolean()) syncObject.Deserialize(reader);
 		}
 
-		protected static void RegisterCommandDelegate(Type invokeClass, string cmdName, CmdDelegate func) => commands[invokeClass.FullName + "." + cmdName] = func;
-		protected static void RegisterRpcDelegate(Type invokeClass, string rpcName, CmdDelegate func) => rpcs[invokeClass.FullName + "." + rpcName] = func;
+		protected static void RegisterCommandDelegate(Type invokeClass, string cmdName, RemoteCallHandler func) => commands[invokeClass.FullName + "." + cmdName] = func;
+		protected static void RegisterRpcDelegate(Type invokeClass, string rpcName, RemoteCallHandler func) => rpcs[invokeClass.FullName + "." + rpcName] = func;
 
 		internal static void Invoke(bool rpc, string key, NetworkBehaviour target, byte[] args)
 		{
-			if (!(rpc ? rpcs : commands).TryGetValue(key, out CmdDelegate func))
+			if (!(rpc ? rpcs : commands).TryGetValue(key, out RemoteCallHandler func))
 			{
 				Debug.LogError("No handler registered for " + key);
 				return;

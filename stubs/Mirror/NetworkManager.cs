@@ -101,7 +101,7 @@ namespace Mirror
 			StopServer();
 		}
 
-		public void StopClient()
+		void StopClient()
 		{
 			if (!NetworkClient.active) return;
 			bool host = NetworkServer.active;
@@ -158,7 +158,7 @@ namespace Mirror
 		{
 			if (playerPrefab == null)
 			{
-				Debug.LogError("The PlayerPrefab is empty on the NetworkManager.");
+				Debug.LogError("No player prefab is set, so the connection gets no player.");
 				return;
 			}
 			Transform start = GetStartPosition();

@@ -92,7 +92,7 @@ namespace Mirror
 		{
 			if (!active)
 			{
-				Debug.LogError("SpawnObject for " + obj + ", NetworkServer is not active. Cannot spawn objects without an active server.");
+				Debug.LogError("No server is running, so " + obj + " was not spawned.");
 				return;
 			}
 			NetworkIdentity id = NetworkIdentity.Of(obj);
