@@ -141,12 +141,13 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
 			var r = new List<T>();
-			Collect(this, includeInactive, r);
+			Collect(this, includeInactive, r, true);
 			return r.ToArray();
 		}
-		static void Collect<T>(GameObject g, bool includeInactive, List<T> r)
+		// The object it is called on is searched even when inactive; its children only when active (or includeInactive).
+		static void Collect<T>(GameObject g, bool includeInactive, List<T> r, bool self = false)
 		{
-			if (!includeInactive && !g.activeInHierarchy) return;
+			if (!self && !includeInactive && !g.activeInHierarchy) return;
 			foreach (var c in g.components) if (c is T t && !c.destroyed) r.Add(t);
 			foreach (var ch in g.tr.children.ToArray()) Collect(ch.go, includeInactive, r);
 		}
