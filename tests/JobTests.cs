@@ -246,36 +246,55 @@ public class JobTests : EngineTest
 		Assert.True(EngineLoop.RunUntil(() => Mgr.GameTimer >= 2, 5));
 	}
 
+	/// <summary>Holds a key or button for a frame, then lets it go.</summary>
+	static void Press(Action<bool> hold)
+	{
+		hold(true);
+		EngineLoop.Frame();
+		hold(false);
+		EngineLoop.Frame();
+	}
+
 	[Fact]
 	public void Job15_PlayerLife()
 	{
 		Round();
-		PlayerScript p = Spawn();
-		Mgr.HurtPlayer(30, p.netId);
-		Assert.Equal(70f, p.PlayerHealth);
 		Mgr.NetworkSelfRevivals = true;
+		PlayerScript p = Spawn(2);
+		Mgr.HurtPlayer(50, p.netId);
+		Assert.Equal(50f, p.PlayerHealth);
+		Press(b => Input.SetKey(KeyCode.Alpha2, b));
+		Assert.True(SimUntil(() => p.wpnmgr.getCurrentWeaponScript().TypeOfAmmunition == "morphine", 2), "morphine in hand");
+		Press(b => Input.SetButton("Fire1", b));
+		Assert.True(SimUntil(() => p.PlayerHealth == 90f, 2), "morphine heals");
 		Mgr.HurtPlayer(100, p.netId);
 		Assert.True(p.KnockedOut);
 		Assert.True(Get<GameObject>(Canvas, "qteObj").activeSelf);
-		p.RevivePlayer();
-		Assert.True(SimUntil(() => !p.KnockedOut, 2));
+		for (int i = 0; i < 6; i++) Press(b => Input.SetButton("Fire1", b));
+		Assert.True(SimUntil(() => !p.KnockedOut, 2), "revived by the QTE");
+		Assert.InRange(p.PlayerHealth, 5f, 10f);
 	}
 
 	[Fact]
 	public void Job16_WeaponsAndInventory()
 	{
 		Round();
-		WeaponManager wm = Spawn().wpnmgr;
-		int[] inv = wm.GetInventoryWeapons();
-		int slot = Array.FindIndex(inv, id => id != 0);
-		Assert.True(slot >= 0, "loadout");
-		string ammo = wm.allWeapons[inv[slot]].GetComponent<WeaponScript>().TypeOfAmmunition;
-		int before = wm.ammunition[ammo];
-		wm.AddAmmunition(10, ammo);
-		Assert.Equal(before + 10, wm.ammunition[ammo]);
-		int other = (slot + 1) % inv.Length;
-		wm.SwapWeapons(slot, other);
-		Assert.Equal(inv[slot], wm.GetInventoryWeapons()[other]);
+		WeaponManager wm = Spawn(0).wpnmgr;
+		Press(b => Input.SetKey(KeyCode.Alpha1, b));
+		Assert.True(SimUntil(() => wm.getCurrentWeaponScript().TypeOfAmmunition == "9mm", 2), "pistol in hand");
+		WeaponScript pistol = wm.getCurrentWeaponScript();
+		for (int i = 0; i < 12; i++) { Press(b => Input.SetButton("Fire1", b)); EngineLoop.Run(0.2f); }
+		Assert.Equal(0, pistol.AmmoIn);
+		Press(b => Input.SetButton("Reload", b));
+		Assert.True(SimUntil(() => pistol.AmmoIn == 12 && pistol.canShoot, 2), "reloaded");
+		Assert.Equal(12, wm.ammunition["9mm"]);
+		Press(b => Input.SetButton("Drop", b));
+		Assert.True(SimUntil(() => wm.GetInventoryWeapons()[0] == 0, 2), "dropped");
+		PickupItemScript dropped = Object.FindObjectsOfType<PickupItemScript>().Single(i => i.inventoryId == 1);
+		Assert.Equal(12, dropped.AmmoIn);
+		Press(b => Input.SetButton("Interact", b));
+		Assert.True(SimUntil(() => dropped == null && wm.GetInventoryWeapons()[0] == 1, 2), "picked up again");
+		Assert.Equal(12, pistol.AmmoIn);
 	}
 
 	[Fact]
@@ -300,15 +319,13 @@ public class JobTests : EngineTest
 	public void Job18_MonsterBots()
 	{
 		Round();
-		Spawn();
-		int before = Object.FindObjectsOfType<BotScript>().Length;
+		PlayerScript p = Spawn();
 		Object.FindObjectOfType<BotManagerScript>().OnDocumentsAdd();
-		Assert.True(SimUntil(() => Object.FindObjectsOfType<BotScript>().Count(b => b.BotHealth > 0) == before + 1, 1));
-		BotScript bot = Object.FindObjectsOfType<BotScript>().Last(b => b.BotHealth > 0);
-		Mgr.HurtPlayer(bot.BotHealth + 1, bot.netId);
-		Assert.True(Get<bool>(bot, "KnockedDown"));
-		bot.StunBot();
-		Assert.Equal(10f, bot.StunTimer);
+		BotScript bot = Assert.Single(Object.FindObjectsOfType<BotScript>());
+		// The player stands in its sight; it runs at them and strikes.
+		p.transform.position = bot.transform.position + bot.transform.forward * 6.5f;
+		Assert.True(SimUntil(() => p.PlayerHealth < 100f, 5), "the bot's attack hurts");
+		Assert.True(bot.BotHealth > 0);
 	}
 
 	[Fact]
