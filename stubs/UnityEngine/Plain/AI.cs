@@ -3,10 +3,11 @@ namespace UnityEngine.AI
 {
 	public enum NavMeshCollectGeometry { PhysicsColliders }
 
-	// No navmesh: the agent walks straight at its destination at speed, facing where it goes.
+	// No navmesh: the agent walks straight at its destination at speed, facing where it goes, and
+	// stops once it is within stoppingDistance of it.
 	public class NavMeshAgent : MonoBehaviour
 	{
-		public float speed = 3.5f;
+		public float speed = 3.5f, stoppingDistance;
 		public Vector3 velocity { get; private set; }
 		public Vector3 desiredVelocity { get { return velocity; } }
 		Vector3 target;
@@ -24,6 +25,7 @@ namespace UnityEngine.AI
 			if (!hasPath) return;
 			Vector3 d = target - transform.position;
 			float dist = d.magnitude, step = speed * Time.deltaTime;
+			if (dist <= stoppingDistance) { hasPath = false; return; }
 			if (dist <= step) { transform.position = target; hasPath = false; return; }
 			velocity = d / dist * speed;
 			transform.position += velocity * Time.deltaTime;
