@@ -16,7 +16,7 @@ public class EndDoorScript : MonoBehaviour
         List<EndDoorScript> FindedList = new List<EndDoorScript>();
         FindedList.AddRange(finded);
         // Pairs only while at least two doors in the scene remain unlinked.
-        if (FindedList.Count - EndDoorsLinked >= 2)
+        if (FindedList.Count - endDoorDict.Count >= 2)
         {
             for (int i = 0; i < endDoorDict.Keys.Count; i++)
             {
@@ -28,7 +28,7 @@ public class EndDoorScript : MonoBehaviour
             }
             // The int upper bound is exclusive, so the last unpaired door is never chosen.
             EndDoorScript val = FindedList[Random.Range(0, FindedList.Count - 1)];
-            // If the draw is this door nothing is linked, yet the count still rises by two.
+            // If the draw is this door nothing is linked, and a later door draws again.
             if (val != this)
             {
                 endDoorDict.Add(this, val);
