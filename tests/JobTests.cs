@@ -316,16 +316,38 @@ public class JobTests : EngineTest
 	{
 		Round();
 		PlayerScript p = Spawn();
-		p.pl_destroy();
+		Mgr.HurtPlayer(100, p.netId); // a deadly hit, and this round has no self revivals
 		Assert.True(SimUntil(() => Mgr.localSpectator != null, 3));
 		Assert.True(p == null && Mgr.localGamePlayer == null);
-		EngineLoop.Frame();
 		Assert.NotEmpty(Get<Text>(Canvas, "SpectatorText").text);
+		Input.SetAxis("Mouse X", 2);
+		SimUntil(() => false, 0.5f);
+		Input.SetAxis("Mouse X", 0);
+		Assert.InRange(Mgr.localSpectator.MouseRotation.y, 50, 70); // 30 frames of 2 degrees: the view orbits
 	}
 
 	[Fact]
 	public void Job20_RoundEndAndRestart()
 	{
+		Round(); // single player: documents plus, the mode that ends in the cutscene
+		Spawn();
+		var fx = Object.FindObjectOfType<LocalEffectsScript>();
+		Input.SetKey(KeyCode.L, true);
+		Input.SetKey(KeyCode.F8, true); // the host's task key: the escape sequence opens the front doors
+		Assert.True(SimUntil(() => Get<GameObject>(fx, "entranceDoorsOpen").activeSelf, 1), "front doors open");
+		Input.SetKey(KeyCode.F8, false);
+		Input.SetKey(KeyCode.L, false);
+		Input.SetAxis("Vertical", -1); // out through them into the escape zone
+		Assert.True(SimUntil(() => fx.endScene.activeSelf, 10), "escaped into the ending");
+		Input.SetAxis("Vertical", 0);
+		Assert.True(LocalLobby().Escaped && Mgr.PlayerWon);
+		GameObject win = Get<GameObject>(Canvas, "WinScreenObj");
+		Assert.False(win.activeSelf);
+		Assert.True(SimUntil(() => win.activeSelf, 55), "win screen after the cutscene");
+		Assert.True(SimUntil(() => Get<GameObject>(Canvas, "ReturnToLobbyButton").activeSelf, 11));
+		Canvas.SendCmdToReturnToLobby();
+		Assert.True(SimUntil(() => Scene == Scenes.Menu && !Net.isNetworkActive, 3), "back to the menu");
+
 		Server relay = Relay();
 		LobbyPlayerScript before = HostLobby(relay.Port);
 		Mgr.NetworkRestartInterval = 2;
