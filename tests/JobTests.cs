@@ -340,7 +340,7 @@ public class JobTests : EngineTest
 		Input.SetAxis("Vertical", -1); // out through them into the escape zone
 		Assert.True(SimUntil(() => fx.endScene.activeSelf, 10), "escaped into the ending");
 		Input.SetAxis("Vertical", 0);
-		Assert.True(LocalLobby().Escaped && Mgr.PlayerWon);
+		Assert.True(Mgr.localLobbyPlayer.Escaped && Mgr.PlayerWon);
 		GameObject win = Get<GameObject>(Canvas, "WinScreenObj");
 		Assert.False(win.activeSelf);
 		Assert.True(SimUntil(() => win.activeSelf, 55), "win screen after the cutscene");
