@@ -228,9 +228,13 @@ public class JobTests : EngineTest
 		Round();
 		DoorScript[] doors = Object.FindObjectsOfType<DoorScript>();
 		Assert.NotEmpty(doors);
-		Assert.All(doors, d => { Assert.InRange(d.ClearanceLevel, 0, 5); Assert.Equal(4, d.DoorName.Length); });
-		Assert.NotEmpty(Object.FindObjectsOfType<RandomRoomScript>());
-		Assert.Equal(3, Object.FindObjectsOfType<InteractScriptNet>().Count(i => i.task == InteractScriptNet.InteractTask.DocumentPickup));
+		Assert.All(doors, d => { Assert.InRange(d.ClearanceLevel, 0, 5); Assert.Equal(4, d.DoorName.Length); Assert.Equal("Interactable", d.GetComponent<Collider>().tag); });
+		// The corridor rooms overlap nothing, so all that the map size allows stand; each door stands on a room's floor.
+		Assert.Equal(Mgr.MapSize / 3, Object.FindObjectsOfType<RandomRoomScript>().Count(r => r.name.StartsWith("Corridor")));
+		Assert.All(doors, d => Assert.True(Physics.Raycast(d.transform.position + Vector3.up, Vector3.down, out RaycastHit hit, 1.1f) && hit.collider.name == "Floor"));
+		InteractScriptNet[] docs = Object.FindObjectsOfType<InteractScriptNet>().Where(i => i.task == InteractScriptNet.InteractTask.DocumentPickup).ToArray();
+		Assert.Equal(3, docs.Length);
+		Assert.All(docs, d => Assert.Equal("Interactable", d.GetComponent<Collider>().tag));
 		Assert.Equal(3, Mgr.DocumentsAmount);
 		Assert.InRange(Object.FindObjectsOfType<Transform>().Count(t => t.name.StartsWith("RandGen_roomCorpse")), 8, 15);
 	}
@@ -239,8 +243,14 @@ public class JobTests : EngineTest
 	public void Job14_GameModesAndTimer()
 	{
 		Round();
-		for (int i = 0; i < 3; i++) Mgr.AddDocument();
+		PlayerScript p = Spawn();
+		foreach (InteractScriptNet doc in Object.FindObjectsOfType<InteractScriptNet>().Where(i => i.task == InteractScriptNet.InteractTask.DocumentPickup).OrderBy(i => i.transform.position.z))
+		{
+			WalkTo(p, doc.transform.position, 1);
+			Press("Interact");
+		}
 		Assert.Equal(3, Mgr.DocumentsCollected);
+		Assert.True(Get<bool>(Mgr, "generatorRpcSent"), "generator started");
 		string hq = Get<Text>(Canvas, "hqMsgs").text;
 		Assert.Contains(UITextLocScript.GetLocalizationText("hqmessages/foldersenough").Skip(1), m => hq.Contains(m));
 		Assert.True(EngineLoop.RunUntil(() => Mgr.GameTimer >= 2, 5));
@@ -282,18 +292,78 @@ public class JobTests : EngineTest
 	public void Job17_Interaction()
 	{
 		Round();
-		DoorScript door = Object.FindObjectsOfType<DoorScript>().First(d => d.ClearanceLevel < 6);
+		PlayerScript p = Spawn();
+		// The nearest door, its rolled clearance set to 0, opens with Interact.
+		DoorScript door = Object.FindObjectsOfType<DoorScript>().OrderBy(d => (d.transform.position - p.transform.position).sqrMagnitude).First();
+		door.NetworkClearanceLevel = 0;
 		EngineLoop.Run(1f); // past the cooldown of a door the generation opened
 		bool was = door.isOpened;
-		door.InteractWithDoor();
-		door.InteractWithDoor();
+		WalkTo(p, door.transform.position + Vector3.up, 1.5f);
+		Press("Interact");
 		Assert.NotEqual(was, door.isOpened);
-		door.HurtDoor(10000);
-		Assert.Equal(0f, door.DoorHealth);
-		InteractScriptNet doc = Object.FindObjectsOfType<InteractScriptNet>().First(i => i.task == InteractScriptNet.InteractTask.DocumentPickup);
-		doc.StartInteraction();
-		Assert.True(SimUntil(() => doc == null, 1));
-		Assert.Equal(1, Mgr.DocumentsCollected);
+		// At clearance 1 and no keycard held, Interact asks for the passcode, which the keypad enters.
+		door.NetworkClearanceLevel = 1;
+		EngineLoop.Run(1f);
+		Press("Interact");
+		Assert.True(Get<GameObject>(Canvas, "doorCodeUi").activeSelf);
+		foreach (char digit in door.Passcode.ToString()) Canvas.OnDoorLockButtonPressed(digit - '0');
+		Canvas.OnDoorLockEnterPressed();
+		Assert.Equal(was, door.isOpened);
+		// A task object: the generator gives its score.
+		int score = MenuCanvasUnlockablesScript.CurrentScore;
+		WalkTo(p, Object.FindObjectsOfType<InteractScriptNet>().First(i => i.task == InteractScriptNet.InteractTask.GeneratorStart).transform.position, 1.5f);
+		Press("Interact");
+		Assert.Equal(score + 250, MenuCanvasUnlockablesScript.CurrentScore);
+		// The note opens in the document reader.
+		WalkTo(p, Object.FindObjectOfType<NoteInteractableScript>().transform.position, 1.5f);
+		Press("Interact");
+		Assert.True(Get<GameObject>(Canvas, "noteUiObj").activeSelf);
+		Assert.Equal(UITextLocScript.GetLocalizationText("hqmessages/tasks")[1], Get<Text>(Canvas, "noteText").text);
+		Canvas.CloseDocumentsMenuUI();
+		// The elevator: called with its floor-0 button, ridden to floor 1 from its panel.
+		var elevator = Object.FindObjectOfType<ElevatorScript>();
+		WalkTo(p, Object.FindObjectsOfType<ElevatorButtonScript>().First(b => b.currentFloor == 0).transform.position, 1.5f);
+		Press("Interact");
+		WalkTo(p, elevator.transform.position, 0.3f);
+		Face(p, elevator.GetComponentsInChildren<Collider>().First(c => c.tag == "Interactable").transform.position);
+		Press("Interact");
+		Get<Button>(Canvas, "floor1_button").onClick.Invoke();
+		Assert.True(SimUntil(() => elevator.currentFloor == 1 && p.transform.position.y > 74, 15), "rode to floor 1");
+	}
+
+	/// <summary>The player's way to a point: turn to it, walk (the Vertical axis) until within reach, face it again.</summary>
+	static void WalkTo(PlayerScript p, Vector3 target, float reach)
+	{
+		Face(p, target);
+		Input.SetAxis("Vertical", 1);
+		Assert.True(SimUntil(() => new Vector3(target.x - p.transform.position.x, 0, target.z - p.transform.position.z).magnitude < reach, 90), "walked to " + target);
+		Input.SetAxis("Vertical", 0);
+		Face(p, target);
+	}
+
+	/// <summary>Turns the view with the mouse (the Mouse X and Mouse Y axes) until the camera looks at the target.</summary>
+	static void Face(PlayerScript p, Vector3 target)
+	{
+		Transform eye = p.GetComponentInChildren<Camera>().transform;
+		for (int i = 0; i < 3; i++)
+		{
+			Vector3 to = target - eye.position;
+			Vector3 turn = new Vector3(-MathF.Atan2(to.y, new Vector3(to.x, 0, to.z).magnitude), MathF.Atan2(to.x, to.z), 0) * Mathf.Rad2Deg - p.freelookscr.currentMouseRot;
+			Input.SetAxis("Mouse X", ((turn.y % 360 + 540) % 360 - 180) / SettingsManagerScript.MouseSens);
+			Input.SetAxis("Mouse Y", -turn.x / SettingsManagerScript.MouseSens);
+			EngineLoop.Frame();
+			Input.SetAxis("Mouse X", 0);
+			Input.SetAxis("Mouse Y", 0);
+			EngineLoop.Run(0.2f);
+		}
+	}
+
+	static void Press(string button)
+	{
+		Input.SetButton(button, true);
+		EngineLoop.Frame();
+		Input.SetButton(button, false);
+		EngineLoop.Frame();
 	}
 
 	[Fact]
