@@ -99,11 +99,13 @@ public abstract class EngineTest : IDisposable
 		return LocalLobby();
 	}
 
-	/// <summary>A single-player round from the menu, up to the end of map generation.</summary>
-	protected static void Round()
+	/// <summary>A single-player round from the menu (its screen set by setup), up to the end of map generation.</summary>
+	protected static void Round(Action<MenuCanvasSingleplayerSettingsScript> setup = null)
 	{
 		Menu("Ann");
-		Object.FindObjectOfType<MenuCanvasSingleplayerSettingsScript>().StartSinglePlayer();
+		var sp = Object.FindObjectOfType<MenuCanvasSingleplayerSettingsScript>();
+		setup?.Invoke(sp);
+		sp.StartSinglePlayer();
 		Assert.True(SimUntil(() => Mgr != null && Mgr.GameHasStarted && Mgr.DocumentsAmount > 0, 15), "round");
 	}
 

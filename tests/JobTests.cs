@@ -252,17 +252,15 @@ public class JobTests : EngineTest
 	[Fact]
 	public void Job14_GameModesAndTimer()
 	{
-		Round();
+		// One document, so the bots that each find wakes don't end the walk.
+		Round(sp => sp.docsAmnt.value = 1);
 		Light[] roomLights = Object.FindObjectsOfType<RandomRoomScript>().SelectMany(r => r.GetComponentsInChildren<Light>(true)).ToArray();
 		Assert.Contains(roomLights, l => !l.gameObject.activeSelf);
 		PlayerScript p = Spawn();
-		foreach (InteractScriptNet doc in Object.FindObjectsOfType<InteractScriptNet>().Where(i => i.task == InteractScriptNet.InteractTask.DocumentPickup).OrderBy(i => i.transform.position.z))
-		{
-			WalkTo(p, doc.transform.position, 1);
-			Press("Interact");
-		}
+		WalkTo(p, Object.FindObjectsOfType<InteractScriptNet>().Single(i => i.task == InteractScriptNet.InteractTask.DocumentPickup).transform.position, 1);
+		Press("Interact");
 		Assert.True(SimUntil(() => roomLights.All(l => l.gameObject.activeSelf), 2));
-		Assert.Equal(3, Mgr.DocumentsCollected);
+		Assert.Equal(1, Mgr.DocumentsCollected);
 		Assert.True(Get<bool>(Mgr, "generatorRpcSent"), "generator started");
 		string hq = Get<Text>(Canvas, "hqMsgs").text;
 		Assert.Contains(UITextLocScript.GetLocalizationText("hqmessages/foldersenough").Skip(1), m => hq.Contains(m));
@@ -341,6 +339,15 @@ public class JobTests : EngineTest
 		foreach (char digit in door.Passcode.ToString()) Canvas.OnDoorLockButtonPressed(digit - '0');
 		Canvas.OnDoorLockEnterPressed();
 		Assert.Equal(was, door.isOpened);
+		// The hall's keycard raises the clearance: picked up and held, it opens the level-1 door.
+		WalkTo(p, Object.FindObjectsOfType<PickupItemScript>().First(i => i.inventoryId == 12).transform.position, 1.5f);
+		Press("Interact");
+		int slot = Array.IndexOf(p.wpnmgr.GetInventoryWeapons(), 12);
+		Press(b => Input.SetKey(KeyCode.Alpha1 + slot, b));
+		EngineLoop.Run(1f);
+		WalkTo(p, door.transform.position + Vector3.up, 1.5f);
+		Press("Interact");
+		Assert.NotEqual(was, door.isOpened);
 		// A task object: the generator gives its score.
 		int score = MenuCanvasUnlockablesScript.CurrentScore;
 		WalkTo(p, Object.FindObjectsOfType<InteractScriptNet>().First(i => i.task == InteractScriptNet.InteractTask.GeneratorStart).transform.position, 1.5f);
@@ -405,8 +412,8 @@ public class JobTests : EngineTest
 		PlayerScript p = Spawn();
 		Object.FindObjectOfType<BotManagerScript>().OnDocumentsAdd();
 		BotScript bot = Assert.Single(Object.FindObjectsOfType<BotScript>());
-		// The player stands in its sight; it runs at them and strikes.
-		p.transform.position = bot.transform.position + bot.transform.forward * 6.5f;
+		// The player stands in its sight, in the room it woke in; it runs at them and strikes.
+		p.transform.position = bot.transform.position + bot.transform.forward * 3f;
 		Assert.True(SimUntil(() => p.PlayerHealth < 100f, 5), "the bot's attack hurts");
 		Assert.True(bot.BotHealth > 0);
 	}

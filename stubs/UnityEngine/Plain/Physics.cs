@@ -31,8 +31,9 @@ namespace UnityEngine
 		public static implicit operator LayerMask(int value) { return new LayerMask { value = value }; }
 	}
 
-	// Queries test the enabled colliders of the active, live objects (trigger colliders too: no call
-	// asks to leave them out). A layer mask lets a collider count when its object's layer bit is set.
+	// Queries test the enabled solid colliders of the active, live objects (not a concave mesh): trigger
+	// zones only send trigger messages, so a zone in front of a door never takes the interaction ray. A layer mask
+	// lets a collider count when its object's layer bit is set.
 	public static class Physics
 	{
 		const int AllLayers = ~0;
@@ -49,13 +50,13 @@ namespace UnityEngine
 		// Shapes are read from the transforms at each query, so there is nothing to bring up to date.
 		public static void SyncTransforms() { }
 
-		static List<Collider> Live(int layerMask)
+		static List<Collider> Live(int layerMask, bool triggers = false)
 		{
 			var r = new List<Collider>();
 			foreach (var go in EngineLoop.objects)
 				if (go.IsLive && go.activeInHierarchy && (layerMask & (1 << go.layer)) != 0)
 					foreach (var c in go.components)
-						if (c is Collider col && col.enabled && !c.destroyed) r.Add(col);
+						if (c is Collider col && col.enabled && !c.destroyed && (triggers || !col.isTrigger) && !(col is MeshCollider mesh && !mesh.convex)) r.Add(col);
 			return r;
 		}
 
@@ -95,7 +96,7 @@ namespace UnityEngine
 		/// </summary>
 		internal static void SendTriggerMessages()
 		{
-			var all = Live(AllLayers);
+			var all = Live(AllLayers, true);
 			var now = new HashSet<(Collider, Collider)>();
 			foreach (var m in all)
 			{
@@ -330,7 +331,8 @@ namespace UnityEngine
 		internal override Shape WorldShape() { return Capsule(center, radius, height); }
 	}
 
-	// A mesh is not loaded: its local bounds stand for it.
+	// A mesh is not loaded: its local bounds stand for it. Convex, it is that solid box; concave, the
+	// walls and openings of the mesh are not modelled, so queries and trigger messages pass it by.
 	public class MeshCollider : Collider
 	{
 		public bool convex;
