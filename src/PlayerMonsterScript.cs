@@ -4,6 +4,7 @@ public class PlayerMonsterScript : PlayerScript
 {
     public float CorruptedDamage = 15f;
     float pulseTimer = 10f;
+    int attackAnim;
 
     public override void Start()
     {
@@ -24,6 +25,12 @@ public class PlayerMonsterScript : PlayerScript
             {
                 pulseTimer = 10f;
                 GameCanvasScript._instance.MonsterPlayerPulseRefresh(freelookscr.GetComponent<Camera>());
+            }
+            // The three attack clips take turns, as a bot's do; each strikes through its event (SendAttackScreech).
+            if (Input.GetButtonDown("Fire1") && !PauseScript._isPaused && !KnockedOut && lockStates <= 0)
+            {
+                attackAnim = attackAnim % 3 + 1;
+                playerANIM.SetInteger("TypeOfAttack", attackAnim);
             }
         }
         base.Update();
