@@ -104,19 +104,12 @@ namespace Example
 			return 0;
 		}
 
-		/// <summary>Types the line into the scene's chat box and presses send.</summary>
+		/// <summary>Types the line into the game scene's chat box and presses send; the menu shows no chat to type into.</summary>
 		static void Chat(string text)
 		{
-			if (GameCanvasScript._instance != null)
-			{
-				Scenes.Get<InputField>(GameCanvasScript._instance, "chatBoxInput").text = text;
-				GameCanvasScript._instance.SendMessage();
-				return;
-			}
-			var menu = UnityEngine.Object.FindObjectOfType<MenuCanvasScript>();
-			if (menu == null) return;
-			Scenes.Get<InputField>(menu, "chatBoxInput").text = text;
-			menu.SendMessage();
+			if (GameCanvasScript._instance == null) return;
+			Scenes.Get<InputField>(GameCanvasScript._instance, "chatBoxInput").text = text;
+			GameCanvasScript._instance.SendMessage();
 		}
 	}
 }
