@@ -211,9 +211,11 @@ public class JobTests : EngineTest
 		s.ApplySettings();
 		Assert.Equal("At least one class should be available to start the game.", Canvas.alertText.text);
 		s.Medic.isOn = true;
+		s.winCondsToggles[(int)NetworkedGameManagerScript.GameMode.Hardcore].isOn = true; // the win condition clicked on
 		s.messageOfTheDay.text = "Welcome";
 		s.ApplySettings();
 		Assert.Equal(new[] { false, false, true, false }, Mgr.ClassInfo.ToArray());
+		Assert.Equal(NetworkedGameManagerScript.GameMode.Hardcore, Mgr.currentGameMode);
 		Assert.Equal(-5, Mgr.RestartInterval);
 		Assert.Equal("Welcome", s.motd.text);
 		s.messageOfTheDay.text = "typed";

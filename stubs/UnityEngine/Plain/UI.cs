@@ -43,7 +43,9 @@ namespace UnityEngine.UI
 
 	public class Toggle : Selectable
 	{
-		public bool isOn;
+		[SerializeField] bool on;
+		public UnityEvent onValueChanged = new UnityEvent();
+		public bool isOn { get { return on; } set { if (on == value) return; on = value; onValueChanged.Invoke(); } }
 	}
 
 	public class ToggleGroup : MonoBehaviour { }
