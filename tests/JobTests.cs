@@ -399,13 +399,7 @@ public class JobTests : EngineTest
 		}
 	}
 
-	static void Press(string button)
-	{
-		Input.SetButton(button, true);
-		EngineLoop.Frame();
-		Input.SetButton(button, false);
-		EngineLoop.Frame();
-	}
+	static void Press(string button) => Press(b => Input.SetButton(button, b));
 
 	[Fact]
 	public void Job18_MonsterBots()
