@@ -76,6 +76,15 @@ public abstract class EngineTest : IDisposable
 		return done();
 	}
 
+	/// <summary>Starts at build index 0, the language screen, and picks English, which leads to the menu.</summary>
+	protected static void PassLanguageScreen()
+	{
+		SceneManager.LoadScene(0);
+		EngineLoop.Frame();
+		Scenes.Press("eng");
+		Assert.True(SimUntil(() => Scene == Scenes.Menu, 5), "menu after the language screen");
+	}
+
 	/// <summary>Loads the menu scene; with a nickname the player has launched before.</summary>
 	protected static MenuCanvasScript Menu(string nick = null)
 	{

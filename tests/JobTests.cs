@@ -15,10 +15,7 @@ public class JobTests : EngineTest
 	[Fact]
 	public void Job01_FirstLaunchAndNickname()
 	{
-		UnityEngine.SceneManagement.SceneManager.LoadScene(0);
-		EngineLoop.Frame();
-		Scenes.Press("eng");
-		Assert.True(SimUntil(() => Scene == Scenes.Menu, 5));
+		PassLanguageScreen();
 		EngineLoop.Frame();
 		MenuCanvasScript menu = Object.FindObjectOfType<MenuCanvasScript>();
 		GameObject[] layouts = Get<GameObject[]>(menu, "layouts");
@@ -156,10 +153,7 @@ public class JobTests : EngineTest
 	[Fact]
 	public void Job08_LanguageAndTexts()
 	{
-		UnityEngine.SceneManagement.SceneManager.LoadScene(0);
-		EngineLoop.Frame();
-		Scenes.Press("eng");
-		Assert.True(SimUntil(() => Scene == Scenes.Menu, 5));
+		PassLanguageScreen();
 		Assert.Equal(1, PlayerPrefs.GetInt("LanguageSelected"));
 		EngineLoop.Frame();
 		UITextLocScript[] labels = Object.FindObjectsOfType<UITextLocScript>();
