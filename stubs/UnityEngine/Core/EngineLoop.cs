@@ -138,18 +138,19 @@ namespace UnityEngine
 
 		// ---- messages ----
 
-		static readonly Dictionary<(Type, string), MethodInfo> methodCache = new Dictionary<(Type, string), MethodInfo>();
+		static readonly Dictionary<(Type, string, int), MethodInfo> methodCache = new Dictionary<(Type, string, int), MethodInfo>();
 
-		internal static MethodInfo FindMethod(Type type, string name)
+		/// <summary>The script's method of that name with at most maxParameters parameters, from the most derived class up.</summary>
+		internal static MethodInfo FindMethod(Type type, string name, int maxParameters = 0)
 		{
-			var key = (type, name);
+			var key = (type, name, maxParameters);
 			lock (methodCache)
 			{
 				if (methodCache.TryGetValue(key, out var found)) return found;
 				for (var t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
 				{
 					found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-						.FirstOrDefault(m => m.Name == name && m.GetParameters().Length == 0 && !m.IsGenericMethod);
+						.FirstOrDefault(m => m.Name == name && m.GetParameters().Length <= maxParameters && !m.IsGenericMethod);
 					if (found != null) break;
 				}
 				methodCache[key] = found;
@@ -174,18 +175,13 @@ namespace UnityEngine
 			foreach (var c in g.components.ToArray())
 			{
 				if (!(c is MonoBehaviour mb) || c.destroyed || !mb.enabled) continue;
-				for (var t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-				{
-					var m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-						.FirstOrDefault(x => x.Name == name && x.GetParameters().Length <= 1 && !x.IsGenericMethod);
-					if (m == null) continue;
-					var ps = m.GetParameters();
-					object[] args = ps.Length == 0 ? null : new[] { argument == null ? (ps[0].ParameterType.IsValueType ? Activator.CreateInstance(ps[0].ParameterType) : null)
-						: ps[0].ParameterType.IsInstanceOfType(argument) ? argument : Convert.ChangeType(argument, ps[0].ParameterType) };
-					try { m.Invoke(mb, args); }
-					catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
-					break;
-				}
+				var m = FindMethod(c.GetType(), name, 1);
+				if (m == null) continue;
+				var ps = m.GetParameters();
+				object[] args = ps.Length == 0 ? null : new[] { argument == null ? (ps[0].ParameterType.IsValueType ? Activator.CreateInstance(ps[0].ParameterType) : null)
+					: ps[0].ParameterType.IsInstanceOfType(argument) ? argument : Convert.ChangeType(argument, ps[0].ParameterType) };
+				try { m.Invoke(mb, args); }
+				catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
 			}
 		}
 
