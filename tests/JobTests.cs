@@ -205,11 +205,13 @@ public class JobTests : EngineTest
 		s.ApplySettings();
 		Assert.Equal("At least one class should be available to start the game.", Canvas.alertText.text);
 		s.Medic.isOn = true;
-		s.winCondsToggles[(int)NetworkedGameManagerScript.GameMode.Hardcore].isOn = true; // the win condition clicked on
+		// Two win conditions clicked one after the other: the last one clicked is played.
+		s.winCondsToggles[(int)NetworkedGameManagerScript.GameMode.Hardcore].isOn = true;
+		s.winCondsToggles[(int)NetworkedGameManagerScript.GameMode.LastStand].isOn = true;
 		s.messageOfTheDay.text = "Welcome";
 		s.ApplySettings();
 		Assert.Equal(new[] { false, false, true, false }, Mgr.ClassInfo.ToArray());
-		Assert.Equal(NetworkedGameManagerScript.GameMode.Hardcore, Mgr.currentGameMode);
+		Assert.Equal(NetworkedGameManagerScript.GameMode.LastStand, Mgr.currentGameMode);
 		Assert.Equal(-5, Mgr.RestartInterval);
 		Assert.Equal("Welcome", s.motd.text);
 		s.messageOfTheDay.text = "typed";
@@ -448,11 +450,17 @@ public class JobTests : EngineTest
 		Server relay = Relay();
 		LobbyPlayerScript before = HostLobby(relay.Port);
 		Mgr.NetworkRestartInterval = 2;
+		Canvas.ToggleReady();
+		Assert.True(SimUntil(() => Mgr.GameHasStarted, 5), "first round");
 		Mgr.CallRpcShowWinScreen(0);
 		Assert.True(Get<GameObject>(Canvas, "WinScreenObj").activeSelf);
-		Assert.True(EngineLoop.RunUntil(() => before == null && LocalLobby() != null && relay.Count("Room 28642 hosted") == 2, 15), "restarted through the relay");
+		Assert.True(EngineLoop.RunUntil(() => before == null && LocalLobby() != null && !string.IsNullOrEmpty(LocalLobby().Name) && relay.Count("Room 28642 hosted") == 2, 15), "restarted through the relay");
 		Assert.Equal(Scenes.Game, Scene);
 		Assert.False(MenuCanvasScript.reconnect);
+		// The second round is a real start: ready, the class panel, a new map.
+		Canvas.ToggleReady();
+		Assert.True(SimUntil(() => Get<GameObject>(Canvas, "classLayout").activeSelf, 3), "class panel");
+		Assert.True(SimUntil(() => Mgr.DocumentsAmount > 0, 15), "map generated");
 	}
 
 	[Fact]

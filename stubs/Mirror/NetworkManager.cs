@@ -34,10 +34,17 @@ namespace Mirror
 
 		public virtual void Start() { }
 
-		void LateUpdate()
+		// A started server loads its online scene in the next frame, after the objects made at its start have had their Start;
+		// messages wait for it.
+		void Update()
 		{
 			if (singleton != this) return;
 			if (pendingOnline) { pendingOnline = false; if (NetworkServer.active) { networkSceneName = onlineScene; ServerChangeScene(onlineScene); } }
+		}
+
+		void LateUpdate()
+		{
+			if (singleton != this || pendingOnline) return;
 			NetworkServer.Update();
 			NetworkClient.Update();
 		}

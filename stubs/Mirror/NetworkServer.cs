@@ -70,8 +70,8 @@ namespace Mirror
 			connections.Clear();
 			hostInbox.Clear();
 			active = localClientActive = spawnAfterSceneLoad = false;
-			// Player objects go; other objects stay and are spawned again when a server starts.
-			NetworkIdentity.ClearSpawned(id => id.connectionToClient != null);
+			// Objects spawned from prefabs go, as on a client; the scene's own objects stay and are spawned again when a server starts.
+			NetworkIdentity.ClearSpawned(id => id.prefabName != null);
 		}
 
 		internal static void AddHostConnection(NetworkConnection conn)

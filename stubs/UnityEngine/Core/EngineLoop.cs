@@ -42,8 +42,8 @@ namespace UnityEngine
 			Time.time += deltaTime;
 
 			foreach (var b in Running())
-				if (!b.started && b.enabled) { b.started = true; Call(b, "Start"); }
-			foreach (var b in Running()) if (b.started && b.enabled) Call(b, "Update");
+				if (!b.started && Live(b)) { b.started = true; Call(b, "Start"); }
+			foreach (var b in Running()) if (b.started && Live(b)) Call(b, "Update");
 			foreach (var co in coroutines.ToArray()) if (!co.done && !(co.waitFor is WaitForEndOfFrame) && Ready(co)) Step(co);
 			Physics.SendTriggerMessages();
 			foreach (var inv in invokes.ToArray())
@@ -56,8 +56,8 @@ namespace UnityEngine
 			foreach (var e in clipEvents.ToArray())
 				if (e.at <= Time.time && clipEvents.Remove(e) && e.animator.enabled && e.animator.gameObject.activeInHierarchy && e.animator.gameObject.IsLive)
 					SendMessage(e.animator.gameObject, e.method, e.argument);
-			foreach (var b in Running()) if (b.started && b.enabled) Call(b, "LateUpdate");
-			foreach (var b in Running()) if (b.started && b.enabled) Call(b, "OnGUI");
+			foreach (var b in Running()) if (b.started && Live(b)) Call(b, "LateUpdate");
+			foreach (var b in Running()) if (b.started && Live(b)) Call(b, "OnGUI");
 			foreach (var co in coroutines.ToArray()) if (!co.done && co.waitFor is WaitForEndOfFrame) Step(co);
 			coroutines.RemoveAll(c => c.done);
 			foreach (var d in pendingDestroys.ToArray())
@@ -111,6 +111,12 @@ namespace UnityEngine
 				if (go.IsLive && go.activeInHierarchy)
 					foreach (var c in go.components) if (c is Behaviour b && b.awoken && !b.destroyed) r.Add(b);
 			return r;
+		}
+
+		/// <summary>Whether b gets its messages now: an earlier script in this frame may have switched its object off or destroyed it.</summary>
+		static bool Live(Behaviour b)
+		{
+			return b.enabled && !b.destroyed && b.go.activeInHierarchy;
 		}
 
 		/// <summary>Runs the [RuntimeInitializeOnLoadMethod] methods once, before the first scene load or frame.</summary>

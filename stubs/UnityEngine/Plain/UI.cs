@@ -44,11 +44,20 @@ namespace UnityEngine.UI
 	public class Toggle : Selectable
 	{
 		[SerializeField] bool on;
+		public ToggleGroup group;
 		public UnityEvent onValueChanged = new UnityEvent();
-		public bool isOn { get { return on; } set { if (on == value) return; on = value; onValueChanged.Invoke(); } }
+		public bool isOn { get { return on; } set { if (on == value) return; on = value; if (on && group != null) group.SwitchOthersOff(this); onValueChanged.Invoke(); } }
 	}
 
-	public class ToggleGroup : MonoBehaviour { }
+	/// <summary>One toggle on at a time: a toggle of the group that switches on switches the group's other shown toggles off.</summary>
+	public class ToggleGroup : MonoBehaviour
+	{
+		internal void SwitchOthersOff(Toggle switchedOn)
+		{
+			foreach (Toggle toggle in FindObjectsOfType<Toggle>())
+				if (toggle != switchedOn && toggle.group == this) toggle.isOn = false;
+		}
+	}
 
 	public class Slider : Selectable
 	{
