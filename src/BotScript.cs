@@ -287,7 +287,7 @@ public class BotScript : NetworkBehaviour
                     }
                     // Outside Hardcore the chase is dropped beyond 40 units.
                     if (NetworkedGameManagerScript._instance.currentGameMode != NetworkedGameManagerScript.GameMode.Hardcore)
-                    if (Vector3.Distance(transform.position, target.transform.position) > 40)
+                    if (target != null && Vector3.Distance(transform.position, target.transform.position) > 40)
                     {
                         target = null;
                     }

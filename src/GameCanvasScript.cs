@@ -1258,7 +1258,7 @@ public class GameCanvasScript : MonoBehaviour
         }        
         if (Input.GetKeyDown(KeyCode.F7))
         {
-            string week8this = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyPictures) + "/Phenomenon";
+            string week8this = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyPictures, System.Environment.SpecialFolderOption.Create) + "/Phenomenon";
             if (!Directory.Exists(week8this))
             {
                 Directory.CreateDirectory(week8this);

@@ -746,8 +746,11 @@ public class PlayerScript : NetworkBehaviour
         {
             hurtSwayVector = Vector3.SmoothDamp(hurtSwayVector, Vector3.zero, ref hurtSwayVectorVelocity, 0.18f);
         }
-        float distSqr = (playerVoice.transform.position - NetworkedGameManagerScript._instance.localGamePlayer.transform.position).sqrMagnitude;
-        playerVoice.volume = distSqr <= 400f ? 1f : (800f - distSqr) / 400f;
+        if (NetworkedGameManagerScript._instance.localGamePlayer != null)
+        {
+            float distSqr = (playerVoice.transform.position - NetworkedGameManagerScript._instance.localGamePlayer.transform.position).sqrMagnitude;
+            playerVoice.volume = distSqr <= 400f ? 1f : (800f - distSqr) / 400f;
+        }
     }
 
     void CheckForCamSky()

@@ -7,7 +7,7 @@ public class ScreenshotCamera : MonoBehaviour
     {
         if (Input.GetKeyDown(KeyCode.F9))
         {
-            string shfolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyPictures) + "/Phenomenon";
+            string shfolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyPictures, System.Environment.SpecialFolderOption.Create) + "/Phenomenon";
 
             if (!System.IO.Directory.Exists(shfolder)) { System.IO.Directory.CreateDirectory(shfolder); }
 

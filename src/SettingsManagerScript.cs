@@ -96,12 +96,13 @@ public class SettingsManagerScript : MonoBehaviour
     }
 
     /// <summary>
-    /// Assumes the game manager, the canvas, a PostProcessVolume and all four effects in its
-    /// profile exist. If one is missing, these lines throw.
+    /// The local player, if there is a game manager and a player yet, takes the settings. Assumes
+    /// the canvas, a PostProcessVolume and all four effects in its profile exist. If one is
+    /// missing, these lines throw.
     /// </summary>
     private void ApplySettings ()
     {
-        if (NetworkedGameManagerScript._instance.localGamePlayer != null)
+        if (NetworkedGameManagerScript._instance != null && NetworkedGameManagerScript._instance.localGamePlayer != null)
         {
             NetworkedGameManagerScript._instance.localGamePlayer.ApplySettings();
         }

@@ -55,6 +55,7 @@ public class JobTests : EngineTest
 		string hostPrefs = Path.Combine(Path.GetTempPath(), "host-" + Guid.NewGuid() + ".json");
 		Server host = Launch("Example.dll", $"host 127.0.0.1:{relay.Port} 5151 --prefs {hostPrefs} --nick Host --master http://127.0.0.1:{DeadPort} --seconds 120");
 		Assert.True(relay.WaitFor("Room 5151 hosted", 30), "host up");
+		PlayerPrefs.SetInt("player_colorcor", 1);
 		MenuCanvasScript menu = Menu("Guest");
 		menu.ipConnectionAdress.text = "";
 		menu.ConnectToServer();
@@ -63,6 +64,10 @@ public class JobTests : EngineTest
 		Get<InputField>(menu, "portField").text = "5151";
 		menu.ConnectToServer();
 		Assert.True(EngineLoop.RunUntil(() => LocalLobby() != null, 30), "joined");
+		// The game scene's settings load before the game manager arrives: colour grading as saved, the HUD revealed.
+		Object.FindObjectOfType<PostProcessVolume>().profile.TryGetSettings(out ColorGrading grading);
+		Assert.True(grading.enabled.value && Get<GameObject>(MenuSettingsScript.instance, "cc_panel").activeSelf);
+		Assert.True(Get<Animator>(Canvas, "gameUI_anim").GetBool("ui_2"));
 		// Leaving after a round with the auto-reconnect on: the countdown joins the same room again.
 		MenuCanvasScript.reconnect = true;
 		Net.DisconnectFromGame();
@@ -408,6 +413,10 @@ public class JobTests : EngineTest
 		p.transform.position = bot.transform.position + bot.transform.forward * 3f;
 		Assert.True(SimUntil(() => p.PlayerHealth < 100f, 5), "the bot's attack hurts");
 		Assert.True(bot.BotHealth > 0);
+		// Stunned (as a flashbang does) while its attack is under way, it attacks again once the stun wears off.
+		bot.StunBot();
+		float health = p.PlayerHealth;
+		Assert.True(SimUntil(() => p.PlayerHealth < health, 20), "attacks again after the stun");
 	}
 
 	[Fact]
@@ -415,8 +424,13 @@ public class JobTests : EngineTest
 	{
 		Round();
 		PlayerScript p = Spawn();
+		TextWriter errors = Console.Error, log = new StringWriter();
+		Console.SetError(log);
 		Mgr.HurtPlayer(100, p.netId); // a deadly hit, and this round has no self revivals
 		Assert.True(SimUntil(() => Mgr.localSpectator != null, 3));
+		SimUntil(() => false, 0.5f);
+		Console.SetError(errors);
+		Assert.DoesNotContain("Exception", log.ToString());
 		Assert.True(p == null && Mgr.localGamePlayer == null);
 		Assert.NotEmpty(Get<Text>(Canvas, "SpectatorText").text);
 		Input.SetAxis("Mouse X", 2);
