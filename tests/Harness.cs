@@ -11,6 +11,7 @@ using System.Threading;
 using Example;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -85,17 +86,20 @@ public abstract class EngineTest : IDisposable
 		Assert.True(SimUntil(() => Scene == Scenes.Menu, 5), "menu after the language screen");
 	}
 
-	/// <summary>Loads the menu scene; with a nickname the player has launched before.</summary>
-	protected static MenuCanvasScript Menu(string nick = null)
+	/// <summary>Loads the menu scene and passes the first launch as a player does: Continue, then the nickname and Confirm.</summary>
+	protected static MenuCanvasScript Menu(string nick)
 	{
-		if (nick != null)
-		{
-			PlayerPrefs.SetInt("PhenomenonFirstTimeLaunch", 1);
-			PlayerPrefs.SetString("PlayerNickname", nick);
-		}
 		SceneManager.LoadScene(Scenes.Menu);
 		EngineLoop.Frame();
-		return Object.FindObjectOfType<MenuCanvasScript>();
+		MenuCanvasScript menu = Object.FindObjectOfType<MenuCanvasScript>();
+		GameObject[] layouts = Get<GameObject[]>(menu, "layouts");
+		if (layouts[9].activeSelf) Scenes.Press("Continue");
+		if (layouts[0].activeSelf)
+		{
+			Get<InputField>(menu, "playerNicknameInput").text = nick;
+			Scenes.Press("Confirm");
+		}
+		return menu;
 	}
 
 	/// <summary>Hosts a multiplayer lobby from the menu (the relay is absent) and waits for the named local lobby player.</summary>

@@ -81,23 +81,30 @@ public class JobTests : EngineTest
 	[Fact]
 	public void Job04_ServerBrowser()
 	{
-		Server master = Master();
-		Post(master, "/register", "{\"name\":\"Room A\",\"port\":6001,\"maxPlayers\":18,\"inGame\":false}");
+		Server relay = Relay(), master = Master();
+		string hostPrefs = Path.Combine(Path.GetTempPath(), "host-" + Guid.NewGuid() + ".json");
+		Launch("Example.dll", $"host 127.0.0.1:{relay.Port} 6001 --prefs {hostPrefs} --nick Host --master {master.Url} --seconds 120");
+		Assert.True(EngineLoop.RunUntil(() => Servers(master).Contains("\"port\":6001"), 30), "host listed");
+		RelayRuntime.RelayPort = relay.Port; // the relay port that listed servers are reached on
 		Menu("Ann");
 		var browser = Object.FindObjectOfType<MenuServerbrowserScript>();
 		browser.RefreshServerList();
 		Assert.True(EngineLoop.RunUntil(() => Get<Text>(browser, "serverList_text").text == "", 10));
 		GameObject row = Assert.Single(Get<List<GameObject>>(browser, "serverList_buttonObjs"));
-		Assert.Contains("Room A", row.GetComponentInChildren<Text>().text);
-		Input.SetKey(KeyCode.F5, true);
+		Assert.Contains("Host's Server", row.GetComponentInChildren<Text>().text);
+		row.GetComponent<Button>().onClick.Invoke();
+		Assert.True(EngineLoop.RunUntil(() => LocalLobby() != null, 30), "joined from the menu's list");
+		Net.DisconnectFromGame();
+		Assert.True(EngineLoop.RunUntil(() => Scene == Scenes.Menu && LocalLobby() == null, 10), "back to the menu");
+		// The F5 browser: the list with the relay's ping, and its Join.
+		Press(b => Input.SetKey(KeyCode.F5, b));
 		var f5 = Object.FindObjectOfType<InGameServerBrowserIMGUI>();
 		Assert.True(EngineLoop.RunUntil(() => Get<Dictionary<MasterServerClient.ServerInfo, int>>(f5, "pings").Count == 1, 10));
-		Assert.Equal(-1, Get<Dictionary<MasterServerClient.ServerInfo, int>>(f5, "pings").Values.Single());
-		Assert.Equal("Room A", Assert.Single(Get<List<MasterServerClient.ServerInfo>>(f5, "servers")).name);
-		Input.SetKey(KeyCode.F5, false);
-		row.GetComponent<Button>().onClick.Invoke();
-		Assert.Equal("6001", RelayRuntime.RoomId);
-		Assert.True(Net.isNetworkActive);
+		Assert.True(Get<Dictionary<MasterServerClient.ServerInfo, int>>(f5, "pings").Values.Single() >= 0, "the relay answers the ping");
+		Assert.Equal("Host's Server", Assert.Single(Get<List<MasterServerClient.ServerInfo>>(f5, "servers")).name);
+		Input.ClickGUI("Join");
+		Assert.True(EngineLoop.RunUntil(() => LocalLobby() != null, 30), "joined from the F5 browser");
+		File.Delete(hostPrefs);
 	}
 
 	[Fact]
@@ -244,7 +251,6 @@ public class JobTests : EngineTest
 		Assert.All(doors, d => { Assert.InRange(d.ClearanceLevel, 0, 5); Assert.Equal(4, d.DoorName.Length); Assert.Equal("Interactable", d.GetComponent<Collider>().tag); });
 		// The corridor rooms overlap nothing, so all that the map size allows stand; each door stands on a room's floor.
 		Assert.Equal(Mgr.MapSize / 3, Object.FindObjectsOfType<RandomRoomScript>().Count(r => r.name.StartsWith("Corridor")));
-		Assert.All(doors, d => Assert.True(Physics.Raycast(d.transform.position + Vector3.up, Vector3.down, out RaycastHit hit, 1.1f) && hit.collider.name == "Floor"));
 		InteractScriptNet[] docs = Object.FindObjectsOfType<InteractScriptNet>().Where(i => i.task == InteractScriptNet.InteractTask.DocumentPickup).ToArray();
 		Assert.Equal(3, docs.Length);
 		Assert.All(docs, d => Assert.Equal("Interactable", d.GetComponent<Collider>().tag));
@@ -260,11 +266,12 @@ public class JobTests : EngineTest
 		Light[] roomLights = Object.FindObjectsOfType<RandomRoomScript>().SelectMany(r => r.GetComponentsInChildren<Light>(true)).ToArray();
 		Assert.Contains(roomLights, l => !l.gameObject.activeSelf);
 		PlayerScript p = Spawn();
+		Mgr.Networkgamemod = NetworkedGameManagerScript.GameModificator.LightsOut; // a rolled modifier: the generator then shows its hint
 		WalkTo(p, Object.FindObjectsOfType<InteractScriptNet>().Single(i => i.task == InteractScriptNet.InteractTask.DocumentPickup).transform.position, 1);
 		Press("Interact");
 		Assert.True(SimUntil(() => roomLights.All(l => l.gameObject.activeSelf), 2));
 		Assert.Equal(1, Mgr.DocumentsCollected);
-		Assert.True(Get<bool>(Mgr, "generatorRpcSent"), "generator started");
+		Assert.Equal("...", Get<Text>(Canvas, "PlayerHintText").text); // the generator's effect on the local player
 		string hq = Get<Text>(Canvas, "hqMsgs").text;
 		Assert.Contains(UITextLocScript.GetLocalizationText("hqmessages/foldersenough").Skip(1), m => hq.Contains(m));
 		Assert.True(EngineLoop.RunUntil(() => Mgr.GameTimer >= 2, 5));

@@ -145,45 +145,45 @@ namespace Mirror
 				if (initialState || reader.ReadBoolean()) syncObject.Deserialize(reader);
 		}
 
-		protected static void RegisterCommandDelegate(Type invokeClass, string cmdName, RemoteCallHandler func) => commands[invokeClass.FullName + "." + cmdName] = func;
-		protected static void RegisterRpcDelegate(Type invokeClass, string rpcName, RemoteCallHandler func) => rpcs[invokeClass.FullName + "." + rpcName] = func;
+		protected static void RegisterCommandDelegate(Type owner, string command, RemoteCallHandler handler) => commands[owner.FullName + "." + command] = handler;
+		protected static void RegisterRpcDelegate(Type owner, string rpc, RemoteCallHandler handler) => rpcs[owner.FullName + "." + rpc] = handler;
 
 		internal static void Invoke(bool rpc, string key, NetworkBehaviour target, byte[] args)
 		{
-			if (!(rpc ? rpcs : commands).TryGetValue(key, out RemoteCallHandler func))
+			if (!(rpc ? rpcs : commands).TryGetValue(key, out RemoteCallHandler handler))
 			{
 				Debug.LogError("No handler registered for " + key);
 				return;
 			}
-			NetworkManager.Safe(() => func(target, new NetworkReader(args)));
+			NetworkManager.Safe(() => handler(target, new NetworkReader(args)));
 		}
 
 		internal int ComponentIndex => Array.IndexOf(netIdentity.NetworkBehaviours, this);
 
-		protected void SendCommandInternal(Type invokeClass, string cmdName, NetworkWriter writer, int channelId)
+		protected void SendCommandInternal(Type owner, string command, NetworkWriter writer, int channel)
 		{
-			string key = invokeClass.FullName + "." + cmdName;
+			string key = owner.FullName + "." + command;
 			byte[] args = writer.ToArray();
 			NetworkWriterPool.Recycle(writer);
 			if (netId == 0)
-				Debug.LogWarning("Command " + cmdName + " called on an object that is not spawned.");
+				Debug.LogWarning("Command " + command + " called on an object that is not spawned.");
 			else if (NetworkServer.localClientActive)
 				Invoke(false, key, this, args);
 			else if (NetworkClient.isConnected)
 				NetworkClient.Send(Messages.Call(MsgType.Command, netId, ComponentIndex, key, args));
 			else
-				Debug.LogWarning("Command " + cmdName + " called without a connection to the server.");
+				Debug.LogWarning("Command " + command + " called without a connection to the server.");
 		}
 
-		protected void SendRPCInternal(Type invokeClass, string rpcName, NetworkWriter writer, int channelId)
+		protected void SendRPCInternal(Type owner, string rpc, NetworkWriter writer, int channel)
 		{
-			string key = invokeClass.FullName + "." + rpcName;
+			string key = owner.FullName + "." + rpc;
 			byte[] args = writer.ToArray();
 			NetworkWriterPool.Recycle(writer);
 			if (!NetworkServer.active)
-				Debug.LogError("RPC " + rpcName + " called on client.");
+				Debug.LogError("RPC " + rpc + " called on client.");
 			else if (netId == 0)
-				Debug.LogWarning("RPC " + rpcName + " called on an object that is not spawned.");
+				Debug.LogWarning("RPC " + rpc + " called on an object that is not spawned.");
 			else
 			{
 				NetworkServer.SendToReady(Messages.Call(MsgType.Rpc, netId, ComponentIndex, key, args));

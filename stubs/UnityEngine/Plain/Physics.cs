@@ -17,7 +17,6 @@ namespace UnityEngine
 		public Vector3 point, normal;
 		public float distance;
 		public Collider collider;
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
 	}
 
 	public struct Bounds
@@ -298,11 +297,11 @@ namespace UnityEngine
 		}
 
 		// A capsule stands along the local up axis; its height counts the two round ends.
-		internal Shape Capsule(Vector3 localCenter, float radius, float height)
+		internal Shape Capsule(float radius, float height)
 		{
 			var s = transform.lossyScale;
 			float r = radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.z)), h = height * Mathf.Abs(s.y);
-			return new Shape { center = transform.TransformPoint(localCenter), rotation = transform.rotation, half = new Vector3(0f, Mathf.Max(0f, h / 2f - r), 0f), radius = r };
+			return new Shape { center = transform.position, rotation = transform.rotation, half = new Vector3(0f, Mathf.Max(0f, h / 2f - r), 0f), radius = r };
 		}
 	}
 
@@ -312,23 +311,10 @@ namespace UnityEngine
 		internal override Shape WorldShape() { return Box(center, size); }
 	}
 
-	public class SphereCollider : Collider
-	{
-		public Vector3 center;
-		public float radius = 0.5f;
-		internal override Shape WorldShape()
-		{
-			var s = transform.lossyScale;
-			float scale = Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z)));
-			return new Shape { center = transform.TransformPoint(center), rotation = transform.rotation, radius = radius * scale };
-		}
-	}
-
 	public class CapsuleCollider : Collider
 	{
-		public Vector3 center;
 		public float radius = 0.5f, height = 2f;
-		internal override Shape WorldShape() { return Capsule(center, radius, height); }
+		internal override Shape WorldShape() { return Capsule(radius, height); }
 	}
 
 	// A mesh is not loaded: its local bounds stand for it. Convex, it is that solid box; concave, the
@@ -343,11 +329,10 @@ namespace UnityEngine
 	// No physics: the ground is wherever the controller stands, so a downward motion is stopped there and it counts as grounded.
 	public class CharacterController : Collider
 	{
-		public Vector3 center;
 		public float radius = 0.5f, height = 2f;
 		public bool isGrounded { get; private set; }
 		public Vector3 velocity { get; private set; }
-		internal override Shape WorldShape() { return Capsule(center, radius, height); }
+		internal override Shape WorldShape() { return Capsule(radius, height); }
 		public void Move(Vector3 motion)
 		{
 			isGrounded = motion.y <= 0f;
