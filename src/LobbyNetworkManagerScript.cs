@@ -89,7 +89,7 @@ public class LobbyNetworkManagerScript : NetworkManager {
 	//Skapar Serverns gameplay manager
 	public override void OnStartServer()
 	{
-		// Spawns the game manager only once, so restarting the server reuses the existing one.
+		// Spawns the game manager when there is none; a stopped server has destroyed the one it spawned.
 		if (_managerinst == null)
 		{
 			GameObject managerobject = Object.Instantiate(gameManagerPrefab);
