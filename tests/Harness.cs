@@ -25,6 +25,7 @@ public abstract class EngineTest : IDisposable
 	protected static readonly int DeadPort = FreePort();
 	readonly string prefs = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".json");
 	readonly List<Server> servers = new List<Server>();
+	readonly List<string> hostPrefs = new List<string>();
 
 	protected EngineTest()
 	{
@@ -55,6 +56,7 @@ public abstract class EngineTest : IDisposable
 		foreach (Server s in servers) s.Stop();
 		EngineLoop.Reset();
 		File.Delete(prefs);
+		foreach (string file in hostPrefs) File.Delete(file);
 	}
 
 	protected static NetworkedGameManagerScript Mgr => NetworkedGameManagerScript._instance;
@@ -180,6 +182,14 @@ public abstract class EngineTest : IDisposable
 		var s = new Server(dll, args);
 		servers.Add(s);
 		return s;
+	}
+
+	/// <summary>The example hosting the room through the relay in its own process, listed with the master server; its prefs file goes with the test.</summary>
+	protected Server Host(Server relay, int room, string master)
+	{
+		string file = Path.Combine(Path.GetTempPath(), "host-" + Guid.NewGuid() + ".json");
+		hostPrefs.Add(file);
+		return Launch("Example.dll", $"host 127.0.0.1:{relay.Port} {room} --prefs {file} --nick Host --master {master} --seconds 120");
 	}
 
 	protected Server Relay()

@@ -52,8 +52,7 @@ public class JobTests : EngineTest
 	public void Job03_JoinAGame()
 	{
 		Server relay = Relay();
-		string hostPrefs = Path.Combine(Path.GetTempPath(), "host-" + Guid.NewGuid() + ".json");
-		Server host = Launch("Example.dll", $"host 127.0.0.1:{relay.Port} 5151 --prefs {hostPrefs} --nick Host --master http://127.0.0.1:{DeadPort} --seconds 120");
+		Server host = Host(relay, 5151, "http://127.0.0.1:" + DeadPort);
 		Assert.True(relay.WaitFor("Room 5151 hosted", 30), "host up");
 		PlayerPrefs.SetInt("player_colorcor", 1);
 		MenuCanvasScript menu = Menu("Guest");
@@ -75,15 +74,13 @@ public class JobTests : EngineTest
 		Assert.True(EngineLoop.RunUntil(() => LocalLobby() != null, 30), "reconnected");
 		host.Stop();
 		Assert.True(EngineLoop.RunUntil(() => Scene == Scenes.Menu && !Net.isNetworkActive, 15), "disconnect returns to the menu");
-		File.Delete(hostPrefs);
 	}
 
 	[Fact]
 	public void Job04_ServerBrowser()
 	{
 		Server relay = Relay(), master = Master();
-		string hostPrefs = Path.Combine(Path.GetTempPath(), "host-" + Guid.NewGuid() + ".json");
-		Launch("Example.dll", $"host 127.0.0.1:{relay.Port} 6001 --prefs {hostPrefs} --nick Host --master {master.Url} --seconds 120");
+		Host(relay, 6001, master.Url);
 		Assert.True(EngineLoop.RunUntil(() => Servers(master).Contains("\"port\":6001"), 30), "host listed");
 		RelayRuntime.RelayPort = relay.Port; // the relay port that listed servers are reached on
 		Menu("Ann");
@@ -104,7 +101,6 @@ public class JobTests : EngineTest
 		Assert.Equal("Host's Server", Assert.Single(Get<List<MasterServerClient.ServerInfo>>(f5, "servers")).name);
 		Input.ClickGUI("Join");
 		Assert.True(EngineLoop.RunUntil(() => LocalLobby() != null, 30), "joined from the F5 browser");
-		File.Delete(hostPrefs);
 	}
 
 	[Fact]
@@ -249,7 +245,7 @@ public class JobTests : EngineTest
 		DoorScript[] doors = Object.FindObjectsOfType<DoorScript>();
 		Assert.NotEmpty(doors);
 		Assert.All(doors, d => { Assert.InRange(d.ClearanceLevel, 0, 5); Assert.Equal(4, d.DoorName.Length); Assert.Equal("Interactable", d.GetComponent<Collider>().tag); });
-		// The corridor rooms overlap nothing, so all that the map size allows stand; each door stands on a room's floor.
+		// The corridor rooms overlap nothing, so all that the map size allows stand.
 		Assert.Equal(Mgr.MapSize / 3, Object.FindObjectsOfType<RandomRoomScript>().Count(r => r.name.StartsWith("Corridor")));
 		InteractScriptNet[] docs = Object.FindObjectsOfType<InteractScriptNet>().Where(i => i.task == InteractScriptNet.InteractTask.DocumentPickup).ToArray();
 		Assert.Equal(3, docs.Length);
@@ -434,9 +430,10 @@ public class JobTests : EngineTest
 		TextWriter errors = Console.Error, log = new StringWriter();
 		Console.SetError(log);
 		Mgr.HurtPlayer(100, p.netId); // a deadly hit, and this round has no self revivals
-		Assert.True(SimUntil(() => Mgr.localSpectator != null, 3));
+		bool spectating = SimUntil(() => Mgr.localSpectator != null, 3);
 		SimUntil(() => false, 0.5f);
 		Console.SetError(errors);
+		Assert.True(spectating);
 		Assert.DoesNotContain("Exception", log.ToString());
 		Assert.True(p == null && Mgr.localGamePlayer == null);
 		Assert.NotEmpty(Get<Text>(Canvas, "SpectatorText").text);
