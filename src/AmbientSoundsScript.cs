@@ -72,7 +72,7 @@ public class AmbientSoundsScript : MonoBehaviour {
 			AudioClip aud = clips[ischosensound];
 			// Far below any sensible band, so with no local player the clip is skipped.
 			float game_localplayer_pos = -990;
-			if (NetworkedGameManagerScript._instance.localGamePlayer != null) {
+			if (NetworkedGameManagerScript._instance != null && NetworkedGameManagerScript._instance.localGamePlayer != null) {
 				game_localplayer_pos = NetworkedGameManagerScript._instance.localGamePlayer.transform.position.y;
 			}
 

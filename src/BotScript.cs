@@ -396,7 +396,7 @@ public class BotScript : NetworkBehaviour
             SyncBones[0].LookAt(target.transform.position);
             // Wraps the angle into -90..90, so 350 degrees becomes -10.
             SyncYRotation = Mathf.Repeat(SyncBones[0].rotation.eulerAngles.x + 90, 180) - 90;
-            SyncBones[0].rotation = tempLocalRotation;
+            SyncBones[0].localRotation = tempLocalRotation;
             AimVector = Vector3.SmoothDamp(AimVector, target.transform.position, ref AimVectorVelocity, 0.3f);
             transform.LookAt(new Vector3(AimVector.x, transform.position.y, AimVector.z));
         }

@@ -129,8 +129,8 @@ public class DoorScript : NetworkBehaviour
         {
             CooldownTimer = 0.7f;
             this.NetworkisOpened = !isOpened;
-            // The obstacle is active only while the door is closed.
-            navComp.enabled = !isOpened;
+            // The obstacle is active only while the door is closed and not broken.
+            navComp.enabled = !isOpened && DoorHealth > 0;
         }
     }
     private void Start()

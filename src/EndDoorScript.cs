@@ -15,8 +15,9 @@ public class EndDoorScript : MonoBehaviour
         EndDoorScript[] finded = GameObject.FindObjectsOfType<EndDoorScript>();
         List<EndDoorScript> FindedList = new List<EndDoorScript>();
         FindedList.AddRange(finded);
-        // Pairs only while at least two doors in the scene remain unlinked.
-        if (FindedList.Count - endDoorDict.Count >= 2)
+        // Pairs only a door that no earlier Start paired, while at least two doors in the scene
+        // remain unlinked.
+        if (!endDoorDict.ContainsKey(this) && FindedList.Count - endDoorDict.Count >= 2)
         {
             for (int i = 0; i < endDoorDict.Keys.Count; i++)
             {
@@ -26,9 +27,10 @@ public class EndDoorScript : MonoBehaviour
             {
                 FindedList.Remove(endDoorDict.Values.ToArray()[i]);
             }
-            // The int upper bound is exclusive, so the last unpaired door is never chosen.
-            EndDoorScript val = FindedList[Random.Range(0, FindedList.Count - 1)];
-            // If the draw is this door nothing is linked, and a later door draws again.
+            // This door is taken out of the draw, whose int upper bound is exclusive, so every other
+            // unpaired door can be chosen.
+            FindedList.Remove(this);
+            EndDoorScript val = FindedList[Random.Range(0, FindedList.Count)];
             if (val != this)
             {
                 endDoorDict.Add(this, val);

@@ -910,6 +910,9 @@ public class GameCanvasScript : MonoBehaviour
             count++;
         }
         winScreenMatchText.text = "";
+        // GameTimer is whole seconds, shown as the HUD timer shows it: 3725 is 1:02:05.
+        int matchTime = NetworkedGameManagerScript._instance.GameTimer;
+        string matchTimeText = string.Format("{0}:{1:00}:{2:00}", matchTime / 3600, matchTime / 60 % 60, matchTime % 60);
         // Task and document modes also show documents collected out of the total. Other modes pass
         // empty strings in those slots so the same format works for both.
         if (NetworkedGameManagerScript._instance.currentGameMode == NetworkedGameManagerScript.GameMode.DocumentFetch
@@ -922,7 +925,7 @@ public class GameCanvasScript : MonoBehaviour
                 UITextLocScript.GetLocalizationText("roundend", false)[2],
                 System.Environment.NewLine,
                 UITextLocScript.GetLocalizationText("roundend", false)[5],
-                NetworkedGameManagerScript._instance.GameTimer.ToString("0:00:00"),
+                matchTimeText,
                 UITextLocScript.GetLocalizationText("roundend", false)[6],
                 (int)(MenuCanvasUnlockablesScript.CurrentScore * 1.6f),
                 UITextLocScript.GetLocalizationText("roundend", false)[8],
@@ -941,7 +944,7 @@ public class GameCanvasScript : MonoBehaviour
                 UITextLocScript.GetLocalizationText("roundend", false)[2],
                 System.Environment.NewLine,
                 UITextLocScript.GetLocalizationText("roundend", false)[5],
-                NetworkedGameManagerScript._instance.GameTimer.ToString("0:00:00"),
+                matchTimeText,
                 UITextLocScript.GetLocalizationText("roundend", false)[6],
                 (int)(MenuCanvasUnlockablesScript.CurrentScore * 1.6f),
                 UITextLocScript.GetLocalizationText("roundend", false)[8],
@@ -1132,7 +1135,7 @@ public class GameCanvasScript : MonoBehaviour
         if (monsterFloor_timer > 0)
         {
             monsterFloor_timer -= Time.deltaTime;
-            Monster_floorMoveText.text = monsterFloor_timer.ToString("0.0f");
+            Monster_floorMoveText.text = monsterFloor_timer.ToString("0.0");
         }
         else
         {

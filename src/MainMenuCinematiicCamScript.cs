@@ -45,6 +45,6 @@ public class MainMenuCinematiicCamScript : MonoBehaviour
         currentRot = Vector3.SmoothDamp(currentRot, MoveRot, ref MoveRotVelocity, 3f);
         transform.localRotation = Quaternion.Euler(currentRot);
 
-        camComp.fieldOfView = Mathf.SmoothStep(camComp.fieldOfView, currentZoom, moveZoomSpeed);
+        camComp.fieldOfView = Mathf.SmoothStep(camComp.fieldOfView, currentZoom, moveZoomSpeed * Time.deltaTime);
     }
 }

@@ -33,12 +33,15 @@ public class MainThreadDispatcher : MonoBehaviour
     }
 
     /// <summary>
-    /// Drains the whole queue each frame, releasing the lock before each job runs so a job may Post
-    /// again without deadlock. An action that throws is logged and does not stop the rest.
+    /// Runs the jobs queued when the frame's drain begins, releasing the lock before each job runs
+    /// so a job may Post again without deadlock; what it posts runs next frame. An action that
+    /// throws is logged and does not stop the rest.
     /// </summary>
     void Update()
     {
-        while (true)
+        int pending;
+        lock (_queue) { pending = _queue.Count; }
+        for (; pending > 0; pending--)
         {
             Action job = null;
             lock (_queue)

@@ -91,7 +91,7 @@ public class MenuCanvasServerSettingsScript : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Reads the file as one setting per line, split on the platform newline, and uses fixed line
+	/// Reads the file as one setting per line, split on either line ending, and uses fixed line
 	/// indexes. Values seem to sit on even lines. A file with fewer than 65 lines throws on an
 	/// index, and the settings are then left partly applied.
 	/// </summary>
@@ -102,7 +102,6 @@ public class MenuCanvasServerSettingsScript : MonoBehaviour
 			return;
 		}
 		string text = Application.dataPath + "/server_settings.ini";
-		// The reader is never disposed here, so the file handle stays open until it is collected.
 		StreamReader streamReader;
 		if (File.Exists(text))
 		{
@@ -114,8 +113,10 @@ public class MenuCanvasServerSettingsScript : MonoBehaviour
 		}
 		string[] array = streamReader.ReadToEnd().Split(new string[]
 		{
-			Environment.NewLine
+			"\r\n",
+			"\n"
 		}, StringSplitOptions.None);
+		streamReader.Close();
 		// TryParse writes 0 on failure, so an unreadable number sets its slider to 0.
 		int num;
 		int.TryParse(array[6], out num);
@@ -221,8 +222,8 @@ public class MenuCanvasServerSettingsScript : MonoBehaviour
 
 	/// <summary>
 	/// Validation order matters: each failed check posts its alert and stops the apply. The mode
-	/// presets are then applied on top of the user's choices before the network manager applies the
-	/// settings.
+	/// presets are applied on top of the user's choices before the last check, so that it sees what
+	/// the network manager then applies.
 	/// </summary>
 	public void ApplySettings()
 	{
@@ -236,14 +237,14 @@ public class MenuCanvasServerSettingsScript : MonoBehaviour
 			base.GetComponent<GameCanvasScript>().alertText.text = "At least one character should be available to start the game.";
 			return;
 		}
-		// All three random options together are refused, even though the mode preset that follows
-		// could change RandomSpawns.
+		// The mode preset comes first, so all three random options together are refused even where
+		// the preset turns RandomSpawns on.
+		this.CheckGamemodeRelatedParameters();
 		if (this.RandomCharacter.isOn && this.RandomClass.isOn && this.RandomSpawns.isOn)
 		{
 			base.GetComponent<GameCanvasScript>().alertText.text = "Random spawns won't work with both random classes and characters turned on.";
 			return;
 		}
-		this.CheckGamemodeRelatedParameters();
 		NetworkedGameManagerScript._instance.ApplySettings();
 	}
 
@@ -439,8 +440,7 @@ public class MenuCanvasServerSettingsScript : MonoBehaviour
 		this.mapSeed.text = NetworkedGameManagerScript._instance.RandomGenerationSeed.ToString();
 		this.mapSize.value = (float)NetworkedGameManagerScript._instance.MapSize;
 		this.messageOfTheDay.text = NetworkedGameManagerScript._instance.MessageOfTheDay;
-		// Only clients are locked here. The mode update below re-enables controls for everyone,
-		// clients included.
+		// Only clients are locked here. The mode update below unlocks controls for the host alone.
 		if (!NetworkedGameManagerScript._instance.isServer)
 		{
 			this.ClientToggleSettings(false);
@@ -450,11 +450,15 @@ public class MenuCanvasServerSettingsScript : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Each mode first sets every control on or off, then locks or unlocks the ones its preset
-	/// decides. The settings it locks match those forced in CheckGamemodeRelatedParameters.
+	/// On the host, each mode first sets every control on or off, then locks or unlocks the ones its
+	/// preset decides. The settings it locks match those forced in CheckGamemodeRelatedParameters.
 	/// </summary>
 	private void ButtonsInteractableGamemodeUpdate()
 	{
+		if (!NetworkedGameManagerScript._instance.isServer)
+		{
+			return;
+		}
 		switch (NetworkedGameManagerScript._instance.currentGameMode)
 		{
 		case NetworkedGameManagerScript.GameMode.DocumentFetch:

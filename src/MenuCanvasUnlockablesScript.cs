@@ -219,7 +219,11 @@ public class MenuCanvasUnlockablesScript : MonoBehaviour
             extraLife.interactable = true;
             
         }
-        if (ScoreTotal > 25000) NoRespawnDelay.interactable = true;
+        if (ScoreTotal > 25000)
+        {
+            NoRespawnDelay.interactable = true;
+            NvgForAllClasses.interactable = true;
+        }
 
         if (ScoreTotal > 38000)
         {

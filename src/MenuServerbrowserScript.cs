@@ -38,7 +38,7 @@ public class MenuServerbrowserScript : MonoBehaviour
     /// </summary>
     public IEnumerator refreshServerListCoroutine()
     {
-        var www = UnityWebRequest.Get(MasterServerClient.BaseUrl + "/servers");
+        using var www = UnityWebRequest.Get(MasterServerClient.BaseUrl + "/servers");
         var operation = www.SendWebRequest();
         while (!operation.isDone) yield return null;
 

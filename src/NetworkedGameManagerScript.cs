@@ -155,6 +155,8 @@ public class NetworkedGameManagerScript : NetworkBehaviour
 
 	private bool timerStarted;
 
+	private Coroutine discoPenumbraCoroutine;
+
 	private int savedPlayers;
 
 	public int uniquePlayerId;
@@ -218,13 +220,17 @@ public class NetworkedGameManagerScript : NetworkBehaviour
 		{
 			Networkgamemod = change;
 		}
+		if (discoPenumbraCoroutine != null)
+		{
+			StopCoroutine(discoPenumbraCoroutine);
+		}
 		switch (change)
 		{
 		case GameModificator.Penumbra:
 			RenderSettings.ambientLight = new Color(0f, 0f, 0.7f);
 			break;
 		case GameModificator.DiscoPenumbra:
-			StartCoroutine(DiscoPenumbra());
+			discoPenumbraCoroutine = StartCoroutine(DiscoPenumbra());
 			break;
 		case GameModificator.Mist:
 			RenderSettings.fogColor = Color.white;
@@ -479,7 +485,10 @@ public class NetworkedGameManagerScript : NetworkBehaviour
 				{
 					gamePhase = 1;
 					GameTimer = 60;
-					CallRpcHardcoreOpenElevators(state: true);
+					if (base.isServer)
+					{
+						CallRpcHardcoreOpenElevators(state: true);
+					}
 					UnityEngine.Object.FindObjectOfType<LocalEffectsScript>().SetElevatorDoors(state: true);
 				}
 				if (GameTimer <= 0 && gamePhase == 1)
@@ -506,11 +515,14 @@ public class NetworkedGameManagerScript : NetworkBehaviour
 				{
 					gamePhase = 3;
 					GameTimer = 0;
-					CallRpcHardcoreOpenElevators(state: false);
 					UnityEngine.Object.FindObjectOfType<LocalEffectsScript>().SetElevatorDoors(state: false);
-					CallRpcDefaultTaskCompleteMessage();
-					CallRpcEscapeSequence();
-					escapeSequenceRpcSent = true;
+					if (base.isServer)
+					{
+						CallRpcHardcoreOpenElevators(state: false);
+						CallRpcDefaultTaskCompleteMessage();
+						CallRpcEscapeSequence();
+						escapeSequenceRpcSent = true;
+					}
 				}
 				GameCanvasScript._instance?.UpdateTimerText();
 				break;
@@ -733,6 +745,8 @@ public class NetworkedGameManagerScript : NetworkBehaviour
 		savedPlayers = 0;
 		NetworkCorruptionMultiplier = 0;
 		timerStarted = false;
+		escapeSequenceRpcSent = false;
+		generatorRpcSent = false;
 		serverDoorsBoolean = false;
 		gamePhase = 0;
 		Networkgamemod = GameModificator.Nothing;

@@ -8,8 +8,8 @@ using UnityEngine.Events;
 
 /// <summary>
 /// Builds one floor on the server and mirrors every room, dead end and corpse to clients by RPC.
-/// Clients draw from the same shared random table as the server, so the number and order of
-/// GetGenInt calls has to match on both sides or the maps drift apart.
+/// The server draws from the shared random table and the RPCs carry what it drew, so clients
+/// build the same rooms and dead ends without drawing themselves.
 /// </summary>
 public class RandomRoomGenerationScript : NetworkBehaviour
 {
@@ -357,16 +357,16 @@ public class RandomRoomGenerationScript : NetworkBehaviour
 
     void GenerateBrickEnd (Transform point)
     {
-        CallRpcCreateBrickEnd(point.position, point.rotation.eulerAngles.y);
+        CallRpcCreateBrickEnd(point.position, point.rotation.eulerAngles.y, GetGenInt(possibleEnds.Length));
     }
 
     /// <summary>
-    /// Runs on every client, host included, and draws GetGenInt there. That keeps each peer's
-    /// shared index moving the same way.
+    /// Runs on every client, host included, with the dead end that the server drew, so a pure
+    /// client, whose shared index the room loops never move, builds the same one.
     /// </summary>
     [ClientRpc]
-    void RpcCreateBrickEnd (Vector3 pos, float yrot) {
-        GameObject brickend = Instantiate(possibleEnds[GetGenInt(possibleEnds.Length)]);
+    void RpcCreateBrickEnd (Vector3 pos, float yrot, int end) {
+        GameObject brickend = Instantiate(possibleEnds[end]);
         brickend.transform.position = new Vector3(pos.x, pos.y, pos.z);
         brickend.transform.rotation = Quaternion.Euler(0f, yrot, 0f);
     }
@@ -518,7 +518,7 @@ public class RandomRoomGenerationScript : NetworkBehaviour
         }
         else
         {
-            ((RandomRoomGenerationScript)obj).RpcCreateBrickEnd(reader.ReadVector3(), reader.ReadSingle());
+            ((RandomRoomGenerationScript)obj).RpcCreateBrickEnd(reader.ReadVector3(), reader.ReadSingle(), reader.ReadPackedInt32());
         }
     }
 
@@ -542,11 +542,12 @@ public class RandomRoomGenerationScript : NetworkBehaviour
         SendRPCInternal(typeof(RandomRoomGenerationScript), "RpcSpawnRoom", writer, 0);
     }
 
-    public void CallRpcCreateBrickEnd(Vector3 pos, float yrot)
+    public void CallRpcCreateBrickEnd(Vector3 pos, float yrot, int end)
     {
         NetworkWriter writer = NetworkWriterPool.GetWriter();
         writer.Write(pos);
         writer.Write(yrot);
+        writer.WritePackedInt32(end);
         SendRPCInternal(typeof(RandomRoomGenerationScript), "RpcCreateBrickEnd", writer, 0);
     }
 }

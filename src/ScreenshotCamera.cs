@@ -11,9 +11,11 @@ public class ScreenshotCamera : MonoBehaviour
 
             if (!System.IO.Directory.Exists(shfolder)) { System.IO.Directory.CreateDirectory(shfolder); }
 
-            // The file number is the count of files in the folder plus one, so deleting a file can
-            // make the next shot overwrite an existing name.
-            ScreenCapture.CaptureScreenshot(shfolder + string.Format("/screenshot{0}.png", System.IO.Directory.GetFiles(shfolder).Length + 1));
+            // The file number starts at the count of files in the folder plus one and skips names
+            // that are taken, so a deleted file never makes the next shot overwrite another.
+            int shot = System.IO.Directory.GetFiles(shfolder).Length + 1;
+            while (System.IO.File.Exists(shfolder + string.Format("/screenshot{0}.png", shot))) { shot++; }
+            ScreenCapture.CaptureScreenshot(shfolder + string.Format("/screenshot{0}.png", shot));
         }
     }
 }

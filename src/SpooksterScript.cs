@@ -27,6 +27,7 @@ public class SpooksterScript : MonoBehaviour
         if (player == null)
         {
             Destroy(gameObject);
+            return;
         }
         // Energy only drains while the face is within 50 degrees of the camera's view direction;
         // at 2.5 per second a full face (1) fades out in 0.4 seconds of being watched.

@@ -71,6 +71,8 @@ public class JobTests : EngineTest
 		MenuCanvasScript.reconnect = true;
 		Net.DisconnectFromGame();
 		Assert.True(EngineLoop.RunUntil(() => Scene == Scenes.Menu && LocalLobby() == null, 10), "back to menu");
+		EngineLoop.Frame();
+		Assert.Equal("127.0.0.1:" + relay.Port, Object.FindObjectOfType<MenuCanvasScript>().ipConnectionAdress.text); // the relay, not the local proxy
 		Assert.True(EngineLoop.RunUntil(() => LocalLobby() != null, 30), "reconnected");
 		host.Stop();
 		Assert.True(EngineLoop.RunUntil(() => Scene == Scenes.Menu && !Net.isNetworkActive, 15), "disconnect returns to the menu");
@@ -207,7 +209,18 @@ public class JobTests : EngineTest
 	[Fact]
 	public void Job11_ServerSettings()
 	{
-		HostLobby();
+		// The host's server_settings.ini, one value on each even line, with the other platform's line ends.
+		string ini = Path.Combine(Application.dataPath, "server_settings.ini");
+		string[] lines = Enumerable.Repeat("0", 65).ToArray();
+		for (int i = 10; i <= 28; i += 2) lines[i] = "1";
+		(lines[48], lines[52]) = ("32", "From the file");
+		File.WriteAllText(ini, string.Join(Environment.NewLine == "\n" ? "\r\n" : "\n", lines));
+		try
+		{
+			HostLobby();
+			Assert.True(SimUntil(() => Mgr.MessageOfTheDay == "From the file", 3), "settings file applied");
+		}
+		finally { File.Delete(ini); }
 		MenuCanvasServerSettingsScript s = MenuCanvasServerSettingsScript.inst;
 		s.Recon.isOn = s.Force.isOn = s.Medic.isOn = s.SpecOp.isOn = false;
 		s.ApplySettings();
@@ -216,6 +229,11 @@ public class JobTests : EngineTest
 		// Two win conditions clicked one after the other: the last one clicked is played.
 		s.winCondsToggles[(int)NetworkedGameManagerScript.GameMode.Hardcore].isOn = true;
 		s.winCondsToggles[(int)NetworkedGameManagerScript.GameMode.LastStand].isOn = true;
+		// LastStand turns random spawns on, which random classes and characters together refuse.
+		s.RandomClass.isOn = s.RandomCharacter.isOn = true;
+		s.ApplySettings();
+		Assert.Equal("Random spawns won't work with both random classes and characters turned on.", Canvas.alertText.text);
+		s.RandomCharacter.isOn = false;
 		s.messageOfTheDay.text = "Welcome";
 		s.ApplySettings();
 		Assert.Equal(new[] { false, false, true, false }, Mgr.ClassInfo.ToArray());
@@ -460,7 +478,9 @@ public class JobTests : EngineTest
 		Assert.True(Mgr.localLobbyPlayer.Escaped && Mgr.PlayerWon);
 		GameObject win = Get<GameObject>(Canvas, "WinScreenObj");
 		Assert.False(win.activeSelf);
+		Mgr.GameTimer = 3725; // an hour-long match, shown as the HUD timer shows it
 		Assert.True(SimUntil(() => win.activeSelf, 55), "win screen after the cutscene");
+		Assert.Contains("1:02:05", Get<Text>(Canvas, "winScreenMatchText").text);
 		Assert.True(SimUntil(() => Get<GameObject>(Canvas, "ReturnToLobbyButton").activeSelf, 11));
 		Canvas.SendCmdToReturnToLobby();
 		Assert.True(SimUntil(() => Scene == Scenes.Menu && !Net.isNetworkActive, 3), "back to the menu");
@@ -470,8 +490,10 @@ public class JobTests : EngineTest
 		Mgr.NetworkRestartInterval = 2;
 		Canvas.ToggleReady();
 		Assert.True(SimUntil(() => Mgr.GameHasStarted, 5), "first round");
+		(Mgr.NetworkcurrentGameMode, Mgr.GameTimer) = (NetworkedGameManagerScript.GameMode.LastStand, 75); // a mode without documents
 		Mgr.CallRpcShowWinScreen(0);
 		Assert.True(Get<GameObject>(Canvas, "WinScreenObj").activeSelf);
+		Assert.Contains("0:01:15", Get<Text>(Canvas, "winScreenMatchText").text);
 		Assert.True(EngineLoop.RunUntil(() => before == null && LocalLobby() != null && !string.IsNullOrEmpty(LocalLobby().Name) && relay.Count("Room 28642 hosted") == 2, 15), "restarted through the relay");
 		Assert.Equal(Scenes.Game, Scene);
 		Assert.False(MenuCanvasScript.reconnect);

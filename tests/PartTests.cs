@@ -239,7 +239,7 @@ public class ScoreThresholdTests : EngineTest
 		var un = Menu("Ann").GetComponent<MenuCanvasUnlockablesScript>();
 		var thresholds = new Dictionary<string, int>
 		{
-			["customNicknameColor"] = 4000, ["RainbowNickname"] = 17000, ["extraLife"] = 17000, ["NoRespawnDelay"] = 25000,
+			["customNicknameColor"] = 4000, ["RainbowNickname"] = 17000, ["extraLife"] = 17000, ["NoRespawnDelay"] = 25000, ["NvgForAllClasses"] = 25000,
 			["ExtraTraining"] = 38000, ["DiscoLight"] = 38000, ["MedicFirstAids"] = 60000, ["SeekerManual"] = 60000,
 			["ReconRevolver"] = 100000, ["MedicShotgunDB"] = 100000, ["RiflemanLMG"] = 100000,
 		};
@@ -274,5 +274,29 @@ public class GameTimerTests : EngineTest
 		m.GameTimerTick().MoveNext();
 		Assert.Equal((wantTimer, wantPhase), (m.GameTimer, Get<int>(m, "gamePhase")));
 		if (mode == GameMode.Hardcore && phase != 3) Assert.Equal(phase == 0, Get<GameObject>(effects, "elevatorBarrier").activeSelf);
+	}
+}
+
+public class EndDoorTests : EngineTest
+{
+	[Fact]
+	public void FourDoors_PairUpWithOthers()
+	{
+		TextWriter errors = System.Console.Error, log = new StringWriter();
+		System.Console.SetError(log);
+		try
+		{
+			for (int round = 0; round < 5; round++)
+			{
+				EndDoorScript.endDoorDict.Clear();
+				EndDoorScript[] doors = { Make<EndDoorScript>(), Make<EndDoorScript>(), Make<EndDoorScript>(), Make<EndDoorScript>() };
+				EngineLoop.Frame();
+				Assert.All(doors, d => Assert.True(EndDoorScript.endDoorDict.TryGetValue(d, out EndDoorScript other) && other != d && EndDoorScript.endDoorDict[other] == d));
+				foreach (EndDoorScript d in doors) Object.Destroy(d.gameObject);
+				EngineLoop.Frame();
+			}
+		}
+		finally { System.Console.SetError(errors); }
+		Assert.DoesNotContain("Exception", log.ToString());
 	}
 }
