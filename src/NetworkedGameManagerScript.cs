@@ -933,9 +933,10 @@ public class NetworkedGameManagerScript : NetworkBehaviour
 		{
 			GameCanvasScript._instance.AddMessageFromHeadquaters("hqmessages/tasks", 2);
 		}
-		if (DocumentsCollected >= DocumentsAmount)
+		if (base.isServer && DocumentsCollected >= DocumentsAmount && !escapeSequenceRpcSent)
 		{
 			CallRpcEscapeSequence();
+			escapeSequenceRpcSent = true;
 		}
 	}
 

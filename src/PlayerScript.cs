@@ -772,7 +772,7 @@ public class PlayerScript : NetworkBehaviour
             {
                 Debug.Log("skyboxUnderground = false");
                 skyboxUnderground = false;
-                GetComponentInChildren<Camera>().farClipPlane = 65;
+                GetComponentInChildren<Camera>().farClipPlane = 1000;
                 RenderSettings.fog = false;
                 RenderSettings.skybox.SetFloat("_Exposure", 1.8f);
             }
