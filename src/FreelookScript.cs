@@ -190,7 +190,7 @@ public class FreelookScript : MonoBehaviour
         {
             // Adrenaline speeds shock recovery fivefold (0.2 vs 0.04 per second); full shock takes
             // 5 s instead of 25 s.
-            if(GetComponentInParent<PlayerScript>().AdrenalinePump > 0f)
+            if(playerScr.AdrenalinePump > 0f)
             {
                 ShockValue -= Time.deltaTime * 0.2f;
             }
