@@ -239,10 +239,10 @@ public class NetworkedGameManagerScript : NetworkBehaviour
 			RenderSettings.fogEndDistance = 18f;
 			break;
 		}
-		PlayerScript[] array = UnityEngine.Object.FindObjectsOfType<PlayerScript>();
-		foreach (PlayerScript obj in array)
+		PlayerScript[] players = UnityEngine.Object.FindObjectsOfType<PlayerScript>();
+		foreach (PlayerScript player in players)
 		{
-			obj.CheckGameMod();
+			player.CheckGameMod();
 		}
 		botmgr = UnityEngine.Object.FindObjectOfType<BotManagerScript>();
 	}
@@ -308,8 +308,8 @@ public class NetworkedGameManagerScript : NetworkBehaviour
 	{
 		if (base.isServer)
 		{
-			DoorScript[] array = UnityEngine.Object.FindObjectsOfType<DoorScript>();
-			foreach (DoorScript doorScript in array)
+			DoorScript[] doors = UnityEngine.Object.FindObjectsOfType<DoorScript>();
+			foreach (DoorScript doorScript in doors)
 			{
 				if (doorScript.DoorHealth != float.PositiveInfinity)
 				{
@@ -366,8 +366,8 @@ public class NetworkedGameManagerScript : NetworkBehaviour
 				menuCanvasServerSettingsScript.RaccoonPerk.isOn,
 				menuCanvasServerSettingsScript.HazardPerk.isOn
 			};
-			int.TryParse(menuCanvasServerSettingsScript.mapSeed.text, out var result);
-			CallCmdApplySettings((int)menuCanvasServerSettingsScript.interval.value, classInfo, charInfo, menuCanvasServerSettingsScript.FriendlyFire.isOn, menuCanvasServerSettingsScript.BotMonsters.isOn, menuCanvasServerSettingsScript.RandomClass.isOn, menuCanvasServerSettingsScript.RandomCharacter.isOn, menuCanvasServerSettingsScript.Gamemods.isOn, menuCanvasServerSettingsScript.VoiceChat.isOn, menuCanvasServerSettingsScript.PlayerInfection.isOn, menuCanvasServerSettingsScript.SelfRevivals.isOn, menuCanvasServerSettingsScript.Deployments.isOn, result, menuCanvasServerSettingsScript.messageOfTheDay.text, menuCanvasServerSettingsScript.SessionGame.isOn, (int)menuCanvasServerSettingsScript.mapSize.value, (int)menuCanvasServerSettingsScript.restart.value, menuCanvasServerSettingsScript.RandomItems.isOn, menuCanvasServerSettingsScript.RandomSpawns.isOn, (int)menuCanvasServerSettingsScript.docsAmnt.value, (int)menuCanvasServerSettingsScript.forceStart.value, menuCanvasServerSettingsScript.selectedGamemode);
+			int.TryParse(menuCanvasServerSettingsScript.mapSeed.text, out var seed);
+			CallCmdApplySettings((int)menuCanvasServerSettingsScript.interval.value, classInfo, charInfo, menuCanvasServerSettingsScript.FriendlyFire.isOn, menuCanvasServerSettingsScript.BotMonsters.isOn, menuCanvasServerSettingsScript.RandomClass.isOn, menuCanvasServerSettingsScript.RandomCharacter.isOn, menuCanvasServerSettingsScript.Gamemods.isOn, menuCanvasServerSettingsScript.VoiceChat.isOn, menuCanvasServerSettingsScript.PlayerInfection.isOn, menuCanvasServerSettingsScript.SelfRevivals.isOn, menuCanvasServerSettingsScript.Deployments.isOn, seed, menuCanvasServerSettingsScript.messageOfTheDay.text, menuCanvasServerSettingsScript.SessionGame.isOn, (int)menuCanvasServerSettingsScript.mapSize.value, (int)menuCanvasServerSettingsScript.restart.value, menuCanvasServerSettingsScript.RandomItems.isOn, menuCanvasServerSettingsScript.RandomSpawns.isOn, (int)menuCanvasServerSettingsScript.docsAmnt.value, (int)menuCanvasServerSettingsScript.forceStart.value, menuCanvasServerSettingsScript.selectedGamemode);
 		}
 		else
 		{
@@ -466,8 +466,8 @@ public class NetworkedGameManagerScript : NetworkBehaviour
 					if (base.isServer && !ds_defused)
 					{
 						CallRpcDemoSquadExplode();
-						PlayerScript[] array = UnityEngine.Object.FindObjectsOfType<PlayerScript>();
-						foreach (PlayerScript playerScript in array)
+						PlayerScript[] players = UnityEngine.Object.FindObjectsOfType<PlayerScript>();
+						foreach (PlayerScript playerScript in players)
 						{
 							playerScript.NetworkPlayerHealth = -50f;
 						}
@@ -497,8 +497,8 @@ public class NetworkedGameManagerScript : NetworkBehaviour
 					GameTimer = 180;
 					if (base.isServer)
 					{
-						DoorScript[] array2 = UnityEngine.Object.FindObjectsOfType<DoorScript>();
-						foreach (DoorScript doorScript in array2)
+						DoorScript[] doors = UnityEngine.Object.FindObjectsOfType<DoorScript>();
+						foreach (DoorScript doorScript in doors)
 						{
 							if (doorScript.ClearanceLevel < 6)
 							{
@@ -556,20 +556,20 @@ public class NetworkedGameManagerScript : NetworkBehaviour
 
 	public PlayerScript[] GetAlivePlayers()
 	{
-		PlayerScript[] array = UnityEngine.Object.FindObjectsOfType<PlayerScript>();
-		if (array.Length == 0)
+		PlayerScript[] players = UnityEngine.Object.FindObjectsOfType<PlayerScript>();
+		if (players.Length == 0)
 		{
-			return array;
+			return players;
 		}
-		List<PlayerScript> list = new List<PlayerScript>();
-		foreach (PlayerScript playerScript in array)
+		List<PlayerScript> alivePlayers = new List<PlayerScript>();
+		foreach (PlayerScript playerScript in players)
 		{
 			if (!playerScript.Corrupted)
 			{
-				list.Add(playerScript);
+				alivePlayers.Add(playerScript);
 			}
 		}
-		return list.ToArray();
+		return alivePlayers.ToArray();
 	}
 
 	public void AddDocument()
@@ -638,19 +638,19 @@ public class NetworkedGameManagerScript : NetworkBehaviour
 	{
 		yield return new WaitForSeconds(0.5f);
 		Debug.Log("PlayerCheck");
-		int num = GetAlivePlayers().Length;
+		int aliveCount = GetAlivePlayers().Length;
 		if (alert)
 		{
-			CallRpcUpdatePlayerList(num);
+			CallRpcUpdatePlayerList(aliveCount);
 		}
-		Debug.Log("Debug - alive players left: " + num);
-		if (num <= 0)
+		Debug.Log("Debug - alive players left: " + aliveCount);
+		if (aliveCount <= 0)
 		{
 			CallRpcDebugGameIsEnding();
 			CallRpcShowWinScreen(1);
 			StartCoroutine(EndGameDelayCoroutine());
 		}
-		else if (savedPlayers >= num)
+		else if (savedPlayers >= aliveCount)
 		{
 			CallRpcDebugGameIsEnding();
 			if (currentGameMode != GameMode.DocumentFetchPlus)
@@ -663,7 +663,7 @@ public class NetworkedGameManagerScript : NetworkBehaviour
 				CallRpcShowEndingScene();
 			}
 		}
-		if (num == 1 && currentGameMode == GameMode.LastStand)
+		if (aliveCount == 1 && currentGameMode == GameMode.LastStand)
 		{
 			CallRpcEscapeSequence();
 		}
@@ -672,10 +672,10 @@ public class NetworkedGameManagerScript : NetworkBehaviour
 	[ClientRpc]
 	private void RpcShowEndingScene()
 	{
-		AudioSource[] array = UnityEngine.Object.FindObjectsOfType<AudioSource>();
-		for (int i = 0; i < array.Length; i++)
+		AudioSource[] audioSources = UnityEngine.Object.FindObjectsOfType<AudioSource>();
+		for (int i = 0; i < audioSources.Length; i++)
 		{
-			array[i].enabled = false;
+			audioSources[i].enabled = false;
 		}
 		UnityEngine.Object.FindObjectOfType<LocalEffectsScript>().endScene.SetActive(value: true);
 		GameCanvasScript._instance.DisableChat();
@@ -706,16 +706,16 @@ public class NetworkedGameManagerScript : NetworkBehaviour
 
 	public void HurtPlayer(float health, uint player)
 	{
-		GameObject gameObject = NetworkIdentity.spawned[player].gameObject;
-		if ((bool)gameObject.GetComponent<PlayerScript>())
+		GameObject target = NetworkIdentity.spawned[player].gameObject;
+		if ((bool)target.GetComponent<PlayerScript>())
 		{
-			PlayerScript component = gameObject.GetComponent<PlayerScript>();
-			component.NetworkPlayerHealth = component.PlayerHealth - health;
+			PlayerScript playerScript = target.GetComponent<PlayerScript>();
+			playerScript.NetworkPlayerHealth = playerScript.PlayerHealth - health;
 		}
-		if ((bool)gameObject.GetComponent<BotScript>())
+		if ((bool)target.GetComponent<BotScript>())
 		{
-			BotScript component2 = gameObject.GetComponent<BotScript>();
-			component2.NetworkBotHealth = component2.BotHealth - health;
+			BotScript botScript = target.GetComponent<BotScript>();
+			botScript.NetworkBotHealth = botScript.BotHealth - health;
 		}
 	}
 
@@ -726,8 +726,8 @@ public class NetworkedGameManagerScript : NetworkBehaviour
 		PlayerScript[] alivePlayers = GetAlivePlayers();
 		if (alivePlayers.Length > 1)
 		{
-			int num = UnityEngine.Random.Range(0, alivePlayers.Length);
-			SuccumbPlayerToTheCure(alivePlayers[num]);
+			int victimIndex = UnityEngine.Random.Range(0, alivePlayers.Length);
+			SuccumbPlayerToTheCure(alivePlayers[victimIndex]);
 		}
 	}
 
@@ -796,31 +796,31 @@ public class NetworkedGameManagerScript : NetworkBehaviour
 
 	public void CreateGamePlayer(Vector3 pos, float HealthDelta, NetworkConnection conn)
 	{
-		GameObject gameObject;
+		GameObject player;
 		if (!PlayerInfection)
 		{
 			if (pos == Vector3.zero)
 			{
 				pos = NetworkManager.singleton.GetStartPosition().position;
 			}
-			gameObject = UnityEngine.Object.Instantiate(Resources.Load("PlayerInstance"), pos, Quaternion.Euler(Vector3.zero)) as GameObject;
+			player = UnityEngine.Object.Instantiate(Resources.Load("PlayerInstance"), pos, Quaternion.Euler(Vector3.zero)) as GameObject;
 		}
 		else
 		{
 			Vector3 position;
 			if (pos == Vector3.zero)
 			{
-				RandomSpawnInstanceScript[] array = UnityEngine.Object.FindObjectsOfType<RandomSpawnInstanceScript>();
-				position = array[UnityEngine.Random.Range(0, array.Length)].transform.position;
+				RandomSpawnInstanceScript[] spawnPoints = UnityEngine.Object.FindObjectsOfType<RandomSpawnInstanceScript>();
+				position = spawnPoints[UnityEngine.Random.Range(0, spawnPoints.Length)].transform.position;
 			}
 			else
 			{
 				position = pos;
 			}
-			gameObject = UnityEngine.Object.Instantiate(Resources.Load("PlayerMonsters/PlayerBlownHead"), position, Quaternion.Euler(Vector3.zero)) as GameObject;
-			gameObject.GetComponent<PlayerScript>().NetworkPlayerHealth = HealthDelta;
+			player = UnityEngine.Object.Instantiate(Resources.Load("PlayerMonsters/PlayerBlownHead"), position, Quaternion.Euler(Vector3.zero)) as GameObject;
+			player.GetComponent<PlayerScript>().NetworkPlayerHealth = HealthDelta;
 		}
-		NetworkServer.ReplacePlayerForConnection(conn, gameObject);
+		NetworkServer.ReplacePlayerForConnection(conn, player);
 	}
 
 	public void SpawnNormalPlayer(Vector3 pos, float HealthDelta, NetworkConnection conn)
@@ -904,8 +904,8 @@ public class NetworkedGameManagerScript : NetworkBehaviour
 	public void MapGenerationCompleted()
 	{
 		CallRpcMapGenerationCompleted();
-		DoorScript[] array = UnityEngine.Object.FindObjectsOfType<DoorScript>();
-		foreach (DoorScript doorScript in array)
+		DoorScript[] doors = UnityEngine.Object.FindObjectsOfType<DoorScript>();
+		foreach (DoorScript doorScript in doors)
 		{
 			if (doorScript.ClearanceLevel < 6)
 			{
@@ -942,16 +942,16 @@ public class NetworkedGameManagerScript : NetworkBehaviour
 
 	public void SetDocumentsAmount()
 	{
-		List<InteractScriptNet> list = new List<InteractScriptNet>();
-		InteractScriptNet[] array = UnityEngine.Object.FindObjectsOfType<InteractScriptNet>();
-		foreach (InteractScriptNet interactScriptNet in array)
+		List<InteractScriptNet> documents = new List<InteractScriptNet>();
+		InteractScriptNet[] interactables = UnityEngine.Object.FindObjectsOfType<InteractScriptNet>();
+		foreach (InteractScriptNet interactScriptNet in interactables)
 		{
 			if (interactScriptNet.task == InteractScriptNet.InteractTask.DocumentPickup)
 			{
-				list.Add(interactScriptNet);
+				documents.Add(interactScriptNet);
 			}
 		}
-		DocumentsAmount = list.Count;
+		DocumentsAmount = documents.Count;
 		Documents_generator_trigger = (int)UnityEngine.Random.Range(1f, (float)DocumentsAmount * 0.5f);
 	}
 
