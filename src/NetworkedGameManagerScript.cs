@@ -591,7 +591,7 @@ public class NetworkedGameManagerScript : NetworkBehaviour
 		{
 			UnityEngine.Object.FindObjectOfType<BotManagerScript>().OnDocumentsAdd();
 		}
-		if (DocumentsCollected >= (int)((float)DocumentsAmount * 0.7f) && !escapeSequenceRpcSent)
+		if (DocumentsCollected >= (int)(DocumentsAmount * 0.7f) && !escapeSequenceRpcSent)
 		{
 			CallRpcEscapeSequence();
 			escapeSequenceRpcSent = true;
@@ -952,7 +952,7 @@ public class NetworkedGameManagerScript : NetworkBehaviour
 			}
 		}
 		DocumentsAmount = documents.Count;
-		Documents_generator_trigger = (int)UnityEngine.Random.Range(1f, (float)DocumentsAmount * 0.5f);
+		Documents_generator_trigger = (int)UnityEngine.Random.Range(1f, DocumentsAmount * 0.5f);
 	}
 
 	public IEnumerator EndGameDelayCoroutine()
