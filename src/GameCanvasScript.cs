@@ -129,9 +129,9 @@ public class GameCanvasScript : MonoBehaviour
     public void SwitchQTEScreen(int state)
     {
         // The value is true for any non-zero state.
-        var if_ = (state == 0 ? 0 : 1) != 0;
-        qteObj.SetActive(if_);
-        if (!if_) { qte_successAnim.SetTrigger("anim"); }
+        var showPanel = (state == 0 ? 0 : 1) != 0;
+        qteObj.SetActive(showPanel);
+        if (!showPanel) { qte_successAnim.SetTrigger("anim"); }
         switch (state)
         {
             default: break;
@@ -494,14 +494,14 @@ public class GameCanvasScript : MonoBehaviour
     IEnumerator DoorHackingCoroutine(DoorScript door)
     {
         doorHackingText.text = string.Format("({0}%)", door.hackingProgress.ToString("000.0"));
-        float multyplier = SettingsManagerScript.BetterDoorHacking ? 1.5f : 1f;
+        float hackSpeedMultiplier = SettingsManagerScript.BetterDoorHacking ? 1.5f : 1f;
         while (door.hackingProgress < 100)
         {
             yield return new WaitForEndOfFrame();
             // Random.Range with ints gives 5 to 7. After *10, the division by 1+clearance is
             // integer division before the float multiplier. For example, at clearance 2 a roll of
             // 5 gives 50/3 = 16 per second, or 24 with better hacking.
-            door.hackingProgress += Random.Range(5, 8) * 10 / (1 + door.ClearanceLevel) * multyplier * Time.deltaTime;
+            door.hackingProgress += Random.Range(5, 8) * 10 / (1 + door.ClearanceLevel) * hackSpeedMultiplier * Time.deltaTime;
             doorHackingText.text = string.Format("({0}%)", door.hackingProgress.ToString("000.0"));
         }
         // Closes the panel and releases the lock before sending the open request. This happens
@@ -850,9 +850,9 @@ public class GameCanvasScript : MonoBehaviour
     }
     private void InvokeClearPulse()
     {
-        foreach (var gg in monsterSpec_pulseObjs)
+        foreach (var pulseObj in monsterSpec_pulseObjs)
         {         
-            gg.transform.localPosition = new Vector2(-4096f, 4096f);
+            pulseObj.transform.localPosition = new Vector2(-4096f, 4096f);
         }
     }
     /// <summary>
@@ -1008,7 +1008,7 @@ public class GameCanvasScript : MonoBehaviour
     {
         playerList = "";
         LobbyPlayerScript[] players = FindObjectsOfType<LobbyPlayerScript>();
-        int countPlaya = 0;
+        int playerCount = 0;
         for (int i = 0; i < players.Length; i++)
         {
             if (players[i] != null)
@@ -1027,8 +1027,8 @@ public class GameCanvasScript : MonoBehaviour
                 }
             }
         }
-        countPlaya = players.Length;
-        playerList = playerList.Insert(0, string.Format("<b>Black Ravens({0}/{2}):</b>{1}", countPlaya, System.Environment.NewLine, NetworkManager.singleton.maxConnections));
+        playerCount = players.Length;
+        playerList = playerList.Insert(0, string.Format("<b>Black Ravens({0}/{2}):</b>{1}", playerCount, System.Environment.NewLine, NetworkManager.singleton.maxConnections));
         // Without an active lobby network manager, the list is replaced by a host-left message.
         if (LobbyNetworkManagerScript._instance == null || !LobbyNetworkManagerScript._instance.isNetworkActive)
         {
@@ -1043,9 +1043,9 @@ public class GameCanvasScript : MonoBehaviour
 
     public void ToggleReady()
     {
-        int countPlaya = 0;
+        int playerCount = 0;
 
-        countPlaya = FindObjectsOfType<LobbyPlayerScript>().Length;
+        playerCount = FindObjectsOfType<LobbyPlayerScript>().Length;
         NetworkedGameManagerScript._instance.LobbyPlayerCheckReady();
     }
 
@@ -1190,27 +1190,27 @@ public class GameCanvasScript : MonoBehaviour
     /// </summary>
     public void AddMessageFromHeadquaters(string path, int id = -1)
     {
-        int prandom;
+        int messageId;
         string[] hqmsgs = UITextLocScript.GetLocalizationText(path, true);
         if (id == -1)
         {
-            prandom = Random.Range(1, hqmsgs.Length);
+            messageId = Random.Range(1, hqmsgs.Length);
         }
         else
         {
-            prandom = id;
+            messageId = id;
         }
-        if (path == "hqmessages/foldersfound" || (path == "hqmessages/tasks" && id == 2)) hqMessagesCache.Add(string.Format("{0}{2}{1}~~~{1}", hqmsgs[prandom], System.Environment.NewLine, NetworkedGameManagerScript._instance.DocumentsAmount - NetworkedGameManagerScript._instance.DocumentsCollected));
-        else hqMessagesCache.Add(string.Format("{0}{1}~~~{1}", hqmsgs[prandom], System.Environment.NewLine));
+        if (path == "hqmessages/foldersfound" || (path == "hqmessages/tasks" && id == 2)) hqMessagesCache.Add(string.Format("{0}{2}{1}~~~{1}", hqmsgs[messageId], System.Environment.NewLine, NetworkedGameManagerScript._instance.DocumentsAmount - NetworkedGameManagerScript._instance.DocumentsCollected));
+        else hqMessagesCache.Add(string.Format("{0}{1}~~~{1}", hqmsgs[messageId], System.Environment.NewLine));
         // Only the newest four messages are kept. The oldest is dropped first.
         if (hqMessagesCache.Count > 4)
         {
             hqMessagesCache.RemoveAt(0);
         }
         hqMsgs.text = "";
-        foreach (var se in hqMessagesCache)
+        foreach (var message in hqMessagesCache)
         {
-            hqMsgs.text += se;
+            hqMsgs.text += message;
         }
         hqMsgsHint.SetActive(true);
     }
@@ -1242,12 +1242,12 @@ public class GameCanvasScript : MonoBehaviour
             {
                 hqMsgsHint.SetActive(false);
             }
-            var gmmg = NetworkedGameManagerScript._instance;
-            YourOwnInfo.text = string.Format("<color=#{2}>{0}</color> | <color=cyan>{1}</color>", gmmg.localLobbyPlayer.Name, MenuCanvasUnlockablesScript.CurrentScore, gmmg.localLobbyPlayer.NicknameColorHTML);
+            var gameManager = NetworkedGameManagerScript._instance;
+            YourOwnInfo.text = string.Format("<color=#{2}>{0}</color> | <color=cyan>{1}</color>", gameManager.localLobbyPlayer.Name, MenuCanvasUnlockablesScript.CurrentScore, gameManager.localLobbyPlayer.NicknameColorHTML);
             PlayerSquad.text = "Black Ravens:" + System.Environment.NewLine;
-            foreach (var se in FindObjectsOfType<PlayerScript>())
+            foreach (var player in FindObjectsOfType<PlayerScript>())
             {
-                PlayerSquad.text += string.Format("{0}{1}{2}", "", se.OperativeName, System.Environment.NewLine);
+                PlayerSquad.text += string.Format("{0}{1}{2}", "", player.OperativeName, System.Environment.NewLine);
             }
             if (NetworkedGameManagerScript._instance.gamemod != NetworkedGameManagerScript.GameModificator.Nothing)
             {
@@ -1261,14 +1261,14 @@ public class GameCanvasScript : MonoBehaviour
         }        
         if (Input.GetKeyDown(KeyCode.F7))
         {
-            string week8this = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyPictures, System.Environment.SpecialFolderOption.Create) + "/Phenomenon";
-            if (!Directory.Exists(week8this))
+            string screenshotFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyPictures, System.Environment.SpecialFolderOption.Create) + "/Phenomenon";
+            if (!Directory.Exists(screenshotFolder))
             {
-                Directory.CreateDirectory(week8this);
+                Directory.CreateDirectory(screenshotFolder);
             }
             // The file number is the current file count plus 1, so removing files can lead to
             // overwriting an existing screenshot.
-            ScreenCapture.CaptureScreenshot(week8this + string.Format("/screenshot{0}.png", Directory.GetFiles(week8this).Length + 1), 1);
+            ScreenCapture.CaptureScreenshot(screenshotFolder + string.Format("/screenshot{0}.png", Directory.GetFiles(screenshotFolder).Length + 1), 1);
         }
         if (Input.GetButtonUp("Taskboard"))
         {
