@@ -236,7 +236,7 @@ public class GameCanvasScript : MonoBehaviour
     public void SettingsApplied()
     {
         // UI type 0 maps to 0 and every other type maps to 1.
-        gameUI_anim.SetFloat("multiplier", (float)(SettingsManagerScript.UI_type == 0 ? 0 : 1));
+        gameUI_anim.SetFloat("multiplier", SettingsManagerScript.UI_type == 0 ? 0 : 1);
     }
     public void CueCorruptMusic()
     {
@@ -1230,7 +1230,7 @@ public class GameCanvasScript : MonoBehaviour
         if (health < 0)
             healthBarMask.sprite = Resources.Load("UI/healthBar_out", typeof(Sprite)) as Sprite;
         else
-            healthBarMask.sprite = Resources.Load("UI/healthBar_" + (int)(health / 35), typeof(Sprite)) as Sprite;
+            healthBarMask.sprite = Resources.Load("UI/healthBar_" + health / 35, typeof(Sprite)) as Sprite;
     }
 
     void UpdateUI()
