@@ -107,10 +107,10 @@ public class LocalEffectsScript : MonoBehaviour
     }
     public void g_checkdocsmusic()
     {
-        int docPercentage = Mathf.Clamp((int)((float)NetworkedGameManagerScript._instance.DocumentsCollected / NetworkedGameManagerScript._instance.DocumentsAmount * docsMusic.Length), 0, docsMusic.Length - 1);
-        if(ambientMusic.clip != docsMusic[docPercentage])
+        int musicIndex = Mathf.Clamp((int)((float)NetworkedGameManagerScript._instance.DocumentsCollected / NetworkedGameManagerScript._instance.DocumentsAmount * docsMusic.Length), 0, docsMusic.Length - 1);
+        if(ambientMusic.clip != docsMusic[musicIndex])
         {
-            ambientMusic.clip = docsMusic[docPercentage];
+            ambientMusic.clip = docsMusic[musicIndex];
             ambientMusic.Play();
         }
     }
