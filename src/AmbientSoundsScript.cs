@@ -62,23 +62,23 @@ public class AmbientSoundsScript : MonoBehaviour {
 			// Integer overload of Random.Range, so the wait is a whole number from 15 to 74
 			// seconds.
 			yield return new WaitForSeconds(Random.Range(15, 75));
-			int ischosensound;
+			int chosenSound;
 			// Rerolls to avoid repeating the last clip; with a single clip the loop exits at once
 			// and the repeat is allowed.
 			do {
-				ischosensound = Random.Range(0, clips.Length);
-			} while (ischosensound == prevSound && clips.Length > 1);
+				chosenSound = Random.Range(0, clips.Length);
+			} while (chosenSound == prevSound && clips.Length > 1);
 
-			AudioClip aud = clips[ischosensound];
+			AudioClip aud = clips[chosenSound];
 			// Far below any sensible band, so with no local player the clip is skipped.
-			float game_localplayer_pos = -990;
+			float playerHeight = -990;
 			if (NetworkedGameManagerScript._instance != null && NetworkedGameManagerScript._instance.localGamePlayer != null) {
-				game_localplayer_pos = NetworkedGameManagerScript._instance.localGamePlayer.transform.position.y;
+				playerHeight = NetworkedGameManagerScript._instance.localGamePlayer.transform.position.y;
 			}
 
-			if (game_localplayer_pos > height.x && game_localplayer_pos < height.y) {
+			if (playerHeight > height.x && playerHeight < height.y) {
 				// Only a clip that was actually played counts as the previous one.
-				prevSound = ischosensound;
+				prevSound = chosenSound;
 				source.PlayOneShot(aud,0.5f);
 			}
 		}
