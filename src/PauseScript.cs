@@ -57,8 +57,8 @@ public class PauseScript : MonoBehaviour
     List<string> LocalIPAddresses()
     {
         List<string> ipToNetwork = new List<string>();
-        IPAddress[] host = Dns.GetHostAddresses(Dns.GetHostName());
-        foreach (IPAddress ipAddress in host)
+        IPAddress[] hostAddresses = Dns.GetHostAddresses(Dns.GetHostName());
+        foreach (IPAddress ipAddress in hostAddresses)
         {
             // Keeps only IPv4 addresses, each followed by a newline for display.
             if (ipAddress.AddressFamily == AddressFamily.InterNetwork)
