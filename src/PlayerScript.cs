@@ -208,8 +208,8 @@ public class PlayerScript : NetworkBehaviour
         {
             NetworkedGameManagerScript._instance.CreateSpectatorPlayer(transform.position, connectionToClient);
         }
-        LobbyPlayerScript localLobbyPlayer = NetworkIdentity.spawned[lobbyId].GetComponent<LobbyPlayerScript>();
-        localLobbyPlayer.NetworkEscaped = false;
+        LobbyPlayerScript lobbyPlayer = NetworkIdentity.spawned[lobbyId].GetComponent<LobbyPlayerScript>();
+        lobbyPlayer.NetworkEscaped = false;
 
         if (!Corrupted)
         {
@@ -338,7 +338,7 @@ public class PlayerScript : NetworkBehaviour
     {
         if (PauseScript._isPaused) return;
         ClientTransmittingVoice = true;
-        xvoice = Microphone.Start(deviceName, true, 900, 8000);
+        micClip = Microphone.Start(deviceName, true, 900, 8000);
     }
 
     private bool ClientTransmittingVoice;
@@ -370,15 +370,15 @@ public class PlayerScript : NetworkBehaviour
                 int micSamples = Microphone.GetPosition(deviceName) - lastPosit;
                 if (micSamples > 0)
                 {
-                    float[] samples = new float[micSamples * xvoice.channels];
-                    xvoice.GetData(samples, lastPosit);
+                    float[] samples = new float[micSamples * micClip.channels];
+                    micClip.GetData(samples, lastPosit);
                     
                     float[] spData = new float[micSamples];
                     int index = 0;
                     while (index < samples.Length)
                     {
-                        System.Array.Copy(samples, index, spData, index / xvoice.channels, 1);
-                        index += xvoice.channels;
+                        System.Array.Copy(samples, index, spData, index / micClip.channels, 1);
+                        index += micClip.channels;
                     }
 
                     byte[] array = FloatToBytes(spData);
@@ -390,7 +390,7 @@ public class PlayerScript : NetworkBehaviour
                 {
                     ClientTransmittingVoice = false;
                     Microphone.End(deviceName);
-                    Destroy(xvoice);
+                    Destroy(micClip);
                     lastPosit = 1;
                 }
             }
@@ -401,14 +401,14 @@ public class PlayerScript : NetworkBehaviour
     float timerToSend = 0;
     byte[] FloatToBytes(float[] flts)
     {
-        byte[] array = new byte[flts.Length * 4];
+        byte[] bytes = new byte[flts.Length * 4];
         int index = 0;
         foreach (float flt in flts)
         {
-            System.Array.Copy(System.BitConverter.GetBytes(flt), 0, array, index, 4);
+            System.Array.Copy(System.BitConverter.GetBytes(flt), 0, bytes, index, 4);
             index += 4;
         }
-        return array;
+        return bytes;
     }
 
     float[] BytesToFloat(byte[] bytes)
@@ -421,7 +421,7 @@ public class PlayerScript : NetworkBehaviour
         return floats;
     }
 
-    AudioClip xvoice;
+    AudioClip micClip;
     [Command(channel = 3)]
     void CmdSendVoiceBytes(byte[] bytes, uint id)
     {
@@ -819,11 +819,11 @@ public class PlayerScript : NetworkBehaviour
     [ClientRpc]
     public void RpcReceiveBoostFromPlayer(float adr, uint player)
     {
-        PlayerScript PlayerGameobject = NetworkIdentity.spawned[player].GetComponent<PlayerScript>();
-        PlayerGameobject.AdrenalinePump += adr;
-        if (PlayerGameobject.KnockedOut && PlayerGameobject.GetComponent<PlayerHumanScript>().ModelSkin != 2)
+        PlayerScript boostedPlayer = NetworkIdentity.spawned[player].GetComponent<PlayerScript>();
+        boostedPlayer.AdrenalinePump += adr;
+        if (boostedPlayer.KnockedOut && boostedPlayer.GetComponent<PlayerHumanScript>().ModelSkin != 2)
         {
-            PlayerGameobject.QTESuccessAmount = 2;
+            boostedPlayer.QTESuccessAmount = 2;
         }
     }
 
