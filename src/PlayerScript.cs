@@ -381,8 +381,7 @@ public class PlayerScript : NetworkBehaviour
                         index += micClip.channels;
                     }
 
-                    byte[] array = FloatToBytes(spData);
-                    CallCmdSendVoiceBytes(array, netId);
+                    CallCmdSendVoiceBytes(FloatToBytes(spData), netId);
                     lastPosit = Microphone.GetPosition(deviceName);
                 }
 
@@ -643,8 +642,7 @@ public class PlayerScript : NetworkBehaviour
         }
         if (Input.GetKeyDown(KeyCode.F10) && Input.GetKey(KeyCode.L))
         {
-            Vector3 ONEE = new Vector3(PlayerPrefs.GetFloat("PlayerX"), PlayerPrefs.GetFloat("PlayerY"), PlayerPrefs.GetFloat("PlayerZ"));
-            transform.position = ONEE;
+            transform.position = new Vector3(PlayerPrefs.GetFloat("PlayerX"), PlayerPrefs.GetFloat("PlayerY"), PlayerPrefs.GetFloat("PlayerZ"));
         }
         if (Input.GetKeyDown(KeyCode.F9) && Input.GetKey(KeyCode.F7))
         {
