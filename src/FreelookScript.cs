@@ -89,8 +89,8 @@ public class FreelookScript : MonoBehaviour
         ppv.profile.TryGetSettings(out vignetteP);
 
         camOver = GetComponent<ScreenOverlay>();
-        // Skin 3 gets no vignette blur; Update also skips the hurt blur and dizziness for it.
-        if (playerScr.GetComponent<PlayerHumanScript>() && playerScr.GetComponent<PlayerHumanScript>().ModelSkin == 3)
+        // The Fox skin gets no vignette blur; Update also skips the hurt blur and dizziness for it.
+        if (playerScr.GetComponent<PlayerHumanScript>() && playerScr.GetComponent<PlayerHumanScript>().ModelSkin == (int)PlayerHumanScript.PlayerModel.Fox)
         {
             vignette.blur = 0;
         }
@@ -204,7 +204,7 @@ public class FreelookScript : MonoBehaviour
             StunValue -= Time.deltaTime * .04f;
         }
         sineVector = new Vector3(Sine(1f, 2.3f, TotalSineTime), Sine(.4f, 4.6f, TotalSineTime), 0);
-        if (this.GetComponentInParent<PlayerScript>().GetComponent<PlayerHumanScript>() && this.GetComponentInParent<PlayerScript>().GetComponent<PlayerHumanScript>().ModelSkin != 3)
+        if (this.GetComponentInParent<PlayerScript>().GetComponent<PlayerHumanScript>() && this.GetComponentInParent<PlayerScript>().GetComponent<PlayerHumanScript>().ModelSkin != (int)PlayerHumanScript.PlayerModel.Fox)
         {
             float Hurt = Mathf.Clamp(100f - playerScr.PlayerHealth, 0f, 100f);
             // Dizziness grows with missing health plus stun; at 50 health and no stun it scales
