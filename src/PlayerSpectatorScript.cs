@@ -46,7 +46,6 @@ public class PlayerSpectatorScript : NetworkBehaviour
 
     public void SendChatMessage(string text)
     {
-        PlayerScript localPlayer = NetworkedGameManagerScript._instance.localGamePlayer;
         CallCmdSendMessage(text, string.Format("[{0}]:", NetworkedGameManagerScript._instance.localPlayerName), NetworkedGameManagerScript._instance.localLobbyPlayer.NicknameColorHTML);
     }
 
