@@ -68,13 +68,13 @@ public class BotScript : NetworkBehaviour
     {
         PlayerScript closest = null;
         float distance = Mathf.Infinity;
-        foreach (PlayerScript go in FindObjectsOfType<PlayerScript>())
+        foreach (PlayerScript player in FindObjectsOfType<PlayerScript>())
         {
             // Corrupted players are never chosen; returns null when every player is corrupted.
-            if (Vector3.Distance(go.transform.position, transform.position) < distance && !go.Corrupted)
+            if (Vector3.Distance(player.transform.position, transform.position) < distance && !player.Corrupted)
             {
-                distance = Vector3.Distance(go.transform.position, transform.position);
-                closest = go;
+                distance = Vector3.Distance(player.transform.position, transform.position);
+                closest = player;
             }
         }
         return closest;
@@ -96,14 +96,14 @@ public class BotScript : NetworkBehaviour
     /// Clients copy the new value before computing the loss, so on clients the loss always comes
     /// out as zero and the shake is applied only on the server.
     /// </summary>
-    void OnBotHealthChange(float change)
+    void OnBotHealthChange(float newHealth)
     {
         if (!isServer)
         {
-            NetworkBotHealth = change;
+            NetworkBotHealth = newHealth;
         }
         //Hurt
-        float healthlost = BotHealth - change;
+        float healthlost = BotHealth - newHealth;
 
         //Sounds
         if (Corrupted)
@@ -126,7 +126,7 @@ public class BotScript : NetworkBehaviour
             // Damage retargets to the closest player unless the bot is stunned.
             if (healthlost > 0 && StunTimer <= 0)
                 target = FindClosestPlayer();
-            if (change <= 0)
+            if (newHealth <= 0)
             {
                 reviveTimer = 0;
                 // Integer overload, so a whole number from 75 to 179 seconds.
@@ -175,12 +175,12 @@ public class BotScript : NetworkBehaviour
         if (!DidHit)
         {
             // Fallback when the ray misses a player: every player within 2 units is damaged.
-            foreach (Collider foundObjects in Physics.OverlapSphere(transform.position, 2f))
+            foreach (Collider nearbyCollider in Physics.OverlapSphere(transform.position, 2f))
             {
-                if (foundObjects.GetComponent<PlayerScript>())
+                if (nearbyCollider.GetComponent<PlayerScript>())
                 {
                     float damage = Random.Range(corruptedDamage * 0.7f, corruptedDamage * 1.3f) + NetworkedGameManagerScript._instance.CorruptionMultiplier * 2;
-                    PlayerScript player = foundObjects.GetComponent<PlayerScript>();
+                    PlayerScript player = nearbyCollider.GetComponent<PlayerScript>();
                     player.NetworkPlayerHealth = player.PlayerHealth - damage;
                 }
             }
