@@ -169,9 +169,9 @@ public class AnimationEventReceiver : MonoBehaviour
     public void NVGAnimSwitch(int state)
     {
         // Any nonzero state turns night vision on.
-        bool b = state == 0 ? false : true;
+        bool nightVisionOn = state == 0 ? false : true;
         // Searched from the parent down, so a WeaponManager on a sibling object is found as well.
-        transform.parent.GetComponentInChildren<WeaponManager>().AnimToggleNightVision(b);
+        transform.parent.GetComponentInChildren<WeaponManager>().AnimToggleNightVision(nightVisionOn);
     }
 
     public void SuicidalInfluenceShot()
