@@ -66,10 +66,10 @@ public class SpooksterScript : MonoBehaviour
             // With no spawn markers the face is parked 500 units below the origin, out of sight.
             transform.position = Vector3.down * 500;
         }
-        int rand = Random.Range(0, possibleFaces.Length);
-        GetComponentInChildren<MeshRenderer>().material.SetTexture("_MainTex", possibleFaces[rand]);
+        int faceIndex = Random.Range(0, possibleFaces.Length);
+        GetComponentInChildren<MeshRenderer>().material.SetTexture("_MainTex", possibleFaces[faceIndex]);
         // The same random texture is used for albedo and emission so the glow matches the face.
-        GetComponentInChildren<MeshRenderer>().material.SetTexture("_EmissionMap", possibleFaces[rand]);
+        GetComponentInChildren<MeshRenderer>().material.SetTexture("_EmissionMap", possibleFaces[faceIndex]);
 
         energy = 1;
     }
