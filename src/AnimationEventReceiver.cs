@@ -138,9 +138,9 @@ public class AnimationEventReceiver : MonoBehaviour
     {
         if (canStep)
         {
-            // Skin 4 steps at half volume; the null-conditional makes a model with no
+            // The Mouse skin steps at half volume; the null-conditional makes a model with no
             // PlayerHumanScript use the normal path.
-            if (GetComponentInParent<PlayerHumanScript>()?.ModelSkin == 4)
+            if (GetComponentInParent<PlayerHumanScript>()?.ModelSkin == (int)PlayerHumanScript.PlayerModel.Mouse)
                 StartCoroutine(PlayStepCoroutine(volume * 0.5f, stepSound));
             else
                 StartCoroutine(PlayStepCoroutine(volume, stepSound));
@@ -155,8 +155,8 @@ public class AnimationEventReceiver : MonoBehaviour
     {
         if (canStep)
         {
-            // Skin 4 uses the walk clips for running too, at full volume.
-            if (GetComponentInParent<PlayerHumanScript>()?.ModelSkin == 4)
+            // The Mouse skin uses the walk clips for running too, at full volume.
+            if (GetComponentInParent<PlayerHumanScript>()?.ModelSkin == (int)PlayerHumanScript.PlayerModel.Mouse)
                 StartCoroutine(PlayStepCoroutine(volume, stepSound));
             else
                 StartCoroutine(PlayStepCoroutine(volume, runSound));

@@ -469,9 +469,9 @@ public class WeaponManager : MonoBehaviour
         GetComponentInParent<PlayerScript>().RequestSendSound(Random.Range(16, 19));
         // 255 for both values tells the HUD no weapon is being shown during the switch.
         GameCanvasScript._instance.UpdateWeaponAmmunitionText(255, 255);
-        // The extra 0.3 seconds are skipped only for skin 5 with no weapon or one holding under
-        // 100 rounds.
-        if (player.ModelSkin != 5 || (currentWeaponScr != null && currentWeaponScr.MaxAmmoIn >= 100)) yield return new WaitForSeconds(0.3f);
+        // The extra 0.3 seconds are skipped only for the Raccoon skin with no weapon or one holding
+        // under 100 rounds.
+        if (player.ModelSkin != (int)PlayerHumanScript.PlayerModel.Raccoon || (currentWeaponScr != null && currentWeaponScr.MaxAmmoIn >= 100)) yield return new WaitForSeconds(0.3f);
 
         foreach(GameObject weapon in allWeapons)
         {

@@ -85,11 +85,11 @@ public class WeaponScript : MonoBehaviour
                 AmmoIn -= 1;
                 float recoilMultiplier = 1;
                 int modelSkin = GetComponentInParent<PlayerHumanScript>().ModelSkin;
-                if (modelSkin == 5)
+                if (modelSkin == (int)PlayerHumanScript.PlayerModel.Raccoon)
                 {
                     recoilMultiplier = 1.25f;
                 }
-                if (modelSkin == 1)
+                if (modelSkin == (int)PlayerHumanScript.PlayerModel.Dog)
                 {
                     recoilMultiplier = 0.7f;
                 }
