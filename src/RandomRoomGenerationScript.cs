@@ -53,7 +53,7 @@ public class RandomRoomGenerationScript : NetworkBehaviour
     /// Components
     /// </summary>
     NavMeshSurface navSurface;
-    bool breakFor = false;
+    bool roomOverlaps = false;
 
 
     #region Enable
@@ -117,7 +117,7 @@ public class RandomRoomGenerationScript : NetworkBehaviour
                     GenLights = true;
                 }
                 GameObject genRoom = GenerateRoom(spawnPoints[n].position, spawnPoints[n].rotation.eulerAngles.y, GenBundle, GenRoom, false, GenMirror, GenLights);
-                breakFor = true;
+                roomOverlaps = true;
                 // This runs only once. The convex collider and SyncTransforms are needed before
                 // the overlap test, and the two fixed updates let physics register the new room.
                 for (int i = 0; i < 1; i++)
@@ -126,9 +126,9 @@ public class RandomRoomGenerationScript : NetworkBehaviour
                     Physics.SyncTransforms();
                     yield return new WaitForFixedUpdate();
                     yield return new WaitForFixedUpdate();
-                    breakFor = CheckRoom(genRoom);
+                    roomOverlaps = CheckRoom(genRoom);
                 }
-                if (breakFor == true)
+                if (roomOverlaps == true)
                 {
                     Debug.Log("ROOM WAS DELETED");
                     GenerateBrickEnd(spawnPoints[n]);
@@ -140,7 +140,7 @@ public class RandomRoomGenerationScript : NetworkBehaviour
                     genRoom.GetComponent<RandomRoomScript>().ChangeBundle(GenBundle);
                     CallRpcSpawnRoom(genRoom.transform.position, genRoom.transform.rotation.eulerAngles.y, GenBundle, GenRoom, false, GenMirror, GenLights);
                     TotalRooms++;
-                    breakFor = false;
+                    roomOverlaps = false;
                     // GetGenInt is called only for accepted rooms, so accepting or rejecting a
                     // room changes every later draw.
                     if ((GetGenInt(100) % 3) == 0) { 
@@ -168,30 +168,29 @@ public class RandomRoomGenerationScript : NetworkBehaviour
         n = 0;
         while (n < officePoints.Count) // spawning offices
         {
-            // Here the first draw is passed as the bundle and the second as the office index, and
-            // the lights and mirror values come in swapped compared with the room loop. The RPC
-            // sends them in the same order, so clients rebuild the same office.
-            int GenRoom = GetGenInt(100);
-            int GenBundle = GetGenInt(possibleOffices.Length);
-            bool GenLights = ((GetGenInt(100) % 2 == 1) ? (true) : (false));
-            bool GenMirror = ((GetGenInt(100) % roomLightRarity == 1) ? (true) : (false));
+            // The draws come in the same order as in the room loop: bundle, office index, mirror,
+            // lights. The RPC sends them in that order, so clients rebuild the same office.
+            int GenBundle = GetGenInt(100);
+            int GenRoom = GetGenInt(possibleOffices.Length);
+            bool GenMirror = ((GetGenInt(100) % 2 == 1) ? (true) : (false));
+            bool GenLights = ((GetGenInt(100) % roomLightRarity == 1) ? (true) : (false));
             if (NetworkedGameManagerScript._instance.gamemod == NetworkedGameManagerScript.GameModificator.LightsOut) {
-                GenMirror = false;
+                GenLights = false;
             }
             if (NetworkedGameManagerScript._instance.gamemod == NetworkedGameManagerScript.GameModificator.LightenUp) {
-                GenMirror = true;
+                GenLights = true;
             }
-            GameObject genRoom = GenerateRoom(officePoints[n].position, officePoints[n].rotation.eulerAngles.y, GenRoom, GenBundle, true, GenLights, GenMirror);
-            breakFor = true;
+            GameObject genRoom = GenerateRoom(officePoints[n].position, officePoints[n].rotation.eulerAngles.y, GenBundle, GenRoom, true, GenMirror, GenLights);
+            roomOverlaps = true;
             for (int i = 0; i < 1; i++)
             {
                 genRoom.GetComponent<RandomRoomScript>().roomCollider.convex = true;
                 Physics.SyncTransforms();
                 yield return new WaitForFixedUpdate();
                 yield return new WaitForFixedUpdate();
-                breakFor = CheckRoom(genRoom);
+                roomOverlaps = CheckRoom(genRoom);
             }
-            if (breakFor == true)
+            if (roomOverlaps == true)
             {
                 Debug.Log("ROOM WAS DELETED");
                 GenerateBrickEnd(officePoints[n]);
@@ -200,10 +199,10 @@ public class RandomRoomGenerationScript : NetworkBehaviour
             else
             {
                 roomsGeneratedTotal.Add(genRoom);
-                genRoom.GetComponent<RandomRoomScript>().ChangeBundle(GenRoom);
-                CallRpcSpawnRoom(genRoom.transform.position, genRoom.transform.rotation.eulerAngles.y, GenRoom, GenBundle, true, GenLights, GenMirror);
+                genRoom.GetComponent<RandomRoomScript>().ChangeBundle(GenBundle);
+                CallRpcSpawnRoom(genRoom.transform.position, genRoom.transform.rotation.eulerAngles.y, GenBundle, GenRoom, true, GenMirror, GenLights);
                 GenerateRandomItem(genRoom.transform);
-                breakFor = false;
+                roomOverlaps = false;
                 GenerateDoor(officePoints[n]);
             }
 
@@ -256,13 +255,13 @@ public class RandomRoomGenerationScript : NetworkBehaviour
                 for (int i = 0; i < docsnumber; i++)
                 {
                     Transform spawnpoint = spawns[Random.Range(0, spawns.Length)].transform;
-                    GameObject obj = Instantiate(docObject);
-                    NetworkServer.Spawn(obj);
+                    GameObject doc = Instantiate(docObject);
+                    NetworkServer.Spawn(doc);
                     // The position is set after Spawn, so clients get it through whatever sync the
                     // prefab has.
-                    obj.transform.position = spawnpoint.position - spawnpoint.forward;
-                    obj.transform.rotation = Random.rotation;
-                    obj.GetComponent<Rigidbody>().AddForce(obj.transform.forward * 100, ForceMode.Impulse);
+                    doc.transform.position = spawnpoint.position - spawnpoint.forward;
+                    doc.transform.rotation = Random.rotation;
+                    doc.GetComponent<Rigidbody>().AddForce(doc.transform.forward * 100, ForceMode.Impulse);
                 }
             }
 
@@ -411,19 +410,19 @@ public class RandomRoomGenerationScript : NetworkBehaviour
             // Random.Range is evaluated again on every loop check, as in the corpse loop.
             for (int i = 0; i < Random.Range(0, 3) + 1; i++)
             {
-                GameObject obj;
+                GameObject item;
                 if (GenObject > 85)
                 {
-                    obj = Instantiate(randomRareObjects[Random.Range(0, randomRareObjects.Length)]);
+                    item = Instantiate(randomRareObjects[Random.Range(0, randomRareObjects.Length)]);
                 }
                 else
                 {
-                    obj = Instantiate(randomObjects[Random.Range(0, randomObjects.Length)]);
+                    item = Instantiate(randomObjects[Random.Range(0, randomObjects.Length)]);
                 }
-                NetworkServer.Spawn(obj);
-                obj.transform.position = point.position - point.forward;
-                obj.transform.rotation = Random.rotation;
-                obj.GetComponent<Rigidbody>().AddForce(obj.transform.forward * 100, ForceMode.Impulse);
+                NetworkServer.Spawn(item);
+                item.transform.position = point.position - point.forward;
+                item.transform.rotation = Random.rotation;
+                item.GetComponent<Rigidbody>().AddForce(item.transform.forward * 100, ForceMode.Impulse);
             }
         }
     }
@@ -453,10 +452,10 @@ public class RandomRoomGenerationScript : NetworkBehaviour
         sizes.x = Mathf.Abs(sizes.x) * 0.9f; // some side space
         sizes.y = Mathf.Abs(sizes.y) * 0.9f; // some side space
         sizes.z = Mathf.Abs(sizes.z) * 0.9f; // some side space
-        Collider[] tohit = Physics.OverlapBox(bounds.center, sizes, Quaternion.identity * Quaternion.Euler(0, 0, roomcollider.transform.rotation.eulerAngles.z), layermask);
-        int x = tohit.Length;
+        Collider[] overlaps = Physics.OverlapBox(bounds.center, sizes, Quaternion.identity * Quaternion.Euler(0, 0, roomcollider.transform.rotation.eulerAngles.z), layermask);
+        int x = overlaps.Length;
         if (x != 0) {
-            foreach (Collider coll in tohit) {
+            foreach (Collider coll in overlaps) {
                 if (coll.transform.parent != roomcollider.transform.parent)
                 {
                     Debug.Log("[RGS] Room intersection detected: removing new room");
