@@ -88,8 +88,7 @@ public class RandomRoomGenerationScript : NetworkBehaviour
         currentGenNumber = (int)Mathf.Repeat(currentGenNumber + 1, 512 - 1);
         // Folds the table value into 0..max-1, so with max 7 a stored 20 gives 6. max must be
         // positive, since an empty prefab array would give a zero range.
-        int result = (int)Mathf.Repeat(NetworkedGameManagerScript._instance.RandomGenNumbers[currentGenNumber], max);
-        return result;
+        return (int)Mathf.Repeat(NetworkedGameManagerScript._instance.RandomGenNumbers[currentGenNumber], max);
     }
 
     IEnumerator RoomGeneration()
@@ -233,8 +232,7 @@ public class RandomRoomGenerationScript : NetworkBehaviour
             navSurface.useGeometry = NavMeshCollectGeometry.PhysicsColliders;
             // Bitwise inverse of a fixed layer set, so the navmesh takes collider geometry from
             // every layer except those.
-            int layerMask = ~56836;
-            navSurface.layerMask = layerMask;
+            navSurface.layerMask = ~56836;
             Physics.SyncTransforms();
             yield return new WaitForFixedUpdate();
             yield return new WaitForFixedUpdate();
@@ -453,8 +451,7 @@ public class RandomRoomGenerationScript : NetworkBehaviour
         sizes.y = Mathf.Abs(sizes.y) * 0.9f; // some side space
         sizes.z = Mathf.Abs(sizes.z) * 0.9f; // some side space
         Collider[] overlaps = Physics.OverlapBox(bounds.center, sizes, Quaternion.identity * Quaternion.Euler(0, 0, roomcollider.transform.rotation.eulerAngles.z), layermask);
-        int x = overlaps.Length;
-        if (x != 0) {
+        if (overlaps.Length != 0) {
             foreach (Collider coll in overlaps) {
                 if (coll.transform.parent != roomcollider.transform.parent)
                 {
