@@ -32,8 +32,8 @@ public class CameraInteractScript : MonoBehaviour
                 if (_hit.collider.tag == "Player")
                 {
 
-                    var rr = GetComponent<Camera>().WorldToScreenPoint(_hit.collider.transform.position + new Vector3(0, 0.9f));
-                    GameCanvasScript._instance.OtherPlayerCrosshair.rectTransform.position = rr;
+                    var screenPos = GetComponent<Camera>().WorldToScreenPoint(_hit.collider.transform.position + new Vector3(0, 0.9f));
+                    GameCanvasScript._instance.OtherPlayerCrosshair.rectTransform.position = screenPos;
 
 
                     if (_hit.collider.GetComponent<PlayerScript>() && _hit.collider.GetComponent<PlayerScript>() != GetComponentInParent<PlayerScript>())
@@ -186,14 +186,14 @@ public class CameraInteractScript : MonoBehaviour
 
                         if (_hit.collider.GetComponentInParent<NoteInteractableScript>())
                         {
-                            var scr = _hit.collider.GetComponentInParent<NoteInteractableScript>();
-                            if(scr.hint)
+                            var note = _hit.collider.GetComponentInParent<NoteInteractableScript>();
+                            if(note.hint)
                             {
-                                GameCanvasScript._instance.Hint(UITextLocScript.GetLocalizationText(scr.path, true)[scr.id]);
+                                GameCanvasScript._instance.Hint(UITextLocScript.GetLocalizationText(note.path, true)[note.id]);
                             }
                             else
                             {
-                                GameCanvasScript._instance.InfoDocumentsMenuUI(scr);
+                                GameCanvasScript._instance.InfoDocumentsMenuUI(note);
                             }
                         }
                         
@@ -352,13 +352,13 @@ public class CameraInteractScript : MonoBehaviour
 
             else
             {
-                GameObject tempContainer = Instantiate((GameObject)Resources.Load("Bullethole")) as GameObject;
-                tempContainer.transform.parent = Hit.collider.transform;
-                tempContainer.transform.position = Hit.point;
-                tempContainer.transform.rotation = Quaternion.LookRotation(-Hit.normal);
+                GameObject bulletHole = Instantiate((GameObject)Resources.Load("Bullethole")) as GameObject;
+                bulletHole.transform.parent = Hit.collider.transform;
+                bulletHole.transform.position = Hit.point;
+                bulletHole.transform.rotation = Quaternion.LookRotation(-Hit.normal);
                 // Fix bullet holes pos
-                tempContainer.transform.Translate(0, 0, -0.08f, Space.Self);
-                Destroy(tempContainer, 20);
+                bulletHole.transform.Translate(0, 0, -0.08f, Space.Self);
+                Destroy(bulletHole, 20);
             }
         }
     }
@@ -382,15 +382,15 @@ public class CameraInteractScript : MonoBehaviour
         }
         return 0;
     }
-    public void SendFriendBoost(int p, uint player_id)
+    public void SendFriendBoost(int amount, uint player_id)
     {
-        if(p < 0)
+        if(amount < 0)
         {
-            GetComponentInParent<PlayerScript>().CallCmdCallHurtPlayer(p, player_id);
+            GetComponentInParent<PlayerScript>().CallCmdCallHurtPlayer(amount, player_id);
         }
         else
         {
-            GetComponentInParent<PlayerScript>().CallCmdCallBoostPlayer(p, player_id);
+            GetComponentInParent<PlayerScript>().CallCmdCallBoostPlayer(amount, player_id);
         }
     }
 
