@@ -352,7 +352,7 @@ public class CameraInteractScript : MonoBehaviour
 
             else
             {
-                GameObject bulletHole = Instantiate((GameObject)Resources.Load("Bullethole")) as GameObject;
+                GameObject bulletHole = Instantiate((GameObject)Resources.Load("Bullethole"));
                 bulletHole.transform.parent = Hit.collider.transform;
                 bulletHole.transform.position = Hit.point;
                 bulletHole.transform.rotation = Quaternion.LookRotation(-Hit.normal);
