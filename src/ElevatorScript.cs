@@ -34,7 +34,7 @@ public class ElevatorScript : NetworkBehaviour
 
     bool isMoving;
     float timer;
-    int designationFloor;
+    int destinationFloor;
     private void Start()
     {
         if (isServer)
@@ -63,15 +63,15 @@ public class ElevatorScript : NetworkBehaviour
     [ClientRpc]
     public void RpcChangeDoorsState(bool state)
     {
-        foreach (var i in doors)
+        foreach (var door in doors)
         {
             // Returns as soon as any door already has the requested state, so no later door
             // changes and no sound plays.
-            if (i.GetBool("opened") == state)
+            if (door.GetBool("opened") == state)
             {
                 return;
             }
-            i.SetBool("opened", state);
+            door.SetBool("opened", state);
         }
         if (state)
         {
@@ -91,10 +91,10 @@ public class ElevatorScript : NetworkBehaviour
     }
     public void GoToFloor(int floor)
     {
-        designationFloor = floor;
+        destinationFloor = floor;
         // Travel time is 6 seconds per floor, so floor 1 to 4 takes 18 seconds.
-        timer = Mathf.Abs(currentFloor - designationFloor) * 6;
-        if (currentFloor == designationFloor)
+        timer = Mathf.Abs(currentFloor - destinationFloor) * 6;
+        if (currentFloor == destinationFloor)
         {
             CallRpcChangeDoorsState(true);
             CallRpcOuterElevatorDoorsSwitch(currentFloor);
@@ -105,9 +105,9 @@ public class ElevatorScript : NetworkBehaviour
     [ClientRpc]
     void RpcOuterElevatorDoorsSwitch(int floor)
     {
-        foreach (var i in buttons)
+        foreach (var button in buttons)
         {
-            i.ElevatorChangedPos(floor);
+            button.ElevatorChangedPos(floor);
         }
     }
     IEnumerator ElevatorCoroutine()
@@ -117,13 +117,13 @@ public class ElevatorScript : NetworkBehaviour
         CallRpcChangeDoorsState(false);
         CallRpcOuterElevatorDoorsSwitch(-25);
         yield return new WaitForSeconds(2);
-        CallRpcElevatorStartMoving(currentFloor, designationFloor);
+        CallRpcElevatorStartMoving(currentFloor, destinationFloor);
         CallRpcElevatorStateChange(true);
         // The car first jumps to the holding floor -25 and only reaches the target after the
         // timer, hiding it while it is in motion.
         TeleportElevator(-25);
         yield return new WaitForSeconds(timer);
-        TeleportElevator(designationFloor);
+        TeleportElevator(destinationFloor);
         CallRpcElevatorStateChange(false);
         yield return new WaitForSeconds(2);
         CallRpcChangeDoorsState(true);
@@ -161,19 +161,19 @@ public class ElevatorScript : NetworkBehaviour
     {
         // The car has already moved by ypos, so subtracting it searches the box where the car used
         // to be.
-        foreach(Collider i in Physics.OverlapBox(new Vector3(transform.position.x, transform.position.y + 0.4f-ypos, transform.position.z + 0.25f), new Vector3(2.05f, 1.9f, 2.1f)))
+        foreach(Collider col in Physics.OverlapBox(new Vector3(transform.position.x, transform.position.y + 0.4f-ypos, transform.position.z + 0.25f), new Vector3(2.05f, 1.9f, 2.1f)))
         {
 
-            if (i.GetComponent<PlayerScript>())
+            if (col.GetComponent<PlayerScript>())
             {
                 Debug.Log("RpcElevatorPLAYERSTELEPORT PLAYER DETECTED AND TELEPORTED");
                 // The CharacterController is disabled around the move so the new position is not
                 // overridden.
-                i.GetComponent<CharacterController>().enabled = false;
-                i.GetComponent<PlayerScript>().movement.y = 0.2f;
-                i.transform.position = new Vector3(i.transform.position.x, i.transform.position.y+ypos+0.05f, i.transform.position.z);
-                i.GetComponent<CharacterController>().enabled = true;
-                if (i.GetComponentInChildren<Camera>())
+                col.GetComponent<CharacterController>().enabled = false;
+                col.GetComponent<PlayerScript>().movement.y = 0.2f;
+                col.transform.position = new Vector3(col.transform.position.x, col.transform.position.y+ypos+0.05f, col.transform.position.z);
+                col.GetComponent<CharacterController>().enabled = true;
+                if (col.GetComponentInChildren<Camera>())
                 {
                     // Only the player carrying a camera starts the local texture scroll.
                     isLocalPlayerInElevator = true;
@@ -184,13 +184,13 @@ public class ElevatorScript : NetworkBehaviour
     }
     void CheckItemTeleport(float ypos)
     {
-        foreach (Collider i in Physics.OverlapBox(new Vector3(transform.position.x, transform.position.y + 0.4f - ypos, transform.position.z + 0.25f), new Vector3(2.05f, 1.9f, 2.1f)))
+        foreach (Collider col in Physics.OverlapBox(new Vector3(transform.position.x, transform.position.y + 0.4f - ypos, transform.position.z + 0.25f), new Vector3(2.05f, 1.9f, 2.1f)))
         {
             // Player bodies are excluded here because CheckPlayerTeleport already moved them.
-            if (i.GetComponent<Rigidbody>() && !i.GetComponent<PlayerHumanScript>())
+            if (col.GetComponent<Rigidbody>() && !col.GetComponent<PlayerHumanScript>())
             {
                 Debug.Log("RpcElevatorITEMSTELEPORT ITEM DETECTED AND TELEPORTED");
-                i.transform.position = new Vector3(i.transform.position.x, i.transform.position.y + ypos, i.transform.position.z);
+                col.transform.position = new Vector3(col.transform.position.x, col.transform.position.y + ypos, col.transform.position.z);
             }
 
         }
