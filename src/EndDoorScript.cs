@@ -30,11 +30,11 @@ public class EndDoorScript : MonoBehaviour
             // This door is taken out of the draw, whose int upper bound is exclusive, so every other
             // unpaired door can be chosen.
             FindedList.Remove(this);
-            EndDoorScript val = FindedList[Random.Range(0, FindedList.Count)];
-            if (val != this)
+            EndDoorScript partner = FindedList[Random.Range(0, FindedList.Count)];
+            if (partner != this)
             {
-                endDoorDict.Add(this, val);
-                endDoorDict.Add(val, this);
+                endDoorDict.Add(this, partner);
+                endDoorDict.Add(partner, this);
 
             }
             EndDoorsLinked += 2;
