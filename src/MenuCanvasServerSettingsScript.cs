@@ -32,15 +32,15 @@ public class MenuCanvasServerSettingsScript : MonoBehaviour
 	/// </summary>
 	public void ProceedSelectedGamemode()
 	{
-		Toggle toggle = null;
-		foreach (Toggle toggle2 in this.winCondsToggles)
+		Toggle lastOn = null;
+		foreach (Toggle toggle in this.winCondsToggles)
 		{
-			if (toggle2.isOn)
+			if (toggle.isOn)
 			{
-				toggle = toggle2;
+				lastOn = toggle;
 			}
 		}
-		this.selectedGamemode = this.winCondsToggles.IndexOf(toggle);
+		this.selectedGamemode = this.winCondsToggles.IndexOf(lastOn);
 	}
 
 	public void StartGameManually()
@@ -68,15 +68,15 @@ public class MenuCanvasServerSettingsScript : MonoBehaviour
 	/// "0" gives false and "1" gives true. Any other value, including unparsable text (which
 	/// TryParse turns into 0), is a coin flip. Example: "2" is on about half the time.
 	/// </summary>
-	private bool ReturnSettingsBoolean(string num)
+	private bool ReturnSettingsBoolean(string value)
 	{
-		int num2;
-		int.TryParse(num, out num2);
-		if (num2 == 0)
+		int number;
+		int.TryParse(value, out number);
+		if (number == 0)
 		{
 			return false;
 		}
-		if (num2 != 1)
+		if (number != 1)
 		{
 			return UnityEngine.Random.Range(0, 2) == 1;
 		}
@@ -101,73 +101,73 @@ public class MenuCanvasServerSettingsScript : MonoBehaviour
 		{
 			return;
 		}
-		string text = Application.dataPath + "/server_settings.ini";
+		string path = Application.dataPath + "/server_settings.ini";
 		StreamReader streamReader;
-		if (File.Exists(text))
+		if (File.Exists(path))
 		{
-			streamReader = new StreamReader(text);
+			streamReader = new StreamReader(path);
 		}
 		else
 		{
 			return;
 		}
-		string[] array = streamReader.ReadToEnd().Split(new string[]
+		string[] lines = streamReader.ReadToEnd().Split(new string[]
 		{
 			"\r\n",
 			"\n"
 		}, StringSplitOptions.None);
 		streamReader.Close();
 		// TryParse writes 0 on failure, so an unreadable number sets its slider to 0.
-		int num;
-		int.TryParse(array[6], out num);
-		this.interval.value = (float)num;
-		int.TryParse(array[8], out num);
-		this.restart.value = (float)num;
-		int.TryParse(array[56], out num);
-		this.docsAmnt.value = (float)num;
-		int.TryParse(array[54], out num);
-		this.forceStart.value = (float)num;
+		int number;
+		int.TryParse(lines[6], out number);
+		this.interval.value = (float)number;
+		int.TryParse(lines[8], out number);
+		this.restart.value = (float)number;
+		int.TryParse(lines[56], out number);
+		this.docsAmnt.value = (float)number;
+		int.TryParse(lines[54], out number);
+		this.forceStart.value = (float)number;
 		// Only the interval label is refreshed explicitly here. The other labels depend on the
 		// sliders' own change events.
 		this.IntervalSliderChanged();
-		this.Recon.isOn = this.ReturnSettingsBoolean(array[12]);
-		this.Force.isOn = this.ReturnSettingsBoolean(array[10]);
-		this.Medic.isOn = this.ReturnSettingsBoolean(array[14]);
-		this.SpecOp.isOn = this.ReturnSettingsBoolean(array[16]);
-		this.CatPerk.isOn = this.ReturnSettingsBoolean(array[18]);
-		this.DogPerk.isOn = this.ReturnSettingsBoolean(array[20]);
-		this.HarePerk.isOn = this.ReturnSettingsBoolean(array[22]);
-		this.FoxPerk.isOn = this.ReturnSettingsBoolean(array[24]);
-		this.MousePerk.isOn = this.ReturnSettingsBoolean(array[26]);
-		this.RaccoonPerk.isOn = this.ReturnSettingsBoolean(array[28]);
-		this.FriendlyFire.isOn = this.ReturnSettingsBoolean(array[32]);
-		this.BotMonsters.isOn = this.ReturnSettingsBoolean(array[60]);
-		this.RandomClass.isOn = this.ReturnSettingsBoolean(array[34]);
-		this.RandomCharacter.isOn = this.ReturnSettingsBoolean(array[36]);
-		this.RandomItems.isOn = this.ReturnSettingsBoolean(array[40]);
-		this.RandomSpawns.isOn = this.ReturnSettingsBoolean(array[38]);
-		this.VoiceChat.isOn = this.ReturnSettingsBoolean(array[62]);
-		this.Gamemods.isOn = this.ReturnSettingsBoolean(array[64]);
-		this.PlayerInfection.isOn = this.ReturnSettingsBoolean(array[42]);
-		this.SelfRevivals.isOn = this.ReturnSettingsBoolean(array[44]);
-		this.Deployments.isOn = this.ReturnSettingsBoolean(array[46]);
+		this.Recon.isOn = this.ReturnSettingsBoolean(lines[12]);
+		this.Force.isOn = this.ReturnSettingsBoolean(lines[10]);
+		this.Medic.isOn = this.ReturnSettingsBoolean(lines[14]);
+		this.SpecOp.isOn = this.ReturnSettingsBoolean(lines[16]);
+		this.CatPerk.isOn = this.ReturnSettingsBoolean(lines[18]);
+		this.DogPerk.isOn = this.ReturnSettingsBoolean(lines[20]);
+		this.HarePerk.isOn = this.ReturnSettingsBoolean(lines[22]);
+		this.FoxPerk.isOn = this.ReturnSettingsBoolean(lines[24]);
+		this.MousePerk.isOn = this.ReturnSettingsBoolean(lines[26]);
+		this.RaccoonPerk.isOn = this.ReturnSettingsBoolean(lines[28]);
+		this.FriendlyFire.isOn = this.ReturnSettingsBoolean(lines[32]);
+		this.BotMonsters.isOn = this.ReturnSettingsBoolean(lines[60]);
+		this.RandomClass.isOn = this.ReturnSettingsBoolean(lines[34]);
+		this.RandomCharacter.isOn = this.ReturnSettingsBoolean(lines[36]);
+		this.RandomItems.isOn = this.ReturnSettingsBoolean(lines[40]);
+		this.RandomSpawns.isOn = this.ReturnSettingsBoolean(lines[38]);
+		this.VoiceChat.isOn = this.ReturnSettingsBoolean(lines[62]);
+		this.Gamemods.isOn = this.ReturnSettingsBoolean(lines[64]);
+		this.PlayerInfection.isOn = this.ReturnSettingsBoolean(lines[42]);
+		this.SelfRevivals.isOn = this.ReturnSettingsBoolean(lines[44]);
+		this.Deployments.isOn = this.ReturnSettingsBoolean(lines[46]);
 		// A seed of exactly "0" is replaced with a random seed in [0, 999999998]. Any other text
 		// is copied as is.
-		this.mapSeed.text = ((array[50] == "0") ? UnityEngine.Random.Range(0, 999999999).ToString() : array[50]);
-		this.mapSize.value = (float)this.StringToInt(array[48]);
-		this.messageOfTheDay.text = array[52];
+		this.mapSeed.text = ((lines[50] == "0") ? UnityEngine.Random.Range(0, 999999999).ToString() : lines[50]);
+		this.mapSize.value = (float)this.StringToInt(lines[48]);
+		this.messageOfTheDay.text = lines[52];
 		// The toggles are cleared first so that exactly one win condition ends up on.
 		foreach (Toggle toggle in this.winCondsToggles)
 		{
 			toggle.isOn = false;
 		}
-		int num2 = -1;
-		int.TryParse(array[58], out num2);
+		int gamemode = -1;
+		int.TryParse(lines[58], out gamemode);
 		// A value of 10 picks one of the first five win conditions at random. Anything else is
 		// used directly as a list index, so a value outside the list's range throws.
-		num2 = ((num2 == 10) ? UnityEngine.Random.Range(0, 5) : num2);
-		this.winCondsToggles[num2].isOn = true;
-		this.selectedGamemode = num2;
+		gamemode = ((gamemode == 10) ? UnityEngine.Random.Range(0, 5) : gamemode);
+		this.winCondsToggles[gamemode].isOn = true;
+		this.selectedGamemode = gamemode;
 		this.ApplySettings();
 	}
 
@@ -317,12 +317,12 @@ public class MenuCanvasServerSettingsScript : MonoBehaviour
 
 	public void IntervalSliderChanged()
 	{
-		int num = (int)this.interval.value;
+		int seconds = (int)this.interval.value;
 		// The integer division happens before Floor, so Floor has no effect. Example: 125 becomes
 		// "02:05".
-		string str = Mathf.Floor((float)(num / 60)).ToString("00");
-		string str2 = (num % 60).ToString("00");
-		this.cureInterval.text = str + ":" + str2;
+		string minutesText = Mathf.Floor((float)(seconds / 60)).ToString("00");
+		string secondsText = (seconds % 60).ToString("00");
+		this.cureInterval.text = minutesText + ":" + secondsText;
 	}
 
 	public void RestartSliderChanged()
@@ -333,11 +333,11 @@ public class MenuCanvasServerSettingsScript : MonoBehaviour
 			this.restartInterval.text = "OFF";
 			return;
 		}
-		int num = (int)this.restart.value;
+		int seconds = (int)this.restart.value;
 		// Minutes are formatted without padding. Example: 90 becomes "1:30".
-		string str = Mathf.Floor((float)(num / 60)).ToString("0");
-		string str2 = (num % 60).ToString("00");
-		this.restartInterval.text = str + ":" + str2;
+		string minutesText = Mathf.Floor((float)(seconds / 60)).ToString("0");
+		string secondsText = (seconds % 60).ToString("00");
+		this.restartInterval.text = minutesText + ":" + secondsText;
 	}
 
 	public void DocumentAmountChanged()
@@ -360,10 +360,10 @@ public class MenuCanvasServerSettingsScript : MonoBehaviour
 			this.forceStartInterval.text = "OFF";
 			return;
 		}
-		int num = (int)this.forceStart.value;
-		string str = Mathf.Floor((float)(num / 60)).ToString("0");
-		string str2 = (num % 60).ToString("00");
-		this.forceStartInterval.text = str + ":" + str2;
+		int seconds = (int)this.forceStart.value;
+		string minutesText = Mathf.Floor((float)(seconds / 60)).ToString("0");
+		string secondsText = (seconds % 60).ToString("00");
+		this.forceStartInterval.text = minutesText + ":" + secondsText;
 	}
 
 	/// <summary>
@@ -372,28 +372,28 @@ public class MenuCanvasServerSettingsScript : MonoBehaviour
 	/// </summary>
 	public void MapSizeSliderChanged()
 	{
-		string arg;
+		string sizeName;
 		if (this.mapSize.value >= 128f)
 		{
-			arg = UITextLocScript.GetLocalizationText("serversettings", true)[21];
+			sizeName = UITextLocScript.GetLocalizationText("serversettings", true)[21];
 		}
 		else if (this.mapSize.value >= 64f)
 		{
-			arg = UITextLocScript.GetLocalizationText("serversettings", true)[20];
+			sizeName = UITextLocScript.GetLocalizationText("serversettings", true)[20];
 		}
 		else if (this.mapSize.value >= 32f)
 		{
-			arg = UITextLocScript.GetLocalizationText("serversettings", true)[19];
+			sizeName = UITextLocScript.GetLocalizationText("serversettings", true)[19];
 		}
 		else if (this.mapSize.value >= 16f)
 		{
-			arg = UITextLocScript.GetLocalizationText("serversettings", true)[18];
+			sizeName = UITextLocScript.GetLocalizationText("serversettings", true)[18];
 		}
 		else
 		{
-			arg = UITextLocScript.GetLocalizationText("serversettings", true)[17];
+			sizeName = UITextLocScript.GetLocalizationText("serversettings", true)[17];
 		}
-		this.mapSizeText.text = string.Format("{0}({1} {2})", arg, this.mapSize.value, UITextLocScript.GetLocalizationText("serversettings", true)[22]);
+		this.mapSizeText.text = string.Format("{0}({1} {2})", sizeName, this.mapSize.value, UITextLocScript.GetLocalizationText("serversettings", true)[22]);
 	}
 
 	/// <summary>
