@@ -81,28 +81,28 @@ public class MenuCanvasSingleplayerSettingsScript : MonoBehaviour
 	/// </summary>
 	public void MapSizeSliderChanged()
 	{
-		string arg;
+		string sizeName;
 		if (this.mapSize.value >= 128f)
 		{
-			arg = UITextLocScript.GetLocalizationText("serversettings", true)[21];
+			sizeName = UITextLocScript.GetLocalizationText("serversettings", true)[21];
 		}
 		else if (this.mapSize.value >= 64f)
 		{
-			arg = UITextLocScript.GetLocalizationText("serversettings", true)[20];
+			sizeName = UITextLocScript.GetLocalizationText("serversettings", true)[20];
 		}
 		else if (this.mapSize.value >= 32f)
 		{
-			arg = UITextLocScript.GetLocalizationText("serversettings", true)[19];
+			sizeName = UITextLocScript.GetLocalizationText("serversettings", true)[19];
 		}
 		else if (this.mapSize.value >= 16f)
 		{
-			arg = UITextLocScript.GetLocalizationText("serversettings", true)[18];
+			sizeName = UITextLocScript.GetLocalizationText("serversettings", true)[18];
 		}
 		else
 		{
-			arg = UITextLocScript.GetLocalizationText("serversettings", true)[17];
+			sizeName = UITextLocScript.GetLocalizationText("serversettings", true)[17];
 		}
-		this.mapSizeText.text = string.Format("{0}({1} {2})", arg, this.mapSize.value, UITextLocScript.GetLocalizationText("serversettings", true)[22]);
+		this.mapSizeText.text = string.Format("{0}({1} {2})", sizeName, this.mapSize.value, UITextLocScript.GetLocalizationText("serversettings", true)[22]);
 	}
 
 	public static MenuCanvasSingleplayerSettingsScript inst;
