@@ -57,18 +57,18 @@ public class MenuServerbrowserScript : MonoBehaviour
         foreach (var sv in list)
         {
             Debug.Log($"Adding server to list: {sv.name} ({sv.ip}:{sv.port}) players={sv.players}/{sv.maxPlayers} inGame={sv.inGame}");
-            var obj = Instantiate(serverList_tempButton, serverList_contentBox);
-            serverList_buttonObjs.Add(obj);
+            var buttonObj = Instantiate(serverList_tempButton, serverList_contentBox);
+            serverList_buttonObjs.Add(buttonObj);
 
             string stateStr = sv.inGame ? "<color=red>in game</color>" : "<color=lime>in lobby</color>";
-            var label = obj.GetComponentInChildren<Text>();
+            var label = buttonObj.GetComponentInChildren<Text>();
             if (label != null)
                 label.text = $"{sv.name}{Environment.NewLine}{sv.ip}:{sv.port} || players: {sv.players}/{(sv.maxPlayers > 0 ? sv.maxPlayers : 18)}{Environment.NewLine}Game state: {stateStr}";
 
-            var handler = obj.GetComponent<ServerListButtonHandler>();
+            var handler = buttonObj.GetComponent<ServerListButtonHandler>();
             // Added at runtime when the template button lacks the handler, so every row can
             // connect.
-            if (handler == null) handler = obj.AddComponent<ServerListButtonHandler>();
+            if (handler == null) handler = buttonObj.AddComponent<ServerListButtonHandler>();
             handler.Init(sv.ip, sv.port);
         }
 
