@@ -8,8 +8,8 @@ public class PreStartCanvasScript : MonoBehaviour
 
     private void Start()
     {
-        bool boola = PlayerPrefs.GetInt("LanguageSelected") == 1;
-        canvasAnim.SetBool("LanguageSelected", boola);
+        bool languageSelected = PlayerPrefs.GetInt("LanguageSelected") == 1;
+        canvasAnim.SetBool("LanguageSelected", languageSelected);
     }
 
     public void SelectLanguage(string lang)
