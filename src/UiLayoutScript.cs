@@ -11,9 +11,9 @@ public class UiLayoutScript : MonoBehaviour
     /// </summary>
     public void ChangeLayout(GameObject layout_p)
     {
-        foreach(GameObject obj in layouts)
+        foreach(GameObject layout in layouts)
         {
-            obj.SetActive(false);
+            layout.SetActive(false);
         }
         layout_p.SetActive(true);
     }
