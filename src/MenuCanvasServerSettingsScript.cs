@@ -120,13 +120,13 @@ public class MenuCanvasServerSettingsScript : MonoBehaviour
 		// TryParse writes 0 on failure, so an unreadable number sets its slider to 0.
 		int number;
 		int.TryParse(lines[6], out number);
-		this.interval.value = (float)number;
+		this.interval.value = number;
 		int.TryParse(lines[8], out number);
-		this.restart.value = (float)number;
+		this.restart.value = number;
 		int.TryParse(lines[56], out number);
-		this.docsAmnt.value = (float)number;
+		this.docsAmnt.value = number;
 		int.TryParse(lines[54], out number);
-		this.forceStart.value = (float)number;
+		this.forceStart.value = number;
 		// Only the interval label is refreshed explicitly here. The other labels depend on the
 		// sliders' own change events.
 		this.IntervalSliderChanged();
@@ -154,7 +154,7 @@ public class MenuCanvasServerSettingsScript : MonoBehaviour
 		// A seed of exactly "0" is replaced with a random seed in [0, 999999998]. Any other text
 		// is copied as is.
 		this.mapSeed.text = ((lines[50] == "0") ? UnityEngine.Random.Range(0, 999999999).ToString() : lines[50]);
-		this.mapSize.value = (float)this.StringToInt(lines[48]);
+		this.mapSize.value = this.StringToInt(lines[48]);
 		this.messageOfTheDay.text = lines[52];
 		// The toggles are cleared first so that exactly one win condition ends up on.
 		foreach (Toggle toggle in this.winCondsToggles)
@@ -407,10 +407,10 @@ public class MenuCanvasServerSettingsScript : MonoBehaviour
 
 	public void UpdateSettingsInvoke()
 	{
-		this.interval.value = (float)NetworkedGameManagerScript._instance.InfectionInterval;
-		this.restart.value = (float)NetworkedGameManagerScript._instance.RestartInterval;
-		this.docsAmnt.value = (float)NetworkedGameManagerScript._instance.DocsAmount;
-		this.forceStart.value = (float)NetworkedGameManagerScript._instance.ForceStartInterval;
+		this.interval.value = NetworkedGameManagerScript._instance.InfectionInterval;
+		this.restart.value = NetworkedGameManagerScript._instance.RestartInterval;
+		this.docsAmnt.value = NetworkedGameManagerScript._instance.DocsAmount;
+		this.forceStart.value = NetworkedGameManagerScript._instance.ForceStartInterval;
 		this.IntervalSliderChanged();
 		this.Recon.isOn = NetworkedGameManagerScript._instance.ClassInfo[0];
 		this.Force.isOn = NetworkedGameManagerScript._instance.ClassInfo[1];
@@ -438,7 +438,7 @@ public class MenuCanvasServerSettingsScript : MonoBehaviour
 		this.Deployments.isOn = NetworkedGameManagerScript._instance.Deployments;
 		this.SessionGame.isOn = NetworkedGameManagerScript._instance.SessionGame;
 		this.mapSeed.text = NetworkedGameManagerScript._instance.RandomGenerationSeed.ToString();
-		this.mapSize.value = (float)NetworkedGameManagerScript._instance.MapSize;
+		this.mapSize.value = NetworkedGameManagerScript._instance.MapSize;
 		this.messageOfTheDay.text = NetworkedGameManagerScript._instance.MessageOfTheDay;
 		// Only clients are locked here. The mode update below unlocks controls for the host alone.
 		if (!NetworkedGameManagerScript._instance.isServer)
