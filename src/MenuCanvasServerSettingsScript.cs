@@ -257,10 +257,10 @@ public class MenuCanvasServerSettingsScript : MonoBehaviour
 	{
 		switch (this.selectedGamemode)
 		{
-		case 0:
+		case (int)NetworkedGameManagerScript.GameMode.DocumentFetch:
 			this.BotMonsters.isOn = true;
 			return;
-		case 1:
+		case (int)NetworkedGameManagerScript.GameMode.DocumentFetchPlus:
 			this.docsAmnt.value = 18f;
 			this.Recon.isOn = true;
 			this.Force.isOn = true;
@@ -286,15 +286,15 @@ public class MenuCanvasServerSettingsScript : MonoBehaviour
 			this.Deployments.isOn = false;
 			this.mapSize.value = 60f;
 			return;
-		case 2:
+		case (int)NetworkedGameManagerScript.GameMode.LastStand:
 			this.FriendlyFire.isOn = true;
 			this.RandomSpawns.isOn = true;
 			return;
-		case 3:
+		case (int)NetworkedGameManagerScript.GameMode.DemoSquad:
 			this.SelfRevivals.isOn = false;
 			this.Deployments.isOn = false;
 			return;
-		case 4:
+		case (int)NetworkedGameManagerScript.GameMode.Hardcore:
 			this.HazardPerk.isOn = true;
 			this.CatPerk.isOn = true;
 			this.DogPerk.isOn = true;
