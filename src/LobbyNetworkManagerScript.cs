@@ -190,10 +190,10 @@ public class LobbyNetworkManagerScript : NetworkManager {
 	public override void OnStopClient()
 	{
         try { RelayProxy.Ensure().StopAll(); } catch {}
-		MenuCanvasScript mcs = FindObjectOfType<MenuCanvasScript>();
-		if (mcs != null)
+		MenuCanvasScript menuCanvas = FindObjectOfType<MenuCanvasScript>();
+		if (menuCanvas != null)
 		{
-			mcs.DisconnectionOccured();
+			menuCanvas.DisconnectionOccured();
 		}
 
 		base.OnStopClient();
@@ -226,16 +226,16 @@ public class LobbyNetworkManagerScript : NetworkManager {
 		base.OnClientConnect(conn);
 
 		//Verify connection status
-		var mcs = FindObjectOfType<MenuCanvasScript>();
-		if (mcs != null) {
-			mcs.SuccesfulConnectionToServer();
+		var menuCanvas = FindObjectOfType<MenuCanvasScript>();
+		if (menuCanvas != null) {
+			menuCanvas.SuccesfulConnectionToServer();
 		}
 
         // LMCortineStart starts one second after connecting, after the success notice above.
-        MenuCanvasScript val = FindObjectOfType<MenuCanvasScript>();
-		if (val != null)
+        MenuCanvasScript menu = FindObjectOfType<MenuCanvasScript>();
+		if (menu != null)
         {
-            val.Invoke("LMCortineStart", 1f);
+            menu.Invoke("LMCortineStart", 1f);
         }
     }
 
@@ -244,10 +244,10 @@ public class LobbyNetworkManagerScript : NetworkManager {
 	{
 
 		// Any player not ready aborts the start; an empty lobby finds no one and starts at once.
-		LobbyPlayerScript[] array = Object.FindObjectsOfType<LobbyPlayerScript>();
-		for (int i = 0; i < array.Length; i++)
+		LobbyPlayerScript[] lobbyPlayers = Object.FindObjectsOfType<LobbyPlayerScript>();
+		for (int i = 0; i < lobbyPlayers.Length; i++)
 		{
-			if (!array[i].ReadyToBegin)
+			if (!lobbyPlayers[i].ReadyToBegin)
 			{
 				return;
 			}
@@ -358,13 +358,13 @@ public class LobbyNetworkManagerScript : NetworkManager {
 
 	public void PlayersReadyClear()
 	{
-		LobbyPlayerScript[] array = Object.FindObjectsOfType<LobbyPlayerScript>();
-		for (int i = 0; i < array.Length; i++)
+		LobbyPlayerScript[] lobbyPlayers = Object.FindObjectsOfType<LobbyPlayerScript>();
+		for (int i = 0; i < lobbyPlayers.Length; i++)
 		{
 			
 			// Writing through NetworkReadyToBegin updates the synced field so clients also see the
 			// reset.
-			array[i].NetworkReadyToBegin = false;
+			lobbyPlayers[i].NetworkReadyToBegin = false;
 		}
 	}
 
