@@ -25,8 +25,8 @@ public class ChatManagerScript : NetworkBehaviour {
     [Mirror.ClientRpc]
     public void RpcAddMessage(string text)
     {
-        var AcceptMsg = Resources.Load("chatMessage") as AudioClip;
-        localAudioSrc.PlayOneShot(AcceptMsg);
+        var messageSound = Resources.Load("chatMessage") as AudioClip;
+        localAudioSrc.PlayOneShot(messageSound);
 
         WriteMessage(text);
 	}
@@ -50,9 +50,9 @@ public class ChatManagerScript : NetworkBehaviour {
             chatStrings.RemoveAt(0);
         }
 
-        foreach (string i in chatStrings)
+        foreach (string message in chatStrings)
         {
-            ChatText.text += i + System.Environment.NewLine;
+            ChatText.text += message + System.Environment.NewLine;
         }
 
     }
