@@ -48,9 +48,8 @@ public class InGameServerBrowserIMGUI : MonoBehaviour
         }
         servers = MasterServerClient.ParseServerList(www.downloadHandler.text);
         pings.Clear();
-        foreach (var sv in servers)
+        foreach (var server in servers)
         {
-            var server = sv;
             // The relay is reached at the listed address on the relay port.
             TcpPing.MeasureAsync(server.ip, RelayRuntime.RelayPort, 2000, ms => pings[server] = ms);
         }
@@ -68,15 +67,15 @@ public class InGameServerBrowserIMGUI : MonoBehaviour
     {
         GUILayout.Label(status);
         if (GUILayout.Button("Refresh")) StartCoroutine(Refresh());
-        foreach (var sv in servers)
+        foreach (var server in servers)
         {
             int ms;
-            string ping = !pings.TryGetValue(sv, out ms) ? "..." : ms < 0 ? "no reply" : ms + " ms";
-            GUILayout.Label($"{sv.name}  {sv.ip}:{sv.port}  players: {sv.players}/{sv.maxPlayers}  {(sv.inGame ? "in game" : "in lobby")}  ping: {ping}");
+            string ping = !pings.TryGetValue(server, out ms) ? "..." : ms < 0 ? "no reply" : ms + " ms";
+            GUILayout.Label($"{server.name}  {server.ip}:{server.port}  players: {server.players}/{server.maxPlayers}  {(server.inGame ? "in game" : "in lobby")}  ping: {ping}");
             if (GUILayout.Button("Join"))
             {
                 show = false;
-                menu.ConnectToServerWithAddress(sv.ip, (ushort)sv.port);
+                menu.ConnectToServerWithAddress(server.ip, (ushort)server.port);
             }
         }
     }
