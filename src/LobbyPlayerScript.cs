@@ -119,7 +119,7 @@ public class LobbyPlayerScript : NetworkBehaviour
             };
         }
 
-        string r = "";
+        string randomName = "";
         if (withRank)
         {
             string rank = "NORANK";
@@ -151,14 +151,14 @@ public class LobbyPlayerScript : NetworkBehaviour
             {
                 rank = "Sgt.";
             }
-            r = $"{rank} {names[UnityEngine.Random.Range(0, names.Count)]}";
+            randomName = $"{rank} {names[UnityEngine.Random.Range(0, names.Count)]}";
         }
         else
         {
-            r = $"{names[UnityEngine.Random.Range(0, names.Count)]}";
+            randomName = $"{names[UnityEngine.Random.Range(0, names.Count)]}";
         }
 
-        return r;
+        return randomName;
     }
 
     [Command]
