@@ -39,13 +39,13 @@ public static class TcpPing
                 var ep = new IPEndPoint(addr, port);
                 socket = new Socket(ep.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
                 var sw = Stopwatch.StartNew();
-                var result2 = socket.BeginConnect(ep, null, null);
+                var connectAttempt = socket.BeginConnect(ep, null, null);
                 // A timeout leaves result at -1; closing the socket in finally abandons the
                 // pending connect.
-                if (result2.AsyncWaitHandle.WaitOne(timeoutMs))
+                if (connectAttempt.AsyncWaitHandle.WaitOne(timeoutMs))
                 {
                     // A refused connection throws here, so result stays -1.
-                    socket.EndConnect(result2);
+                    socket.EndConnect(connectAttempt);
                     sw.Stop();
                     result = (int)sw.ElapsedMilliseconds;
                 }
