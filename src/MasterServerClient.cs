@@ -79,9 +79,9 @@ public static class MasterServerClient
             var single = UnityEngine.JsonUtility.FromJson<ServerSingleWrapper>(json);
             if (single != null && single.servers != null)
             {
-                var arr = new List<ServerInfo>();
-                arr.Add(single.servers);
-                return arr;
+                var servers = new List<ServerInfo>();
+                servers.Add(single.servers);
+                return servers;
             }
         }
         catch (Exception e)
