@@ -581,7 +581,7 @@ public class PlayerScript : NetworkBehaviour
                     RevivalOneTimeBoolean = true;
                     CallCmdSpecialPlayerSetHealth(Random.Range(5, 10));
                     RevivePlayer();
-                    if (GetComponent<PlayerHumanScript>().ModelSkin == 4)
+                    if (GetComponent<PlayerHumanScript>().ModelSkin == (int)PlayerHumanScript.PlayerModel.Mouse)
                     {
                         QTEDifficulty /= 1.50f;
                     }
@@ -589,7 +589,7 @@ public class PlayerScript : NetworkBehaviour
                     {
                         QTEDifficulty /= 2.00f;
                     }
-                    if (GetComponent<PlayerHumanScript>().ModelSkin == 2)
+                    if (GetComponent<PlayerHumanScript>().ModelSkin == (int)PlayerHumanScript.PlayerModel.Hare)
                     {
                         AdrenalinePump = 5;
                     }
@@ -696,7 +696,7 @@ public class PlayerScript : NetworkBehaviour
             {
                 _currentSpeed = RunSpeed * 1.2f;
             }
-            else if (GetComponent<PlayerHumanScript>()?.ModelSkin == 2)
+            else if (GetComponent<PlayerHumanScript>()?.ModelSkin == (int)PlayerHumanScript.PlayerModel.Hare)
             {
                 _currentSpeed = RunSpeed * 1.1f;
             }
@@ -793,7 +793,7 @@ public class PlayerScript : NetworkBehaviour
     [Command]
     public void CmdCallHurtPlayer(float dmg, uint player)
     {
-        if (GetComponent<PlayerHumanScript>() && GetComponent<PlayerHumanScript>().ModelSkin == 1)
+        if (GetComponent<PlayerHumanScript>() && GetComponent<PlayerHumanScript>().ModelSkin == (int)PlayerHumanScript.PlayerModel.Dog)
         {
             if (PlayerHealth - dmg > 100)
             {
@@ -801,7 +801,7 @@ public class PlayerScript : NetworkBehaviour
             }
             if (dmg > 0) dmg *= 0.75f;
         }
-        if (GetComponent<PlayerHumanScript>() && GetComponent<PlayerHumanScript>().ModelSkin == 3 && dmg > 0)
+        if (GetComponent<PlayerHumanScript>() && GetComponent<PlayerHumanScript>().ModelSkin == (int)PlayerHumanScript.PlayerModel.Fox && dmg > 0)
         {
             dmg *= 1.15f;
         }
@@ -819,7 +819,7 @@ public class PlayerScript : NetworkBehaviour
     {
         PlayerScript boostedPlayer = NetworkIdentity.spawned[player].GetComponent<PlayerScript>();
         boostedPlayer.AdrenalinePump += adr;
-        if (boostedPlayer.KnockedOut && boostedPlayer.GetComponent<PlayerHumanScript>().ModelSkin != 2)
+        if (boostedPlayer.KnockedOut && boostedPlayer.GetComponent<PlayerHumanScript>().ModelSkin != (int)PlayerHumanScript.PlayerModel.Hare)
         {
             boostedPlayer.QTESuccessAmount = 2;
         }
