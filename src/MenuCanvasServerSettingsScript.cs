@@ -249,9 +249,9 @@ public class MenuCanvasServerSettingsScript : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Forces the toggles that a win condition requires. Case 1 also resets almost everything,
-	/// including 18 documents and a map size of 60. Indexes must stay in step with the order of
-	/// winCondsToggles.
+	/// Forces the toggles that a win condition requires. The DocumentFetchPlus case also resets
+	/// almost everything, including 18 documents and a map size of 60. Indexes must stay in step
+	/// with the order of winCondsToggles.
 	/// </summary>
 	private void CheckGamemodeRelatedParameters()
 	{
