@@ -1029,8 +1029,8 @@ public class NetworkedGameManagerScript : NetworkBehaviour
 	[ClientRpc]
 	public void RpcGeneratorStart()
 	{
-		RandomRoomGenerationScript[] array = UnityEngine.Object.FindObjectsOfType<RandomRoomGenerationScript>();
-		foreach (RandomRoomGenerationScript randomRoomGenerationScript in array)
+		RandomRoomGenerationScript[] roomGenerators = UnityEngine.Object.FindObjectsOfType<RandomRoomGenerationScript>();
+		foreach (RandomRoomGenerationScript randomRoomGenerationScript in roomGenerators)
 		{
 			randomRoomGenerationScript.ActivateLights();
 		}
