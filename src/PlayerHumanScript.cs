@@ -231,12 +231,12 @@ public class PlayerHumanScript : PlayerScript
             {
                 if (!Hit.collider.GetComponent<PlayerScript>() && !Hit.collider.GetComponent<BotScript>())
                 {
-                    GameObject tempContainer = Instantiate((GameObject)Resources.Load("Bullethole"));
-                    tempContainer.transform.parent = Hit.collider.transform;
-                    tempContainer.transform.position = Hit.point;
-                    tempContainer.transform.rotation = Quaternion.LookRotation(-Hit.normal);
-                    tempContainer.transform.Translate(0, 0, -0.08f, Space.Self);
-                    Destroy(tempContainer, 20);
+                    GameObject bulletHole = Instantiate((GameObject)Resources.Load("Bullethole"));
+                    bulletHole.transform.parent = Hit.collider.transform;
+                    bulletHole.transform.position = Hit.point;
+                    bulletHole.transform.rotation = Quaternion.LookRotation(-Hit.normal);
+                    bulletHole.transform.Translate(0, 0, -0.08f, Space.Self);
+                    Destroy(bulletHole, 20);
                 }
             }
         }
